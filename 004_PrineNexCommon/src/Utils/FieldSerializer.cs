@@ -1,0 +1,322 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using PrineNex.Common.Data.BusinessObjects;
+
+namespace PrineNex.Common.Utils
+{
+    [DoNotObfuscateType]
+    public class FieldSerializer
+    {
+        public static T Deserialize<T>(byte[] data)
+        {
+            return (T) Deserialize(data, typeof (T));
+        }
+
+        private static object Deserialize(byte[] data, Type type, int size = 0,
+            Dictionary<int, object> objDict = null)
+        {
+            var obj = CreateInstance(type, size);
+            var fields = GetAllFields(type);
+            using (var ms = new BinaryReader(new MemoryStream(data)))
+            {
+                if (objDict == null)
+                    objDict = new Dictionary<int, object>();
+                if (IsArray(type))
+                {
+                    var arr = obj as Array;
+                    for (var i = 0; i < size; i++)
+                    {
+                        var info = ReadFromStream(ms, type, objDict);
+                        if (info.Item2 != null && !objDict.ContainsKey(info.Item2.GetHashCode()))
+                            objDict.Add(info.Item2.GetHashCode(), info.Item2);
+                        try
+                        {
+                            arr.SetValue(info.Item2, i);
+                        }
+                        catch (Exception ex)
+                        {
+                            throw new SerializationException(
+                                "can not set array of type " + type.Name + " at " + i + " to value " + info.Item2, ex);
+                        }
+                    }
+                }
+                while (ms.BaseStream.Position != ms.BaseStream.Length)
+                {
+                    var info = ReadFromStream(ms, type, objDict);
+                    var field = fields.Where(k => k.Name == info.Item1).FirstOrDefault();
+                    if (field == null)
+                        throw new Exception("cant find field with name " + info.Item1);
+                    if (info.Item2 != null && !objDict.ContainsKey(info.Item2.GetHashCode()))
+                        objDict.Add(info.Item2.GetHashCode(), info.Item2);
+                    try
+                    {
+                        field.SetValue(obj, info.Item2);
+                    }
+                    catch (Exception ex)
+                    {
+                        throw new SerializationException(
+                            "can not set field " + field.Name + " of type " + type.Name + " to value " + info.Item2,
+                            ex);
+                    }
+                }
+                return obj;
+            }
+        }
+
+        private static Tuple<string, object> ReadFromStream(BinaryReader sw, Type type,
+            Dictionary<int, object> objDict)
+        {
+            var name = sw.ReadString();
+            var fieldType = GetTypeFromString(sw.ReadString());
+            if (fieldType != null)
+            {
+                var expectedType = GetExpectedType(type, name);
+                if (expectedType == null)
+                    throw new Exception("cant find field with name " + name);
+                if (!expectedType.IsAssignableFrom(fieldType))
+                    throw new SerializationException(
+                        "type " + fieldType.FullName + " does not match " + name + " of type " + type.Name);
+            }
+            var size = 0;
+            if (fieldType != null && IsArray(fieldType))
+                size = sw.ReadInt32();
+
+            object val = null;
+            var len = sw.ReadInt32();
+            var data = new byte[len];
+            sw.Read(data, 0, len);
+            if (fieldType != null)
+            {
+                if (IsSerializerPrimitive(fieldType))
+                {
+                    val = DeserializePrimitive(data, fieldType);
+                }
+                else
+                {
+                    val = Deserialize(data, fieldType, size, objDict);
+                }
+            }
+            return new Tuple<string, object>(name, val);
+        }
+
+        private static Type GetExpectedType(Type type, string name)
+        {
+            if (IsArray(type))
+                return type.GetElementType();
+            var field = GetAllFields(type).FirstOrDefault(k => k.Name == name);
+            return field == null ? null : field.FieldType;
+        }
+
+        private static IEnumerable<FieldInfo> GetAllFields(Type t)
+        {
+            var l = new List<FieldInfo>();
+            var fi = t.GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            l.AddRange(fi);
+            if (t.BaseType != null)
+            {
+                return l.Concat(GetAllFields(t.BaseType));
+            }
+            return l;
+        }
+
+        public static byte[] Serialize(object obj, Func<FieldInfo, bool> func)
+        {
+            return Serialize(obj, func, null, null);
+        }
+
+        private static byte[] Serialize(object obj, Func<FieldInfo, bool> func, MemoryStream stream,
+            Dictionary<int, object> so)
+        {
+            var type = obj.GetType();
+            var fields = GetAllFields(type);
+            var top = false;
+            if (stream == null)
+            {
+                top = true;
+                stream = new MemoryStream();
+            }
+            var sw = new BinaryWriter(stream);
+            if (so == null)
+            {
+                so = new Dictionary<int, object>();
+            }
+            so.Add(obj.GetHashCode(), obj);
+            if (IsArray(type))
+            {
+                foreach (var val in (Array) obj)
+                {
+                    WriteToStream(val, "", func, sw, so);
+                }
+            }
+            foreach (var field in fields)
+            {
+                if (func(field) == false)
+                    continue;
+                WriteToStream(field.GetValue(obj), field.Name, func, sw, so);
+            }
+            sw.Flush();
+            var retVal = stream.ToArray();
+            if (top)
+            {
+                sw.Dispose();
+                stream.Dispose();
+            }
+
+            return retVal;
+        }
+
+        private static void WriteToStream(object val, string fName, Func<FieldInfo, bool> func, BinaryWriter sw,
+            Dictionary<int, object> so = null)
+        {
+            var serVal = new byte[0];
+            Type valType = null;
+            if (val != null)
+            {
+                valType = val.GetType();
+            }
+            if (valType != null)
+            {
+                if (IsSerializerPrimitive(valType) || val == null)
+                {
+                    serVal = SerializePrimitive(val);
+                }
+                else if (!so.ContainsKey(val.GetHashCode()))
+                {
+                    serVal = Serialize(val, func, null, so);
+                }
+            }
+            sw.Write(fName);
+            if (valType != null)
+            {
+                sw.Write(GetStringFromType(valType));
+                if (IsArray(valType))
+                    sw.Write(((Array) val).Length);
+            }
+            else
+            {
+                sw.Write("null");
+            }
+            sw.Write(serVal.Length);
+            sw.Write(serVal);
+        }
+
+        private static Type GetTypeFromString(string typeName)
+        {
+            switch (typeName)
+            {
+                case "String":
+                    return typeof (string);
+                case "Int16":
+                    return typeof (short);
+                case "Int32":
+                    return typeof (int);
+                case "Int64":
+                    return typeof (long);
+                case "UInt32":
+                    return typeof (uint);
+                case "UInt64":
+                    return typeof (ulong);
+                case "Single":
+                    return typeof (float);
+                case "Double":
+                    return typeof (double);
+                case "Boolean":
+                    return typeof (bool);
+                case "Guid":
+                    return typeof (Guid);
+                case "DateTime":
+                    return typeof(DateTime);
+                case "Byte":
+                    return typeof(byte);
+            }
+            return Type.GetType(typeName);
+        }
+
+        private static string GetStringFromType(Type type)
+        {
+            if (IsSerializerPrimitive(type))
+                return type.Name;
+            return type.AssemblyQualifiedName;
+        }
+
+        private static bool IsArray(Type t)
+        {
+            return t.BaseType != null && t.BaseType == typeof(Array);
+        }
+
+        private static object CreateInstance(Type t, int size)
+        {
+            if (IsArray(t))
+            {
+                return Array.CreateInstance(t.GetElementType(), size);
+            }
+            return FormatterServices.GetUninitializedObject(t);
+        }
+
+        public static bool IsSerializerPrimitive(Type t)
+        {
+            if (Nullable.GetUnderlyingType(t) != null)
+            {
+                return IsSerializerPrimitive(Nullable.GetUnderlyingType(t));
+            }
+            if (t.IsPrimitive == true)
+                return true;
+            if (t == typeof (string))
+                return true;
+            if (t == typeof (DateTime))
+                return true;
+            if (t == typeof (Guid))
+                return true;
+            return false;
+        }
+
+        private static object DeserializePrimitive(byte[] data, Type type)
+        {
+            var val = System.Text.Encoding.UTF8.GetString(data);
+            if (type == typeof (string))
+                return val;
+            if (type == typeof (int))
+                return Convert.ToInt32(val);
+            if (type == typeof (short))
+                return Convert.ToInt16(val);
+            if (type == typeof (long))
+                return Convert.ToInt64(val);
+            if (type == typeof (bool))
+                return Convert.ToBoolean(val);
+            if (type == typeof (DateTime))
+                return DateTime.Parse(val, null, System.Globalization.DateTimeStyles.RoundtripKind);
+            if (type == typeof (float))
+                return Convert.ToSingle(val);
+            if (type == typeof (double))
+                return Convert.ToDouble(val);
+            if (type == typeof (uint))
+                return Convert.ToUInt32(val);
+            if (type == typeof (ulong))
+                return Convert.ToUInt64(val);
+            if (type == typeof(byte))
+                return Convert.ToByte(val);
+            if (type == typeof(Guid))
+                return Guid.Parse(val);
+            return null;
+        }
+
+        private static byte[] SerializePrimitive(object val)
+        {
+            if (val == null)
+                return new byte[0];
+            var valType = val.GetType();
+            if (IsSerializerPrimitive(val.GetType()) == false)
+                throw new ArgumentException("use primitive otherwise object.toString() will be used");
+            if (valType == typeof (DateTime))
+            {
+                var dtStr = ((DateTime) val).ToString("O");
+                return System.Text.Encoding.UTF8.GetBytes(dtStr);
+            }
+            return System.Text.Encoding.UTF8.GetBytes(val.ToString());
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace PrineNex.Common.Gantt.Data
+{
+    /// <summary>
+    /// Reset cannot be undone, and receiving one clears the undo history.
+    /// </summary>
+    public enum ConstraintsAction : int
+    {
+        Add,
+        Delete,
+        PropertyChange,
+        Reset
+    }
+}

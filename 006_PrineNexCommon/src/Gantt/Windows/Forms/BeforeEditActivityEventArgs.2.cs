@@ -1,0 +1,10 @@
+namespace PrineNex.Common.Gantt.Windows.Forms
+{
+	/// <summary>
+	/// Defines the event delegate for the 
+	/// <see cref="!:GanttChart.BeforeEditActivity"/> event.
+	/// </summary>
+	/// <param name="sender">The chart control sender</param>
+	/// <param name="e">Information about the event</param>
+	public delegate void BeforeEditActivityEventHandler(object sender, BeforeEditActivityEventArgs e);
+}

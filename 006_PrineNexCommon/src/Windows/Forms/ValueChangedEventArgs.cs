@@ -1,0 +1,9 @@
+namespace PrineNex.Common.Windows.Forms
+{
+	/// <summary>
+	/// Defines the event delegate for the ValueChanged event
+	/// </summary>
+	/// <param name="sender">The sender</param>
+	/// <param name="e">Information about the event</param>
+	public delegate void ValueChangedEventHandler(object sender, ValueChangedEventArgs e);
+}

@@ -1,0 +1,10 @@
+namespace PrineNex.Common.Windows.Controls
+{
+    /// <summary>
+    /// Animation kinds for controls.
+    /// </summary>
+    public enum Animations
+    {
+        Blink
+    }
+}

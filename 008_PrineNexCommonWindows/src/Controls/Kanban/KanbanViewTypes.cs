@@ -1,0 +1,10 @@
+namespace PrineNex.Common.Windows.Controls.Kanban
+{
+    /// <summary>
+    /// Kanban display modes.
+    /// </summary>
+    public enum KanbanViewTypes
+    {
+        Default, Detailed
+    }
+}

@@ -1,0 +1,25 @@
+namespace PrineNex.Common.Windows.Outlook
+{
+    using System;
+
+    /// <summary>
+    /// Options for notifications
+    /// </summary>
+    [Flags()]
+    public enum OutlookNotificationTypes
+    {
+        /// <summary>
+        /// Flags that can be combined; None is zero.
+        /// </summary>
+        None = 0,
+        Email = 1,
+        Task = 2,
+        TaskRequest = 4, // Task TaskUpdate TaskAccept TaskDecline
+        Appointment = 8,
+        AppointmentRequest = 16, // Appointment AppointmentUpdate AppointmentAccept AppointmentDecline
+        /// <summary>
+        /// Defined as Email combined with bit 2.
+        /// </summary>
+        HTMLEmail = Email | 2
+    }
+}
