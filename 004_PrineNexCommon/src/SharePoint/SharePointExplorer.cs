@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using System.Xml;
 using System;
 using System.Collections.Generic;
-using PrineNex.Common.Resources.IQResourceManager;
+using static PrineNex.Common.Resources.IQResourceManager;
 using PrineNex.Common.Utils;
 
 namespace PrineNex.Common.SharePoint
@@ -330,8 +330,8 @@ namespace PrineNex.Common.SharePoint
         }
 
         /// <summary>
-        /// Creates the list on the site and returns the site URI plus the list's RootFolder, ending
-        /// in "/". The value 101 is passed as the list template.
+        /// Creates the list on the site and returns the list's RootFolder (a server-relative path)
+        /// resolved against the site URI, ending in "/". The value 101 is passed as the list template.
         /// </summary>
         public Uri CreateDocumentLibraryFolder(Uri BaseURI, string Name)
         {
@@ -351,7 +351,7 @@ namespace PrineNex.Common.SharePoint
                 temp = temp + "/";
             }
 
-            return new Uri(temp + libraryUriString + "/");
+            return new Uri(new Uri(temp), libraryUriString + "/");
         }
         /// <summary>
         /// Throws when the list cannot be read, because the catch rethrows. Returns null when the

@@ -16,10 +16,9 @@ namespace System {
 		#region DateTime Extensions
 
 		public static DateTime StartOfWeek(this DateTime dt, DayOfWeek startOfWeek) {
-			var firstDay = System.Threading.Thread.CurrentThread.CurrentCulture.DateTimeFormat.FirstDayOfWeek;
-			var diff = (7 + (DateTime.Today.DayOfWeek - firstDay)) % 7;
+			var diff = (7 + (dt.DayOfWeek - startOfWeek)) % 7;
 
-            return DateTime.Today.AddDays(-diff);
+            return dt.Date.AddDays(-diff);
 		}
 
 		public static DateTime StartOfMonth(this DateTime dt) {

@@ -64,7 +64,7 @@ namespace PrineNex.Common.Gantt
 			}
 			switch (e.Action)
 			{
-				case ActivitiesAction.Insert:
+				case ActivitiesAction.Add:
 					if (e.Children.Length > 0)
 					{
 						ComputeTimeInterval(GanttModelUtil.MergeActivityIntervals(e.Children));

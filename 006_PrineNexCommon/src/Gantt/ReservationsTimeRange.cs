@@ -167,7 +167,7 @@ namespace PrineNex.Common.Gantt
 				return;
 			}
 
-			if (e.Action == ReservationsAction.Insert)
+			if (e.Action == ReservationsAction.Add)
 			{
 				if (e.Reservations.Length != 0)
 					ComputeTimeInterval(GanttModelUtil.MergeReservationIntervals(e.Reservations));

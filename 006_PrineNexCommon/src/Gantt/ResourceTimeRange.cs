@@ -197,7 +197,7 @@ namespace PrineNex.Common.Gantt
                 return;
             }
 
-            if (e.Action == ReservationsAction.Insert)
+            if (e.Action == ReservationsAction.Add)
             {
                 // Inserted reservations of other resources are filtered out before widening.
                 IReservation[] reservations = GanttModelUtil.GetReservations(e.Reservations, Resource);

@@ -4,35 +4,6 @@ using System.ComponentModel;
 namespace PrineNex.Common.Gantt
 {
 	/// <summary>
-	/// The ITimeRange covers any time interval.
-	/// </summary>
-	/// <seealso cref="DateTimeInterval"/>
-	/// <seealso cref="UnionTimeRange"/>
-	/// <seealso cref="IntersectTimeRange"/>
-	public interface ITimeRange
-	{
-		/// <summary>
-		/// Occurs when the start time or the end time has changed.
-		/// </summary>
-		event TimeRangeChangeEventHandler TimeRangeChanged;
-		/// <summary>
-		/// Gets or sets the range time interval.
-		/// </summary>
-		/// <value>The time interval.</value>
-		DateTimeInterval TimeInterval { get; set; }
-		/// <summary>
-		/// Gets or sets the start time of the interval.
-		/// </summary>
-		/// <value>The start time.</value>
-		DateTime StartTime { get; set; }
-		/// <summary>
-		/// Gets or sets the end time of the interval.
-		/// </summary>
-		/// <value>The end time.</value>
-		DateTime EndTime { get; set; }
-	}
-
-	/// <summary>
 	/// An simple ITimeRange implementation.
 	/// </summary>
 	public class TimeRange : ITimeRange

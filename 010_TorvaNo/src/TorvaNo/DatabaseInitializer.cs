@@ -7,6 +7,7 @@ using System.IO;
 using System.Globalization;
 
 using PrineNex.Common.Data.BusinessObjects;
+using PrineNex.Common.Data.SQL;
 using PrineNex.Common.SetupUtils;
 
 using PrineNex.GarraTo.Data.Configuration;
@@ -120,7 +121,7 @@ namespace TorvaNo
     {
       // Support files are looked up next to the running executable, not in the working directory.
       // A trailing backslash is appended so file names can be concatenated directly.
-      string fullPath = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+      string fullPath = Path.GetDirectoryName(typeof(DatabaseInitializer).Assembly.Location);
 
       if (!fullPath.EndsWith("\\"))
         fullPath += "\\";
@@ -392,7 +393,7 @@ namespace TorvaNo
       
       // On SQL Server, the euro sign is stored as the text "EUR"; all other symbols and database
       // types keep the culture symbol unchanged.
-      if (symbol == "€" && SQL.DbType == DBMSType.SQL_Server)
+      if (symbol == "€" && SQL.DbType == DBMSType.MSSQL)
         symbol = "EUR";
 
       CreateConfiguration(new Guid("aeddc360-cdc9-48e9-be09-f7aa1b7cfb3d"), "Currency_Symbol", symbol, persistenceManager);

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using PrineNex.Common.Data.Extensions;
-using PrineNex.Common.Data.SQL.SQLTransientFaultHandling;
+using static PrineNex.Common.Data.SQL.SQLTransientFaultHandling;
 
 // ReSharper disable once CheckNamespace
 namespace PrineNex.Common.Data.BusinessObjects

@@ -5,7 +5,7 @@ using System.Reflection;
 using PrineNex.Common.Collections.Generics;
 using PrineNex.Common.Collections;
 using PrineNex.Common.Data.BusinessObjects.MetaData;
-using PrineNex.Common.Data.BusinessObjects.Filter;
+using PrineNex.Common.Data.BusinessObjects.Filters;
 using System.Linq;
 using System.Data.Entity;
 using System.Linq.Expressions;
@@ -28,6 +28,7 @@ namespace PrineNex.Common.Data.BusinessObjects
         /// </summary>
         public BusinessObjectList() : base()
         {
+            Inserted += BusinessObjectList_Inserted;
         }
 
         /// <summary>
@@ -45,6 +46,7 @@ namespace PrineNex.Common.Data.BusinessObjects
         /// </summary>
         public BusinessObjectList(IEnumerable<T> collection) : base(collection)
         {
+            Inserted += BusinessObjectList_Inserted;
             // A BusinessObjectList source passes on its underlying query rather than itself, so
             // Include can still join against the original queryable after FindAll or other copies.
             if(collection is BusinessObjectList<T>)

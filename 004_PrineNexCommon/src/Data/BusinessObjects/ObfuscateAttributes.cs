@@ -138,4 +138,54 @@ namespace PrineNex.Common.Data.BusinessObjects
         {
         }
     }
+
+    [AttributeUsage(AttributeTargets.All, Inherited = false)]
+    public sealed class DoNotObfuscateAttribute : Attribute
+    {
+        public DoNotObfuscateAttribute()
+            : base()
+        {
+        }
+    }
+
+    [AttributeUsage(
+        AttributeTargets.Class |
+        AttributeTargets.Struct |
+        AttributeTargets.Interface |
+        AttributeTargets.Enum |
+        AttributeTargets.Delegate,
+        Inherited = false)
+    ]
+    public sealed class DoNotObfuscateTypeAttribute : Attribute
+    {
+        public DoNotObfuscateTypeAttribute()
+            : base()
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.All, Inherited = false)]
+    public sealed class DoNotPruneAttribute : Attribute
+    {
+        public DoNotPruneAttribute()
+            : base()
+        {
+        }
+    }
+
+    [AttributeUsage(
+        AttributeTargets.Class |
+        AttributeTargets.Struct |
+        AttributeTargets.Interface |
+        AttributeTargets.Enum |
+        AttributeTargets.Delegate,
+        Inherited = false)
+    ]
+    public sealed class DoNotPruneTypeAttribute : Attribute
+    {
+        public DoNotPruneTypeAttribute()
+            : base()
+        {
+        }
+    }
 }

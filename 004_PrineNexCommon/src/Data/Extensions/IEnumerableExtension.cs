@@ -10,7 +10,7 @@ namespace PrineNex.Common.Data.Extensions
     using PrineNex.Common.Collections.Comparer;
     using PrineNex.Common.Data.BusinessObjects;
     using PrineNex.Common.Data.BusinessObjects.MetaData;
-    using PrineNex.Common.Data.SQL.SQLTransientFaultHandling;
+    using static PrineNex.Common.Data.SQL.SQLTransientFaultHandling;
 
     public static class IEnumerableExtension
     {

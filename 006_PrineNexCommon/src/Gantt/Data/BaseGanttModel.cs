@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Collections;
-using PrineNex.Common.Gantt.Internal;
 using System.Collections.Generic;
 using PrineNex.Common.Internal.Collections;
 

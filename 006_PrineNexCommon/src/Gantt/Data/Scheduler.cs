@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using PrineNex.Common.Gantt.Utils;
 
 namespace PrineNex.Common.Gantt.Data
 {

@@ -4,7 +4,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using System.Security.Permissions;
-using GarraTo.Utils;
 
 namespace PrineNex.Common.Internal.Drawing {
     /// <summary>

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using PrineNex.Common.Controls;
 using PrineNex.Common.Internal.Drawing;
 using PrineNex.Common.Internal.Expressions;
-using PrineNex.Common.Internal.Util;
 using PrineNex.Common.Resources;
 using PrineNex.Common.Gantt.Data;
 using PrineNex.Common.Windows.Controls.Gantt;

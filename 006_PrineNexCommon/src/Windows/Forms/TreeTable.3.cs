@@ -4,6 +4,7 @@ using System.ComponentModel.Design;
 using System.Drawing;
 using System.Windows.Forms;
 using GarraTo.Common.Gantt.Windows.Forms;
+using PrineNex.Common.Internal;
 using PrineNex.Common.Internal.Drawing;
 
 namespace PrineNex.Common.Windows.Forms
@@ -436,7 +437,7 @@ namespace PrineNex.Common.Windows.Forms
                 // the themed border is drawn in place of the classic sunken one.
                 if (Application.RenderWithVisualStyles && _borderStyle == BorderStyle.Fixed3D)
                 {
-                    cp.Style |= WS_BORDER;
+                    cp.Style |= UnsafeNativeMethods.WS_BORDER;
                 }
                 else
                 {
@@ -444,12 +445,12 @@ namespace PrineNex.Common.Windows.Forms
                     switch (_borderStyle)
                     {
                         case BorderStyle.FixedSingle:
-                            cp.Style |= WS_BORDER;
+                            cp.Style |= UnsafeNativeMethods.WS_BORDER;
 
                             break;
 
                         case BorderStyle.Fixed3D:
-                            cp.ExStyle |= WS_EX_CLIENTEDGE;
+                            cp.ExStyle |= UnsafeNativeMethods.WS_EX_CLIENTEDGE;
                             break;
                     }
                 }

@@ -12,11 +12,6 @@ using ComponentModel = System.ComponentModel;
 namespace PrineNex.Common.Windows.Forms
 {
 	/// <include file='doc/PrineNex.Common.Windows.Forms.xml' path='doc/Class[@name="TreeTable"]/*' />
-	[ComponentModel.DefaultProperty("Columns")]
-	[ComponentModel.Designer("PrineNex.Common.Windows.Forms.Design.TreeTableDesigner, ILOG.Gantt.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=7906592bc7cc7340", typeof(System.ComponentModel.Design.IDesigner))]
-	[ComponentModel.Description("Displays a hierarchical table of data.")]
-	[System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.Assert, Unrestricted=true)]
-	[System.Security.Permissions.UIPermission(System.Security.Permissions.SecurityAction.Assert, Unrestricted=true)]
 	public partial class TreeTable : Control, IRowController, ComponentModel.ISupportInitialize
 	{
         private int GetVisibleHeight()

@@ -8,9 +8,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using System.Security.Permissions;
 
-using PrineNex.Common.Windows.Forms.Design;
 using PrineNex.Common.Internal.Drawing;
-using PrineNex.Common.Internal.Utilities;
 
 namespace PrineNex.Common.Windows.Forms
 {

@@ -5,7 +5,7 @@ using System.Drawing.Design;
 using System.Security.Permissions;
 using System.Windows.Forms;
 
-namespace ILOG.Views.Windows.Forms
+namespace PrineNex.Common.Windows.Forms
 {
   /// <summary>
   /// Represents a default cell editor bound to a table. It is shared
@@ -239,7 +239,7 @@ namespace ILOG.Views.Windows.Forms
       // Only a user edit completes the editing; changes with another reason, or made during setup,
       // are ignored.
       if ((!_settingInitialValue) &&
-          (e.Reason == ValueChangedReason.Edit))
+          (e.Reason == ValueChangedReason.UITypeEditor))
       {
         // Validated is raised before Stopped so listeners read the value before the editor is
         // released.

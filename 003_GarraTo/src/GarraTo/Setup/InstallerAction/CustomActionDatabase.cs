@@ -54,7 +54,7 @@ namespace GarraTo.Setup.InstallerAction
                 {
                     // For server databases a successful open means the database already exists,
                     // and creation is refused.
-                    if (dbms != DBMSType.SqlServerCe)
+                    if (dbms != DBMSType.MSSQLCE)
                     {
                         // Disposing the connection here also disposes the context's connection, so
                         // it is reset before creation.

@@ -32,6 +32,14 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 		/// the simmetry effect that mean that the gradient is horizontally repeated.
 		/// </summary>
 		VerticalGradientRepeated,
+		/// <summary>
+		/// The cell is painted with the repeated vertical gradient of both colors.
+		/// </summary>
+		Gradient2,
+		/// <summary>
+		/// The cell is painted like an appointment: the repeated vertical gradient of both colors.
+		/// </summary>
+		OutlookStyle,
 	}
 
 	/// <summary>
@@ -414,7 +422,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 			{
 				// Drawing errors are only traced, so one faulty bar does not break painting of the
 				// whole chart.
-				Debug.WriteLine(ex.StackTrace);
+				System.Diagnostics.Debug.WriteLine(ex.StackTrace);
 			}
 			finally
 			{

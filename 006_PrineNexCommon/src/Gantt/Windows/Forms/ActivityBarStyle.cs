@@ -1744,7 +1744,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 			// Half the bar height is trimmed from each end that has a symbol, so text does not
 			// overlap the symbols. In right-to-left layout the start symbol is on the right, so
 			// only the width shrinks.
-			if (StartSymbol.Shape != BarSymbol.ActivityBarSymbolShape.None)
+			if (StartSymbol.Shape != BarSymbolShape.None)
 			{
 				if (!isRightToLeft)
 				{
@@ -1752,7 +1752,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 				}
 				insideRect.Width -= barBounds.Height / 2.0f;
 			}
-			if (EndSymbol.Shape != BarSymbol.ActivityBarSymbolShape.None)
+			if (EndSymbol.Shape != BarSymbolShape.None)
 			{
 				if (isRightToLeft)
 				{
@@ -1879,7 +1879,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 				// right-to-left layout. It is pushed further out by half a bar height when a start
 				// symbol sticks out.
 				left1 = isRightToLeft ? barBounds.Right + margin : barBounds.X - margin - textSize.Width;
-				if (StartSymbol.Shape != BarSymbol.ActivityBarSymbolShape.None)
+				if (StartSymbol.Shape != BarSymbolShape.None)
 				{
 					left1 += isRightToLeft ? barBounds.Height / 2.0f : -barBounds.Height / 2.0f;
 				}
@@ -1888,7 +1888,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 			{
 				left1 = isRightToLeft ? barBounds.X - margin - textSize.Width : barBounds.Right + margin;
 
-				if (EndSymbol.Shape != BarSymbol.ActivityBarSymbolShape.None)
+				if (EndSymbol.Shape != BarSymbolShape.None)
 				{
 					if (isRightToLeft)
 					{
@@ -2901,7 +2901,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 			}
 
 			RectangleF bounds = barBounds;
-            if (StartSymbol.Shape != BarSymbol.ActivityBarSymbolShape.None)
+            if (StartSymbol.Shape != BarSymbolShape.None)
             {
                 startSymbolBounds = StartSymbol.GetBounds(leftRect);
                 bounds = AddRect(bounds, startSymbolBounds);
@@ -2911,7 +2911,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
                 startSymbolBounds = RectangleF.Empty;
             }
 
-            if (EndSymbol.Shape != BarSymbol.ActivityBarSymbolShape.None)
+            if (EndSymbol.Shape != BarSymbolShape.None)
             {
                 endSymbolBounds = EndSymbol.GetBounds(rightRect);
                 bounds = AddRect(bounds, endSymbolBounds);
@@ -2985,7 +2985,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 					// These margins (10 + 4) differ from the 14-pixel margin used when painting,
 					// so the bounds slightly over-reserve space.
 					float x = normalBarRect.X - 10.0f - leftSize.Width - margin;
-                    if (StartSymbol.Shape != BarSymbol.ActivityBarSymbolShape.None)
+                    if (StartSymbol.Shape != BarSymbolShape.None)
                     {
                         x -= normalBarRect.Height / 2.0f;
                     }
@@ -3024,7 +3024,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 						rightSize = TextRenderer.MeasureText(g, right, font);
 					}
 					float x = normalBarRect.Right + 10.0f + margin;
-                    if (StartSymbol.Shape != BarSymbol.ActivityBarSymbolShape.None)
+                    if (StartSymbol.Shape != BarSymbolShape.None)
                     {
                         x += normalBarRect.Height / 2.0f;
                     }

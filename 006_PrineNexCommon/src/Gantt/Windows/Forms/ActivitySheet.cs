@@ -12,9 +12,10 @@ namespace PrineNex.Common.Gantt.Windows.Forms {
     using System.Windows.Forms;
 
     using PrineNex.Common.Gantt.Data;
+    using Internal;
     using Internal.Drawing;
     using PrineNex.Common.Internal.Expressions;
-    using StringResources = PrineNex.Common.Resources.IQResourceManager.StringResources;
+    using static PrineNex.Common.Resources.IQResourceManager;
 
     /// <summary>
     /// Displays a chart where each line displays an activity bar along the time.
@@ -1145,14 +1146,14 @@ namespace PrineNex.Common.Gantt.Windows.Forms {
             // According to microsoft it is an undocumented feature of Form that 
             // this message is sent to it.
             // http://support.microsoft.com/kb/261335/en-us
-            if (m.Msg == (int) Native.Win32.Messages.WM_CANCELMODE) {
+            if (m.Msg == (int) UnsafeNativeMethods.WM_CANCELMODE) {
                 if (InInteraction()) {
                     StopInteraction(false);
                     InternalInvalidate();
                 }
                 _cancelInteraction = true;
             }
-            else if (m.Msg == (int)Native.Win32.Messages.WM_CONTEXTMENU) {
+            else if (m.Msg == (int)UnsafeNativeMethods.WM_CONTEXTMENU) {
                 // The context menu is suppressed while a drag is in progress, so right-clicking
                 // during a drag does not open it.
                 if (InInteraction()) return;

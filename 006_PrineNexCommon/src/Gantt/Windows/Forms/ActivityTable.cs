@@ -4,13 +4,10 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Collections;
 using System.Collections.Generic;
-using PrineNex.Common.Utilities;
 using PrineNex.Common.Gantt.Data;
 using PrineNex.Common.Windows;
 using PrineNex.Common.Windows.Forms;
-using PrineNex.Common.Globalization;
 using PrineNex.Common.Resources;
-using DataConv = PrineNex.Common.Gantt.Data.Convert;
 
 namespace PrineNex.Common.Gantt.Windows.Forms
 {

@@ -1,7 +1,6 @@
 using System;
 using PrineNex.Common.Util;
 using PrineNex.Common.Gantt.Data;
-using PrineNex.Common.Gantt.Util;
 
 namespace PrineNex.Common.Gantt.Windows.Forms
 {

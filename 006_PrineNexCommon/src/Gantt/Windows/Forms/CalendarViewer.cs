@@ -1,3 +1,4 @@
+using PrineNex.Common.Internal;
 using PrineNex.Common.Internal.Drawing;
 using System;
 using System.ComponentModel;
@@ -119,17 +120,17 @@ namespace PrineNex.Common.Gantt.Windows.Forms
                 // WndProc on WM_NCPAINT; otherwise the client edge style is used.
                 if (Application.RenderWithVisualStyles && this._borderStyle == BorderStyle.Fixed3D)
                 {
-                    cp.Style |= (int)NativeMethodsShared.WS_BORDER;
+                    cp.Style |= (int)UnsafeNativeMethods.WS_BORDER;
                 }
                 else
                 {
                     switch (this._borderStyle)
                     {
                         case BorderStyle.FixedSingle:
-                            cp.Style |= (int)NativeMethodsShared.WS_BORDER;
+                            cp.Style |= (int)UnsafeNativeMethods.WS_BORDER;
                             break;
                         case BorderStyle.Fixed3D:
-                            cp.ExStyle |= (int)NativeMethodsShared.WS_EX_CLIENTEDGE;
+                            cp.ExStyle |= (int)UnsafeNativeMethods.WS_EX_CLIENTEDGE;
                             break;
                     }
                 }
@@ -142,7 +143,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
             Flags = System.Security.Permissions.SecurityPermissionFlag.UnmanagedCode)]
         protected override void WndProc(ref Message m)
         {
-            if (m.Msg == (int)NativeMethodsShared.WM_NCPAINT
+            if (m.Msg == (int)UnsafeNativeMethods.WM_NCPAINT
                 && Application.RenderWithVisualStyles && this._borderStyle == BorderStyle.Fixed3D)
             {
                 DrawUtil.DrawFlatVisualStyleBorder(ref m);

@@ -1,6 +1,5 @@
 using System;
 using PrineNex.Common.Gantt.Data;
-using PrineNex.Common.Gantt.Internal;
 
 namespace PrineNex.Common.Gantt.Windows.Forms
 {

@@ -7,7 +7,6 @@ using PrineNex.Common.Internal;
 using PrineNex.Common.Internal.Drawing;
 
 using PrineNex.Common.Gantt.Data;
-using PrineNex.Common.Gantt.Util;
 using PrineNex.Common.Util;
 using System.Security.Permissions;
 

@@ -3881,7 +3881,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 		{
 			// On WM_CANCELMODE, such as when focus is taken away, any interaction is cancelled,
 			// the cursor is restored and the tooltips are hidden.
-			if (m.Msg == (int) WindowsMessages.WM_CANCELMODE)
+			if (m.Msg == (int) UnsafeNativeMethods.WM_CANCELMODE)
 			{
 				_cancelInteraction = true;
 				RestoreCursor();

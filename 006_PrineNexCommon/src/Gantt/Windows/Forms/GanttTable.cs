@@ -4,9 +4,7 @@ using System.ComponentModel.Design;
 using System.Collections;
 using PrineNex.Common.Resources;
 using PrineNex.Common.Windows.Forms;
-using PrineNex.Common.Windows.Forms.Util;
 using PrineNex.Common.Gantt.Data;
-using PrineNex.Common.Gantt.Internal;
 using System.Security.Permissions;
 
 namespace PrineNex.Common.Gantt.Windows.Forms

@@ -9,11 +9,7 @@ using System.Security.Permissions;
 using PrineNex.Common.Gantt.Data;
 using System.Windows.Forms;
 using PrineNex.Common.Gantt;
-using PrineNex.Common.Gantt.Windows.Forms.Design;
-using PrineNex.Common.Gantt.Windows.Forms.IO;
-using PrineNex.Common.Gantt.Windows.Forms.Utils;
 using PrineNex.Common.Internal;
-using PrineNex.Common.Internal.ComponentModel;
 using PrineNex.Common.Internal.Drawing;
 using PrineNex.Common.Resources;
 

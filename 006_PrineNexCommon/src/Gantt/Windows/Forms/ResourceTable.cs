@@ -6,7 +6,6 @@ using PrineNex.Common.Windows.Forms;
 using PrineNex.Common.Gantt.Data;
 using PrineNex.Common.Internal.Collections;
 using PrineNex.Common.Resources;
-using PrineNex.Common.Commands;
 
 namespace PrineNex.Common.Gantt.Windows.Forms
 {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using PrineNex.Common.Windows.Forms;
-using PrineNex.Common.Media;
 using PrineNex.Common.Gantt.Data;
 
 namespace PrineNex.Common.Gantt.Windows.Forms

@@ -11,7 +11,6 @@ using System.Windows.Forms;
 using PrineNex.Common.Internal;
 using PrineNex.Common.Internal.Collections;
 using PrineNex.Common.Internal.Drawing;
-using PrineNex.Common.Internal.Util;
 
 using PrineNex.Common.Gantt.Data;
 
@@ -1162,7 +1161,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 					// Top text is drawn in Normal style, for the first lane, or when the offset
 					// has room for one two-line style height per lane above. Otherwise it is
 					// suppressed, so the text does not cover the bar in the lane above.
-					context.paintTopText = (_sheet.GetActivityLayoutStyle(_reservation.Resource) == ActivityLayoutStyle.Normal) || ( _yLevel <= 0) ||
+					context.paintTopText = (_sheet.GetActivityLayoutStyle(_reservation.Resource) == ActivityLayoutStyle.Simple) || ( _yLevel <= 0) ||
 						(_offset >= (_yLevel*_sheet.GetStyleHeight(2)));
 					scoll.Paint(g, context);
 				}
@@ -1399,7 +1398,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 
 					// In Normal style the lane pass is skipped, so every bar keeps offset 0 and
 					// lies on the same line.
-					if (style != ActivityLayoutStyle.Normal)
+					if (style != ActivityLayoutStyle.Simple)
 					{
 						LayoutReservations();
 					}
@@ -1904,7 +1903,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 		/// </summary>
 		protected override void WndProc(ref Message m)
 		{
-			if (m.Msg == (int)Win32.WindowMessage.WM_CANCELMODE)
+			if (m.Msg == (int)UnsafeNativeMethods.WM_CANCELMODE)
 			{
 				if (InInteraction())
 				{
@@ -1913,7 +1912,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 				}
 				_cancelInteraction = true;
 			}
-			else if (m.Msg == (int) Win32.WindowMessage.WM_CONTEXTMENU && InInteraction())
+			else if (m.Msg == (int) UnsafeNativeMethods.WM_CONTEXTMENU && InInteraction())
 			{
 				return;
 			}

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using PrineNex.Common.Windows.Forms;
 using PrineNex.Common.Gantt.Data;
 using PrineNex.Common.Resources;
-using PrineNex.Common.Gantt.Windows.Forms.Layouts;
 
 namespace PrineNex.Common.Gantt.Windows.Forms
 {

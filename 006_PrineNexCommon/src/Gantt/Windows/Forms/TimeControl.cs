@@ -1202,7 +1202,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
         {
 
             // We don't want first and last visible times to go out of the allowed range of dates
-            if (e.EventType == TimeLineEventType.Scrolling)
+            if (e.EventType == TimeLineEventType.FirstVisibleTimeChanged)
             {
                 // The sum is taken in double so that adding the visible duration to a late first
                 // time cannot overflow DateTime; exceeding MaxValue.Ticks means the last visible

@@ -84,7 +84,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 
 		protected override void OnTimeLineChanged(TimeLineChangeEventArgs e)
 		{
-			if (e.EventType != TimeLineChangeEventType.FirstVisibleTime)
+			if (e.EventType != TimeLineEventType.FirstVisibleTimeChanged)
 				OnAdjustRows(EventArgs.Empty);
 			base.OnTimeLineChanged(e);
 		}

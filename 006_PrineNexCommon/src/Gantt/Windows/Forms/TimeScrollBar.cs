@@ -701,7 +701,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 			// Width of the track between the two arrow buttons.
 			int trackWidth = Width - (2 * SystemInformation.HorizontalScrollBarArrowWidth);
 
-			if (m.Msg == NativeMethods.WM_LBUTTONDOWN || m.Msg == NativeMethods.WM_LBUTTONDBLCLK)
+			if (m.Msg == UnsafeNativeMethods.WM_LBUTTONDOWN || m.Msg == UnsafeNativeMethods.WM_LBUTTONDBLCLK)
 			{
 				// The low word of LParam is the client x coordinate of the click.
 				int x = (int)m.LParam & 0xFFFF;
@@ -767,7 +767,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 				{
 					CreateParams result = base.CreateParams;
 					if (DrawUtil.UseDropShadows)
-						result.ClassStyle |= NativeMethods.CS_DROPSHADOW;
+						result.ClassStyle |= UnsafeNativeMethods.CS_DROPSHADOW;
 					return result;
 				}
 			}
@@ -793,7 +793,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 				if (!Visible)
 				{
 					// first use ShowWindow with window handle to prevent the tooltip window from taking focus.
-					UnsafeNativeMethods.ShowWindow(Handle, NativeMethods.SW_SHOWNA);
+					UnsafeNativeMethods.ShowWindow(Handle, UnsafeNativeMethods.SW_SHOWNA);
 				}
 				else
 					Update();

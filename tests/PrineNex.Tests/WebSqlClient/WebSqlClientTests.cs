@@ -1,0 +1,357 @@
+using System;
+using System.Data;
+using System.Data.Common;
+using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using MySql.Data.MySqlClient;
+using PrineNex.Common.WebSqlClient;
+using PrineNex.Common.WebSqlClient.Sql;
+using Xunit;
+
+namespace PrineNex.Tests.WebSqlClient
+{
+    /// <summary>
+    /// Starts the server stand-in on a free port over the MariaDB database the tests use.
+    /// </summary>
+    public sealed class WebSqlServerFixture : IDisposable
+    {
+        public const string Database = "prinenex_websql";
+
+        public WebSqlServerFixture()
+        {
+            using (MySqlConnection connection = new MySqlConnection("Server=127.0.0.1;User ID=prinenex;Password=prinenex"))
+            {
+                connection.Open();
+                new MySqlCommand("CREATE DATABASE IF NOT EXISTS " + Database, connection).ExecuteNonQuery();
+            }
+            this.Server = new WebSqlServerStandIn(FreePort(), Database);
+        }
+
+        internal WebSqlServerStandIn Server { get; private set; }
+
+        public IQDbConnection Open(string password = "prinenex")
+        {
+            IQDbConnection connection = new IQDbConnection { ConnectionString = this.Server.ConnectionString("prinenex", password) };
+            connection.Open();
+            return connection;
+        }
+
+        public static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        public void Dispose()
+        {
+            this.Server.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The provider's configuration, with its factory handed to Entity Framework directly: under
+    /// Mono the row WebSqlProviderFactory.Register adds to "system.data" is lost (see
+    /// RegisteredInvariantNameResolvesToTheFactory).
+    /// </summary>
+    public class FactoryWebSqlConfiguration : WebSqlProviderServicesConfiguration
+    {
+        public FactoryWebSqlConfiguration()
+        {
+            SetProviderFactory(InvariantName, WebSqlProviderFactory.Instance);
+        }
+    }
+
+    public class EfItem
+    {
+        public int Id { get; set; }
+
+        public string Name { get; set; }
+    }
+
+    public class EfItemContext : DbContext
+    {
+        static EfItemContext()
+        {
+            Database.SetInitializer<EfItemContext>(null);
+        }
+
+        public EfItemContext(DbConnection connection, DbCompiledModel model)
+            : base(connection, model, false)
+        {
+        }
+
+        public DbSet<EfItem> Items { get; set; }
+    }
+
+    /// <summary>
+    /// The web SQL client against the stand-in of its server. One class, so the tests run one at a
+    /// time: the client's retry state is shared by the whole process.
+    /// </summary>
+    public class WebSqlClientTests : IClassFixture<WebSqlServerFixture>
+    {
+        private readonly WebSqlServerFixture _fixture;
+
+        public WebSqlClientTests(WebSqlServerFixture fixture)
+        {
+            this._fixture = fixture;
+        }
+
+        private static DbCommand Command(DbConnection connection, string text, params object[] nameValues)
+        {
+            DbCommand command = connection.CreateCommand();
+            command.CommandText = text;
+            for (int i = 0; i < nameValues.Length; i += 2)
+            {
+                DbParameter parameter = command.CreateParameter();
+                parameter.ParameterName = (string)nameValues[i];
+                parameter.Value = nameValues[i + 1];
+                command.Parameters.Add(parameter);
+            }
+            return command;
+        }
+
+        /// <summary>
+        /// Waits while the client's retry loop refuses requests ("Client is not connected").
+        /// </summary>
+        private static void WaitConnected(DbConnection connection)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (true)
+            {
+                try
+                {
+                    Command(connection, "SELECT 1").ExecuteScalar();
+                    return;
+                }
+                catch (IQSqlException) when (watch.Elapsed < TimeSpan.FromSeconds(20))
+                {
+                    Thread.Sleep(200);
+                }
+            }
+        }
+
+        [Fact]
+        public void CommandsWithParametersRunOnTheServer()
+        {
+            using (IQDbConnection connection = this._fixture.Open())
+            {
+                Assert.Equal(WebSqlServerFixture.Database, connection.Database);
+                Command(connection, "DROP TABLE IF EXISTS cmd_items").ExecuteNonQuery();
+                Command(connection, "CREATE TABLE cmd_items (id INT PRIMARY KEY, name VARCHAR(50))").ExecuteNonQuery();
+                Assert.Equal(2, Command(connection, "INSERT INTO cmd_items VALUES (@a, @an), (@b, @bn)", "@a", 1, "@an", "one", "@b", 2, "@bn", "two").ExecuteNonQuery());
+
+                Assert.Equal("two", Command(connection, "SELECT name FROM cmd_items WHERE id = @id", "@id", 2).ExecuteScalar());
+                // The store container prefix of the data layer's model is taken out of the text.
+                Assert.Equal(2L, Command(connection, "SELECT COUNT(*) FROM [PrineNexGarraToDataBusinessObjectsStoreContainer].cmd_items").ExecuteScalar());
+
+                using (DbDataReader reader = Command(connection, "SELECT id, name FROM cmd_items ORDER BY id; SELECT COUNT(*) FROM cmd_items").ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal("one", reader["name"]);
+                    Assert.True(reader.NextResult());
+                    Assert.True(reader.Read());
+                    Assert.Equal(2L, Convert.ToInt64(reader[0]));
+                }
+
+                DbDataAdapter adapter = WebSqlProviderFactory.Instance.CreateDataAdapter();
+                adapter.SelectCommand = Command(connection, "SELECT id, name FROM cmd_items WHERE id > @min", "@min", 0);
+                DataSet set = new DataSet();
+                adapter.Fill(set);
+                Assert.Equal(new[] { "one", "two" }, set.Tables[0].Rows.Cast<DataRow>().Select(r => (string)r["name"]));
+            }
+        }
+
+        [Fact]
+        public void OutputParametersComeBackByName()
+        {
+            using (IQDbConnection connection = this._fixture.Open())
+            {
+                Command(connection, "DROP PROCEDURE IF EXISTS websql_double").ExecuteNonQuery();
+                Command(connection, "CREATE PROCEDURE websql_double(IN value INT, OUT result INT) BEGIN SET result = value * 2; SELECT value; END").ExecuteNonQuery();
+
+                DbCommand call = Command(connection, "websql_double", "@value", 21);
+                call.CommandType = CommandType.StoredProcedure;
+                // IQDbParameter is a plain property bag: its Direction starts at 0, not Input.
+                call.Parameters[0].Direction = ParameterDirection.Input;
+                DbParameter result = call.CreateParameter();
+                result.ParameterName = "@result";
+                result.Direction = ParameterDirection.Output;
+                call.Parameters.Add(result);
+                using (DbDataReader reader = call.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                }
+                Assert.Equal(42, Convert.ToInt32(result.Value));
+            }
+        }
+
+        [Fact]
+        public void TransactionSendsItsCommandsAtCommitOnly()
+        {
+            using (IQDbConnection connection = this._fixture.Open())
+            {
+                Command(connection, "DROP TABLE IF EXISTS tx_items").ExecuteNonQuery();
+                Command(connection, "CREATE TABLE tx_items (id INT PRIMARY KEY)").ExecuteNonQuery();
+                int sent = this._fixture.Server.Actions.Count;
+
+                DbTransaction rolledBack = connection.BeginTransaction();
+                DbCommand lost = Command(connection, "INSERT INTO tx_items VALUES (@id)", "@id", 1);
+                lost.Transaction = rolledBack;
+                lost.ExecuteNonQuery();
+                rolledBack.Rollback();
+                Assert.Equal(sent, this._fixture.Server.Actions.Count);
+
+                DbTransaction transaction = connection.BeginTransaction(IsolationLevel.Serializable);
+                foreach (int id in new[] { 2, 3 })
+                {
+                    DbCommand insert = Command(connection, "INSERT INTO tx_items VALUES (@id)", "@id", id);
+                    insert.Transaction = transaction;
+                    Assert.Equal(1, insert.ExecuteNonQuery());
+                }
+                Assert.Equal(sent, this._fixture.Server.Actions.Count);
+                transaction.Commit();
+
+                Assert.Equal("Commit", this._fixture.Server.Actions.Last());
+                Assert.Equal(5L, Convert.ToInt64(Command(connection, "SELECT SUM(id) FROM tx_items").ExecuteScalar()));
+            }
+        }
+
+        [Fact]
+        public void FailingCommandInCommitRollsBackTheBatch()
+        {
+            using (IQDbConnection connection = this._fixture.Open())
+            {
+                Command(connection, "DROP TABLE IF EXISTS txfail_items").ExecuteNonQuery();
+                Command(connection, "CREATE TABLE txfail_items (id INT PRIMARY KEY) ENGINE=InnoDB").ExecuteNonQuery();
+
+                DbTransaction transaction = connection.BeginTransaction();
+                foreach (int id in new[] { 1, 1 })
+                {
+                    DbCommand insert = Command(connection, "INSERT INTO txfail_items VALUES (@id)", "@id", id);
+                    insert.Transaction = transaction;
+                    insert.ExecuteNonQuery();
+                }
+                Exception error = Assert.ThrowsAny<Exception>(() => transaction.Commit());
+                Assert.Contains("Duplicate", error.Message);
+                Assert.Equal(0L, Convert.ToInt64(Command(connection, "SELECT COUNT(*) FROM txfail_items").ExecuteScalar()));
+            }
+        }
+
+        /// <summary>
+        /// Mono's ConfigurationManager builds a new DataSet on each GetSection("system.data"), so
+        /// the row Register adds never reaches DbProviderFactories there. The provider is listed
+        /// in the configuration file of a second domain instead, with the columns Register writes;
+        /// Register then meets its own row and leaves it.
+        /// </summary>
+        [Fact]
+        public void RegisteredInvariantNameResolvesToTheFactory()
+        {
+            string directory = Path.GetDirectoryName(typeof(WebSqlClientTests).Assembly.Location);
+            string config = Path.Combine(Path.GetTempPath(), "websql-" + Guid.NewGuid().ToString("N") + ".config");
+            File.WriteAllText(config, "<configuration><system.data><DbProviderFactories><add name=\"Web Data Provider\" invariant=\""
+                + new WebSqlProviderServicesConfiguration().InvariantName + "\" description=\"Web Data Provider\" type=\""
+                + typeof(WebSqlProviderFactory).AssemblyQualifiedName + "\" /></DbProviderFactories></system.data></configuration>");
+            AppDomain domain = AppDomain.CreateDomain("websql", null, new AppDomainSetup { ApplicationBase = directory, ConfigurationFile = config });
+            try
+            {
+                domain.DoCallBack(RegisterAndResolve);
+                Assert.Equal(typeof(IQDbConnection).FullName, domain.GetData("connection"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                File.Delete(config);
+            }
+        }
+
+        private static void RegisterAndResolve()
+        {
+            WebSqlProviderFactory.Register();
+            DbProviderFactory factory = DbProviderFactories.GetFactory(new WebSqlProviderServicesConfiguration().InvariantName);
+            if (factory == WebSqlProviderFactory.Instance)
+                AppDomain.CurrentDomain.SetData("connection", factory.CreateConnection().GetType().FullName);
+        }
+
+        [Fact]
+        public void EntityFrameworkSendsItsSqlThroughTheChannel()
+        {
+            WebSqlProviderServicesConfiguration configuration = new FactoryWebSqlConfiguration();
+            DbConfiguration.SetConfiguration(configuration);
+
+            using (IQDbConnection connection = this._fixture.Open())
+            {
+                Command(connection, "DROP TABLE IF EXISTS ef_items").ExecuteNonQuery();
+                Command(connection, "CREATE TABLE ef_items (Id INT PRIMARY KEY, Name VARCHAR(50))").ExecuteNonQuery();
+
+                DbModelBuilder builder = new DbModelBuilder();
+                builder.Entity<EfItem>().ToTable("ef_items", WebSqlServerFixture.Database)
+                    .Property(i => i.Id).HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.None);
+                DbCompiledModel model = builder.Build(new DbProviderInfo(configuration.InvariantName, "2008")).Compile();
+
+                using (EfItemContext context = new EfItemContext(connection, model))
+                {
+                    context.Items.Add(new EfItem { Id = 7, Name = "seven" });
+                    context.Items.Add(new EfItem { Id = 8, Name = "eight" });
+                    Assert.Equal(2, context.SaveChanges());
+                }
+                Assert.Equal("Commit", this._fixture.Server.Actions.Last());
+
+                using (EfItemContext context = new EfItemContext(connection, model))
+                {
+                    string name = "eight";
+                    EfItem item = context.Items.Where(i => i.Name == name).ToList().Single();
+                    Assert.Equal(8, item.Id);
+                }
+            }
+        }
+
+        [Fact]
+        public void RequestsWaitOnTheRetryLoopUntilTheServerAnswers()
+        {
+            int port = WebSqlServerFixture.FreePort();
+            IQDbConnection connection = new IQDbConnection { ConnectionString = "Data Source=http://127.0.0.1:" + port + "/;Initial Catalog=api;User ID=prinenex;Password=prinenex" };
+            connection.Open();
+
+            IQSqlException unreachable = Assert.Throws<IQSqlException>(() => Command(connection, "SELECT 1").ExecuteScalar());
+            Assert.IsType<WebException>(unreachable.InnerException);
+            IQSqlException waiting = Assert.Throws<IQSqlException>(() => Command(connection, "SELECT 1").ExecuteScalar());
+            Assert.Equal("Client is not connected", waiting.Message);
+
+            using (WebSqlServerStandIn server = new WebSqlServerStandIn(port, WebSqlServerFixture.Database))
+            {
+                WaitConnected(connection);
+                Assert.Contains("Get", server.Actions);
+            }
+        }
+
+        [Fact]
+        public void RefusedAccountComesBackAsIQSqlException()
+        {
+            using (IQDbConnection connection = this._fixture.Open("wrong"))
+            {
+                IQSqlException error = Assert.Throws<IQSqlException>(() => Command(connection, "SELECT 1").ExecuteNonQuery());
+                Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)((WebException)error.InnerException).Response).StatusCode);
+            }
+            WaitConnected(this._fixture.Open());
+        }
+
+        [Fact]
+        public void SqlErrorOfTheServerIsRethrown()
+        {
+            using (IQDbConnection connection = this._fixture.Open())
+            {
+                Exception error = Assert.ThrowsAny<Exception>(() => Command(connection, "SELECT * FROM no_such_table").ExecuteReader());
+                Assert.Contains("no_such_table", error.Message);
+            }
+        }
+    }
+}
