@@ -1,13 +1,23 @@
 // Stand-in for the CertEnroll COM library (CERTENROLLLib), a Windows component that can't be had
 // here: the classes that part 003's Interop.CERTENROLLLib.dll.cs does not declare. They really make
-// a self-signed certificate with System.Security.Cryptography (RSA key, DER-encoded X.509 v3,
-// PKCS#12 export). The enums of their members that the interop file declares (X509KeySpec,
+// a self-signed certificate: an RSA key, an X.509 v3 certificate signed with it, and a PKCS#12 file
+// holding both (made with BouncyCastle, since Mono can neither build certificates nor attach a key
+// to one). The enums of their members that the interop file declares (X509KeySpec,
 // ObjectIdGroupId, X509CertificateEnrollmentContext, PFXExportOptions...) live in part 003, which
 // this stand-in cannot reference without a cycle: those members take System.Enum and read the
 // value, which equals the COM library's constant.
 using System;
+using System.IO;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Pkcs;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
 
 namespace CERTENROLLLib
 {
@@ -16,18 +26,16 @@ namespace CERTENROLLLib
     /// </summary>
     public class CX500DistinguishedName
     {
-        /// <summary>
-        /// The DER-encoded name.
-        /// </summary>
-        public byte[] RawData { get; private set; }
+        internal X509Name Value { get; private set; }
 
-        public string Name { get; private set; }
+        public string Name
+        {
+            get { return Value == null ? null : Value.ToString(); }
+        }
 
         public void Encode(string strName, X500NameFlags NameFlags = X500NameFlags.XCN_CERT_NAME_STR_NONE)
         {
-            var name = new X500DistinguishedName(strName);
-            RawData = name.RawData;
-            Name = name.Name;
+            Value = new X509Name(strName);
         }
     }
 
@@ -65,16 +73,18 @@ namespace CERTENROLLLib
 
         public X509PrivateKeyExportFlags ExportPolicy { get; set; }
 
-        internal RSACryptoServiceProvider Key { get; private set; }
+        internal AsymmetricCipherKeyPair KeyPair { get; private set; }
 
         public void Create()
         {
-            if (Key != null)
+            if (KeyPair != null)
             {
                 throw new InvalidOperationException("The private key has already been created.");
             }
 
-            Key = new RSACryptoServiceProvider(Length) { PersistKeyInCsp = false };
+            var generator = new RsaKeyPairGenerator();
+            generator.Init(new KeyGenerationParameters(new SecureRandom(), Length));
+            KeyPair = generator.GenerateKeyPair();
         }
     }
 
@@ -128,16 +138,16 @@ namespace CERTENROLLLib
         internal int Context { get; private set; }
 
         /// <summary>
-        /// The DER-encoded, signed certificate, set by Encode.
+        /// The signed certificate, set by Encode.
         /// </summary>
-        internal byte[] RawData { get; private set; }
+        internal Org.BouncyCastle.X509.X509Certificate Certificate { get; private set; }
 
         /// <summary>
         /// context is an X509CertificateEnrollmentContext value. The key must have been created.
         /// </summary>
         public void InitializeFromPrivateKey(Enum context, CX509PrivateKey pPrivateKey, string strTemplateName)
         {
-            if (pPrivateKey == null || pPrivateKey.Key == null)
+            if (pPrivateKey == null || pPrivateKey.KeyPair == null)
             {
                 throw new InvalidOperationException("The private key has not been created.");
             }
@@ -147,63 +157,26 @@ namespace CERTENROLLLib
         }
 
         /// <summary>
-        /// Writes and signs the certificate: X.509 v3, a random serial number, RSA public key,
-        /// signed with RSA and the hash algorithm (SHA1 when none is set).
+        /// Writes and signs the certificate: X.509 v3, a random serial number, the key's public
+        /// half, signed with RSA and the hash algorithm (SHA1 when none is set).
         /// </summary>
         public void Encode()
         {
-            if (PrivateKey == null || Subject == null || Subject.RawData == null)
+            if (PrivateKey == null || Subject == null || Subject.Value == null)
             {
                 throw new InvalidOperationException("The request is not initialized.");
             }
 
+            var random = new SecureRandom();
+            var generator = new X509V3CertificateGenerator();
+            generator.SetSerialNumber(new BigInteger(128, random));
+            generator.SetIssuerDN((Issuer ?? Subject).Value);
+            generator.SetSubjectDN(Subject.Value);
+            generator.SetNotBefore(NotBefore.ToUniversalTime());
+            generator.SetNotAfter(NotAfter.ToUniversalTime());
+            generator.SetPublicKey(PrivateKey.KeyPair.Public);
             string hashName = HashAlgorithm == null ? "SHA1" : HashAlgorithm.FriendlyName;
-            string signatureOid = GetSignatureOid(hashName);
-            byte[] signatureAlgorithm = Der.Sequence(Der.ObjectIdentifier(signatureOid), Der.Null());
-
-            RSAParameters key = PrivateKey.Key.ExportParameters(false);
-            byte[] publicKeyInfo = Der.Sequence(
-                Der.Sequence(Der.ObjectIdentifier("1.2.840.113549.1.1.1"), Der.Null()),
-                Der.BitString(Der.Sequence(Der.Integer(key.Modulus), Der.Integer(key.Exponent))));
-
-            var serial = new byte[16];
-            using (var random = RandomNumberGenerator.Create())
-            {
-                random.GetBytes(serial);
-            }
-
-            serial[0] &= 0x7F;
-
-            byte[] toBeSigned = Der.Sequence(
-                Der.ContextExplicit(0, Der.Integer(2)),
-                Der.Integer(serial),
-                signatureAlgorithm,
-                (Issuer ?? Subject).RawData,
-                Der.Sequence(Der.Time(NotBefore), Der.Time(NotAfter)),
-                Subject.RawData,
-                publicKeyInfo);
-
-            byte[] signature = PrivateKey.Key.SignData(toBeSigned, hashName);
-            RawData = Der.Sequence(toBeSigned, signatureAlgorithm, Der.BitString(signature));
-        }
-
-        private static string GetSignatureOid(string hashName)
-        {
-            switch (hashName)
-            {
-                case "SHA1":
-                    return "1.2.840.113549.1.1.5";
-                case "SHA256":
-                    return "1.2.840.113549.1.1.11";
-                case "SHA384":
-                    return "1.2.840.113549.1.1.12";
-                case "SHA512":
-                    return "1.2.840.113549.1.1.13";
-                case "MD5":
-                    return "1.2.840.113549.1.1.4";
-                default:
-                    throw new CryptographicException("No RSA signature algorithm for " + hashName);
-            }
+            Certificate = generator.Generate(new Asn1SignatureFactory(hashName + "WITHRSA", PrivateKey.KeyPair.Private, random));
         }
     }
 
@@ -214,7 +187,7 @@ namespace CERTENROLLLib
     public class CX509Enrollment
     {
         private CX509CertificateRequestCertificate _request;
-        private X509Certificate2 _certificate;
+        private Org.BouncyCastle.X509.X509Certificate _certificate;
 
         public string CertificateFriendlyName { get; set; }
 
@@ -233,50 +206,52 @@ namespace CERTENROLLLib
                 throw new InvalidOperationException("The enrollment is not initialized.");
             }
 
-            if (_request.RawData == null)
+            if (_request.Certificate == null)
             {
                 _request.Encode();
             }
 
-            return ToText(_request.RawData, Encoding);
+            return ToText(_request.Certificate.GetEncoded(), Encoding);
         }
 
         /// <summary>
-        /// restrictions is an InstallResponseRestrictionFlags value. A certificate not signed by a
-        /// trusted root (as a self-signed one) is refused unless AllowUntrustedCertificate (2) or
-        /// AllowUntrustedRoot (4) is given.
+        /// restrictions is an InstallResponseRestrictionFlags value. A certificate no trusted root
+        /// signed (as a self-signed one) is refused unless AllowUntrustedCertificate (2) or
+        /// AllowUntrustedRoot (4) is given. The response must be the certificate of the request's
+        /// key.
         /// </summary>
         public void InstallResponse(Enum Restrictions, string strResponse, EncodingType Encoding, string strPassword)
         {
             int restrictions = Convert.ToInt32(Restrictions);
-            var certificate = new X509Certificate2(FromText(strResponse, Encoding));
-            bool selfSigned = certificate.Subject == certificate.Issuer;
-            if (selfSigned && (restrictions & (2 | 4)) == 0)
+            Org.BouncyCastle.X509.X509Certificate certificate = new X509CertificateParser().ReadCertificate(FromText(strResponse, Encoding));
+            if (!certificate.GetPublicKey().Equals(_request.PrivateKey.KeyPair.Public))
+            {
+                throw new CryptographicException("The response is not for the request's key.");
+            }
+
+            if (certificate.IssuerDN.Equivalent(certificate.SubjectDN) && (restrictions & (2 | 4)) == 0)
             {
                 throw new CryptographicException("A certificate chain processed, but terminated in a root certificate which is not trusted by the trust provider.");
             }
 
-            certificate.PrivateKey = _request.PrivateKey.Key;
-            certificate.FriendlyName = CertificateFriendlyName ?? string.Empty;
-
+            _certificate = certificate;
+            var installed = new X509Certificate2(ToPkcs12(strPassword ?? string.Empty), strPassword ?? string.Empty, X509KeyStorageFlags.Exportable);
             var store = new X509Store(StoreName.My, _request.Context == 1 ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
             store.Open(OpenFlags.ReadWrite);
             try
             {
-                store.Add(certificate);
+                store.Add(installed);
             }
             finally
             {
                 store.Close();
             }
-
-            _certificate = certificate;
         }
 
         /// <summary>
-        /// The installed certificate and its private key as PKCS#12. exportOptions is a
-        /// PFXExportOptions value; a self-signed certificate is its own chain. The key must be
-        /// exportable.
+        /// The installed certificate and its private key as PKCS#12, under the friendly name.
+        /// exportOptions is a PFXExportOptions value; a self-signed certificate is its own chain.
+        /// The key must be exportable.
         /// </summary>
         public string CreatePFX(string strPassword, Enum exportOptions, EncodingType Encoding = EncodingType.XCN_CRYPT_STRING_BASE64)
         {
@@ -290,7 +265,19 @@ namespace CERTENROLLLib
                 throw new CryptographicException("Key not valid for use in specified state.");
             }
 
-            return ToText(_certificate.Export(X509ContentType.Pfx, strPassword), Encoding);
+            return ToText(ToPkcs12(strPassword ?? string.Empty), Encoding);
+        }
+
+        private byte[] ToPkcs12(string password)
+        {
+            Pkcs12Store store = new Pkcs12StoreBuilder().Build();
+            string alias = string.IsNullOrEmpty(CertificateFriendlyName) ? "certificate" : CertificateFriendlyName;
+            store.SetKeyEntry(alias, new AsymmetricKeyEntry(_request.PrivateKey.KeyPair.Private), new[] { new X509CertificateEntry(_certificate) });
+            using (var stream = new MemoryStream())
+            {
+                store.Save(stream, password.ToCharArray(), new SecureRandom());
+                return stream.ToArray();
+            }
         }
 
         private static string ToText(byte[] data, EncodingType encoding)

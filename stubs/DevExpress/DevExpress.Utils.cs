@@ -1,9 +1,12 @@
 // Stand-in for the DevExpress.Utils library (namespace DevExpress.Utils), which no served package
 // provides. Only the members this product calls: three-state booleans, text alignments, text
-// appearance options and an image collection.
+// appearance options, an image collection, tool tips, a flyout panel and a graphics cache.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
+using System.Windows.Forms;
+using DevExpress.Utils.Drawing;
 
 namespace DevExpress.Utils
 {
@@ -30,10 +33,40 @@ namespace DevExpress.Utils
         Bottom
     }
 
+    public enum WordWrap { Default, Wrap, NoWrap }
+
+    public enum Locations { Default, Left, Top, Right, Bottom }
+
+    public enum FormatType { None, Numeric, DateTime, Custom }
+
+    public enum ToolTipType { Default, Standard, SuperTip, Flyout }
+
+    public enum ToolTipStyle { Default, WindowsXP, Windows7 }
+
     /// <summary>Which appearance settings are in force.</summary>
     public class AppearanceOptions
     {
         public bool UseTextOptions { get; set; }
+        public bool UseFont { get; set; }
+        public bool UseBackColor { get; set; }
+        public bool UseForeColor { get; set; }
+        public bool UseBorderColor { get; set; }
+        public bool UseImage { get; set; }
+    }
+
+    /// <summary>How a value is formatted for display.</summary>
+    public class FormatInfo
+    {
+        public FormatType FormatType { get; set; }
+        public string FormatString { get; set; } = string.Empty;
+
+        public string GetDisplayText(object value)
+        {
+            if (value == null)
+                return string.Empty;
+            IFormattable formattable = value as IFormattable;
+            return formattable != null && !string.IsNullOrEmpty(FormatString) ? formattable.ToString(FormatString, null) : value.ToString();
+        }
     }
 
     /// <summary>How text is aligned.</summary>
@@ -42,6 +75,10 @@ namespace DevExpress.Utils
         public HorzAlignment HAlignment { get; set; }
 
         public VertAlignment VAlignment { get; set; }
+
+        public WordWrap WordWrap { get; set; }
+
+        public StringTrimming Trimming { get; set; }
 
         /// <summary>Returns a string format aligning text as set here.</summary>
         public StringFormat GetStringFormat()
@@ -54,11 +91,52 @@ namespace DevExpress.Utils
         }
     }
 
-    /// <summary>The appearance of an element: its text options.</summary>
-    public class AppearanceObject
+    /// <summary>The appearance of an element: its colours, font and text options.</summary>
+    public class AppearanceObject : ICloneable, IDisposable
     {
         private readonly AppearanceOptions _options = new AppearanceOptions();
         private readonly TextOptions _textOptions = new TextOptions();
+        private Font _font;
+
+        public static Font DefaultFont { get; set; } = Control.DefaultFont;
+        public Color BackColor { get; set; }
+        public Color BackColor2 { get; set; }
+        public Color ForeColor { get; set; }
+        public Color BorderColor { get; set; }
+        public Image Image { get; set; }
+        public Font Font { get { return _font ?? DefaultFont; } set { _font = value; } }
+
+        public Brush GetForeBrush(GraphicsCache cache) { return cache.GetSolidBrush(ForeColor.IsEmpty ? SystemColors.ControlText : ForeColor); }
+
+        public void DrawString(GraphicsCache cache, string text, Rectangle bounds)
+        {
+            using (StringFormat format = TextOptions.GetStringFormat())
+            {
+                if (TextOptions.WordWrap == WordWrap.Wrap)
+                    format.FormatFlags &= ~StringFormatFlags.NoWrap;
+                cache.Graphics.DrawString(text ?? string.Empty, Font, GetForeBrush(cache), bounds, format);
+            }
+        }
+
+        public void Assign(AppearanceObject source)
+        {
+            BackColor = source.BackColor; BackColor2 = source.BackColor2; ForeColor = source.ForeColor; BorderColor = source.BorderColor;
+            Image = source.Image; _font = source._font;
+            TextOptions.HAlignment = source.TextOptions.HAlignment; TextOptions.VAlignment = source.TextOptions.VAlignment;
+            TextOptions.WordWrap = source.TextOptions.WordWrap; TextOptions.Trimming = source.TextOptions.Trimming;
+            Options.UseTextOptions = source.Options.UseTextOptions; Options.UseFont = source.Options.UseFont;
+            Options.UseBackColor = source.Options.UseBackColor; Options.UseForeColor = source.Options.UseForeColor;
+            Options.UseBorderColor = source.Options.UseBorderColor; Options.UseImage = source.Options.UseImage;
+        }
+
+        public object Clone()
+        {
+            AppearanceObject copy = new AppearanceObject();
+            copy.Assign(this);
+            return copy;
+        }
+
+        public void Dispose() { }
 
         public AppearanceOptions Options
         {
@@ -92,5 +170,150 @@ namespace DevExpress.Utils
         {
             _images.Clear();
         }
+    }
+
+    /// <summary>The appearances of an element in its normal, hovered and pressed states.</summary>
+    public class StateAppearances
+    {
+        public AppearanceObject Normal { get; } = new AppearanceObject();
+        public AppearanceObject Hovered { get; } = new AppearanceObject();
+        public AppearanceObject Pressed { get; } = new AppearanceObject();
+        public AppearanceObject Disabled { get; } = new AppearanceObject();
+    }
+
+    /// <summary>One line of a super tool tip.</summary>
+    public class BaseToolTipItem
+    {
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public string Text { get; set; }
+        public Image Image { get; set; }
+        public int LeftIndent { get; set; }
+    }
+
+    public class ToolTipItem : BaseToolTipItem { }
+
+    public class ToolTipTitleItem : ToolTipItem { }
+
+    public class ToolTipSeparatorItem : BaseToolTipItem { }
+
+    /// <summary>A tool tip made of title and text items; shown as their texts, one a line.</summary>
+    public class SuperToolTip
+    {
+        public List<BaseToolTipItem> Items { get; } = new List<BaseToolTipItem>();
+        public int MaxWidth { get; set; }
+
+        public override string ToString()
+        {
+            List<string> lines = new List<string>();
+            foreach (BaseToolTipItem item in Items)
+            {
+                if (!string.IsNullOrEmpty(item.Text))
+                    lines.Add(item.Text);
+            }
+            return string.Join(Environment.NewLine, lines);
+        }
+    }
+
+    /// <summary>Shows tool tips for controls through a WinForms tool tip.</summary>
+    public class ToolTipController : Component
+    {
+        private static ToolTipController _defaultController;
+        private readonly ToolTip _toolTip = new ToolTip();
+
+        public static ToolTipController DefaultController { get { return _defaultController ?? (_defaultController = new ToolTipController()); } }
+        public int InitialDelay { get { return _toolTip.InitialDelay; } set { _toolTip.InitialDelay = value; } }
+        public int AutoPopDelay { get { return _toolTip.AutoPopDelay; } set { _toolTip.AutoPopDelay = value; } }
+        public ToolTipType ToolTipType { get; set; }
+        public ToolTipStyle ToolTipStyle { get; set; }
+        public bool AllowHtmlText { get; set; }
+        public bool Rounded { get; set; }
+        public bool ShowBeak { get; set; }
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+
+        public void SetSuperTip(Control control, SuperToolTip superTip) { _toolTip.SetToolTip(control, superTip == null ? null : superTip.ToString()); }
+        public void SetToolTip(Control control, string text) { _toolTip.SetToolTip(control, text); }
+        public string GetToolTip(Control control) { return _toolTip.GetToolTip(control); }
+        public void HideHint() { _toolTip.RemoveAll(); }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                _toolTip.Dispose();
+            base.Dispose(disposing);
+        }
+    }
+
+    /// <summary>A panel that slides out over its owner: shown and hidden in place.</summary>
+    public class FlyoutPanel : Panel
+    {
+        public Control OwnerControl { get; set; }
+        public bool IsPopupOpen { get { return Visible; } }
+        public void ShowPopup() { Visible = true; BringToFront(); }
+        public void HidePopup() { Visible = false; }
+    }
+}
+
+namespace DevExpress.Utils.Drawing
+{
+    /// <summary>A graphics with cached brushes and pens.</summary>
+    public class GraphicsCache : IDisposable
+    {
+        private readonly Dictionary<Color, SolidBrush> _brushes = new Dictionary<Color, SolidBrush>();
+        private readonly Dictionary<Color, Pen> _pens = new Dictionary<Color, Pen>();
+
+        public GraphicsCache(Graphics graphics) { Graphics = graphics; }
+        public GraphicsCache(PaintEventArgs e) : this(e.Graphics) { }
+
+        public Graphics Graphics { get; private set; }
+
+        public Brush GetSolidBrush(Color color)
+        {
+            SolidBrush brush;
+            if (!_brushes.TryGetValue(color, out brush))
+                _brushes[color] = brush = new SolidBrush(color);
+            return brush;
+        }
+
+        public Pen GetPen(Color color)
+        {
+            Pen pen;
+            if (!_pens.TryGetValue(color, out pen))
+                _pens[color] = pen = new Pen(color);
+            return pen;
+        }
+
+        public void FillRectangle(Brush brush, Rectangle rect) { Graphics.FillRectangle(brush, rect); }
+        public void FillRectangle(Color color, Rectangle rect) { Graphics.FillRectangle(GetSolidBrush(color), rect); }
+        public void DrawRectangle(Pen pen, Rectangle rect) { Graphics.DrawRectangle(pen, rect); }
+        public void DrawString(string text, Font font, Brush brush, Rectangle rect, StringFormat format) { Graphics.DrawString(text, font, brush, rect, format); }
+        public void DrawImage(Image image, Rectangle rect) { Graphics.DrawImage(image, rect); }
+
+        public void Dispose()
+        {
+            foreach (SolidBrush brush in _brushes.Values)
+                brush.Dispose();
+            foreach (Pen pen in _pens.Values)
+                pen.Dispose();
+            _brushes.Clear();
+            _pens.Clear();
+        }
+    }
+}
+
+namespace DevExpress.Utils.Editors
+{
+    /// <summary>Design-time converter for object-valued properties.</summary>
+    public class ObjectEditorTypeConverter : TypeConverter { }
+
+    /// <summary>Design-time editor for object-valued properties.</summary>
+    public class UIObjectEditor : System.Drawing.Design.UITypeEditor { }
+}
+
+namespace DevExpress.Utils.Localization
+{
+    /// <summary>Gives the text for each string id; the active localizer of a kind is shared.</summary>
+    public abstract class XtraLocalizer<T> where T : struct
+    {
+        public virtual string GetLocalizedString(T id) { return id.ToString(); }
     }
 }

@@ -113,7 +113,7 @@ namespace IWA.ReportService
             try
             {
                 AppConfig.Application = AppKeys.Webserver;
-                AppConfig.SetDbType(DBMSType.SqlServer);
+                AppConfig.SetDbType(DBMSType.MSSQL);
 
                 IQAppDomain.Register();
             }

@@ -10,6 +10,16 @@ using Xunit;
 
 namespace PrineNex.Tests.Common
 {
+    /// <summary>
+    /// The server answers within one second or gives up, so this runs alone, after the parallel
+    /// tests.
+    /// </summary>
+    [CollectionDefinition("NamedPipes", DisableParallelization = true)]
+    public class NamedPipesCollection
+    {
+    }
+
+    [Collection("NamedPipes")]
     public class NamedPipeTests
     {
         /// <summary>

@@ -27,7 +27,7 @@ namespace PrineNex.Common.Gantt.Data
 		private readonly BaseActivityCollection _children;
 		private readonly BaseReadOnlyConstraintCollection _fromConstraints = new BaseReadOnlyConstraintCollection();
 		private readonly BaseReadOnlyConstraintCollection _toConstraints = new BaseReadOnlyConstraintCollection();
-		private readonly BaseReadOnlyReservationCollection _reservations = new BaseReadOnlyReservationCollection();
+		private readonly BaseReadOnlyReservationCollection _reservations = new BaseReadOnlyReservationCollection(true);
 
 		/// <summary>
 		/// Creates an activity of the given model, starting today with a duration of one day.

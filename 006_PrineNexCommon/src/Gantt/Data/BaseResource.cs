@@ -21,7 +21,7 @@ namespace PrineNex.Common.Gantt.Data
 		private string _info;
 		private float _maxUnits = 1f;
 		private readonly BaseResourceCollection _children;
-		private readonly BaseReadOnlyReservationCollection _reservations = new BaseReadOnlyReservationCollection();
+		private readonly BaseReadOnlyReservationCollection _reservations = new BaseReadOnlyReservationCollection(false);
 
 		/// <summary>
 		/// Creates a resource of the given model, with a capacity of one unit.

@@ -1,0 +1,56 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using PrineNex.Common.Gantt.Data;
+using PrineNex.Common.Gantt.Windows.Forms;
+using Xunit;
+
+namespace PrineNex.Tests.Gantt
+{
+    [Collection("Gantt WinForms")]
+    public class GanttChartTests
+    {
+        // Job 1: the Gantt chart shows the table, the scheduled bars, and a link drawn with the mouse.
+        [Fact]
+        public void ChartShowsScheduledBarsAndCreatesLinkWithMouse()
+        {
+            ProjectSchedulingModel model = GanttSample.Project();
+            GanttChart chart = new GanttChart();
+            chart.GanttModel = model;
+            TypeDescriptor.GetProperties(chart)["TableColumns"].ResetValue(chart);
+            chart.FirstVisibleTime = GanttSample.Start.AddDays(-1);
+            using (Form form = GanttSample.Show(chart, 900, 400))
+            {
+                ActivitySheet sheet = (ActivitySheet)chart.GanttSheet;
+                IActivity build = GanttSample.Find(model, "Build"), test = GanttSample.Find(model, "Test"),
+                    docs = GanttSample.Find(model, "Docs");
+                RectangleF buildBar = sheet.GetActivityBounds(build), testBar = sheet.GetActivityBounds(test);
+                Assert.True(buildBar.Right <= testBar.Left);
+                Assert.Equal(6, chart.TableColumns.Count);
+                Assert.Equal("Build", chart.GetActivityAt(1).Name);
+
+                using (Bitmap image = (Bitmap)sheet.ToImage())
+                {
+                    Color center = image.GetPixel((int)(buildBar.Left + buildBar.Width / 2), (int)(buildBar.Top + buildBar.Height / 2));
+                    Assert.Equal(Color.LightSkyBlue.ToArgb(), center.ToArgb());
+                }
+
+                // Without instant editing, a mostly vertical drag from Docs to Test draws a link
+                // between them.
+                sheet.InstantEditing = false;
+                RectangleF docsBar = sheet.GetActivityBounds(docs);
+                int x = (int)(docsBar.Left + docsBar.Width / 2), y = (int)(docsBar.Top + docsBar.Height / 2);
+                Point target = new Point((int)(testBar.Left + testBar.Width / 2), (int)(testBar.Top + testBar.Height / 2));
+                Assert.Equal(test, sheet.HitTest(target).Activity);
+                GanttSample.Mouse(sheet, "OnMouseDown", x, y);
+                GanttSample.Mouse(sheet, "OnMouseMove", x, y - 20);
+                GanttSample.Mouse(sheet, "OnMouseMove", target.X, target.Y);
+                GanttSample.Mouse(sheet, "OnMouseUp", target.X, target.Y);
+
+                Assert.NotNull(model.FindConstraint(docs.ID, test.ID));
+                Assert.Equal(4, model.Constraints.Count);
+            }
+        }
+    }
+}

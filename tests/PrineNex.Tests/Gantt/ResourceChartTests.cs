@@ -1,0 +1,94 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using PrineNex.Common.Gantt.Data;
+using PrineNex.Common.Gantt.Windows.Forms;
+using Xunit;
+
+namespace PrineNex.Tests.Gantt
+{
+    [Collection("Gantt WinForms")]
+    public class ResourceChartTests
+    {
+        // A (16h) and B (8h) both use Ann from Monday morning; C (8h, Bob) follows B.
+        private static ProjectSchedulingModel Crew(out IResource ann)
+        {
+            ProjectSchedulingModel model = new ProjectSchedulingModel();
+            model.AutomaticResourceLeveling = false;
+            model.StartDate = GanttSample.Start;
+            model.BeginScheduleSession();
+            SchedulingActivity a = GanttSample.Task(model, "A", 16), b = GanttSample.Task(model, "B", 8), c = GanttSample.Task(model, "C", 8);
+            model.Activities.AddRange(new IActivity[] { a, b, c });
+            GanttSample.Link(model, b, c);
+            ann = model.NewResource();
+            ann.Name = "Ann";
+            IResource bob = model.NewResource();
+            bob.Name = "Bob";
+            model.Resources.AddRange(new[] { ann, bob });
+            model.Reservations.AddRange(new[] { model.NewReservation(a, ann), model.NewReservation(b, ann), model.NewReservation(c, bob) });
+            model.EndScheduleSession();
+            return model;
+        }
+
+        private static T Chart<T>(ProjectSchedulingModel model) where T : HierarchyChart, new()
+        {
+            T chart = new T();
+            chart.GanttModel = model;
+            TypeDescriptor.GetProperties(chart)["TableColumns"].ResetValue(chart);
+            chart.FirstVisibleTime = GanttSample.Start.AddDays(-1);
+            return chart;
+        }
+
+        // Job 2: the schedule chart has a row per resource with its reservation bars; the
+        // reservation chart has a row per reservation.
+        [Fact]
+        public void ScheduleAndReservationChartsShowTheReservations()
+        {
+            IResource ann;
+            ProjectSchedulingModel model = Crew(out ann);
+            ScheduleChart schedule = Chart<ScheduleChart>(model);
+            using (GanttSample.Show(schedule, 900, 300))
+            {
+                ScheduleSheet sheet = (ScheduleSheet)schedule.GanttSheet;
+                Assert.Equal(2, sheet.RowCount);
+                Assert.Equal(ann, sheet.GetResourceAt(0));
+                IReservation a = model.FindReservation(GanttSample.Find(model, "A").ID, ann.ID);
+                IReservation c = model.FindReservation(GanttSample.Find(model, "C").ID, model.Resources[1].ID);
+                RectangleF aBar = sheet.GetActivityBounds(a), cBar = sheet.GetActivityBounds(c);
+                Assert.True(cBar.Top > aBar.Top);
+                // C starts on Tuesday, when B (Monday) is over.
+                Assert.True(cBar.Left > sheet.GetActivityBounds(model.FindReservation(GanttSample.Find(model, "B").ID, ann.ID)).Right);
+                Assert.NotNull(schedule.ToImage());
+            }
+
+            ReservationChart reservations = Chart<ReservationChart>(model);
+            using (GanttSample.Show(reservations, 900, 300))
+            {
+                ReservationSheet sheet = (ReservationSheet)reservations.GanttSheet;
+                Assert.Equal(3, sheet.RowCount);
+                Assert.Equal("C", sheet.GetReservationAt(2).Activity.Name);
+            }
+        }
+
+        // Job 3: the load chart of a resource reaches 200% where two of its tasks overlap, and
+        // 100% once leveling has moved one of them.
+        [Fact]
+        public void LoadChartShowsOverallocationUntilLeveled()
+        {
+            IResource ann;
+            ProjectSchedulingModel model = Crew(out ann);
+            LoadChart load = new LoadChart();
+            load.GanttModel = model;
+            load.Resource = ann;
+            load.FirstVisibleTime = GanttSample.Start.AddDays(-1);
+            using (GanttSample.Show(load, 600, 200))
+            {
+                Assert.Equal(2.0, load.RealMaxScaleValue, 3);
+                model.AutomaticResourceLeveling = true;
+                Assert.Equal(1.0, load.RealMaxScaleValue, 3);
+                Assert.NotNull(load.ToImage());
+            }
+        }
+    }
+}

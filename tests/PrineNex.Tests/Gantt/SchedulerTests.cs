@@ -1,0 +1,86 @@
+using System;
+using PrineNex.Common.Gantt;
+using PrineNex.Common.Gantt.Data;
+using Xunit;
+
+namespace PrineNex.Tests.Gantt
+{
+    public class SchedulerTests
+    {
+        // Job 6: links, calendar and critical path place the project.
+        [Fact]
+        public void LinksAndCalendarGiveDatesSlackAndCriticalPath()
+        {
+            ProjectSchedulingModel model = GanttSample.Project();
+            IActivity design = GanttSample.Find(model, "Design"), build = GanttSample.Find(model, "Build"),
+                test = GanttSample.Find(model, "Test");
+            SchedulingActivity docs = (SchedulingActivity)GanttSample.Find(model, "Docs");
+
+            Assert.Equal(new DateTime(2024, 1, 9, 17, 0, 0), design.EndTime);
+            Assert.Equal(new DateTime(2024, 1, 10, 8, 0, 0), build.StartTime);
+            // Build ends Friday evening, so Test goes over the weekend to Monday.
+            Assert.Equal(new DateTime(2024, 1, 15, 8, 0, 0), test.StartTime);
+            Assert.Equal(new DateTime(2024, 1, 15, 17, 0, 0), model.EndDate);
+            Assert.True(((SchedulingActivity)build).Critical);
+            Assert.False(docs.Critical);
+            // Docs may slip Thursday, Friday and Monday: three days of eight hours.
+            Assert.Equal(TimeSpan.FromHours(24), docs.TotalSlack);
+        }
+
+        [Fact]
+        public void StartNoEarlierThanConstraintDelaysTheSuccessors()
+        {
+            ProjectSchedulingModel model = GanttSample.Project();
+            SchedulingActivity build = (SchedulingActivity)GanttSample.Find(model, "Build");
+
+            build.ConstraintDate = new DateTime(2024, 1, 11, 13, 0, 0);
+            build.Constraint = ActivityConstraintType.StartNoEarlierThan;
+
+            Assert.Equal(new DateTime(2024, 1, 11, 13, 0, 0), build.StartTime);
+            Assert.Equal(new DateTime(2024, 1, 16, 13, 0, 0), GanttSample.Find(model, "Test").StartTime);
+        }
+
+        [Fact]
+        public void LevelingDelaysTheLowerPriorityTaskOfAnOverallocatedResource()
+        {
+            ProjectSchedulingModel model = new ProjectSchedulingModel();
+            model.StartDate = GanttSample.Start;
+            model.BeginScheduleSession();
+            SchedulingActivity a = GanttSample.Task(model, "A", 8), b = GanttSample.Task(model, "B", 8);
+            b.Priority = 100;
+            model.Activities.AddRange(new IActivity[] { a, b });
+            IResource ann = model.NewResource();
+            ann.Name = "Ann";
+            model.Resources.Add(ann);
+            model.Reservations.AddRange(new[] { model.NewReservation(a, ann), model.NewReservation(b, ann) });
+            model.EndScheduleSession();
+
+            Assert.Equal(GanttSample.Start, a.StartTime);
+            Assert.Equal(new DateTime(2024, 1, 9, 8, 0, 0), b.StartTime);
+            Assert.True(b.LevelingDelay > TimeSpan.Zero);
+
+            model.ClearLeveling();
+            Assert.Equal(GanttSample.Start, b.StartTime);
+        }
+
+        [Fact]
+        public void NonWorkingDayOfTheCalendarIsSkipped()
+        {
+            ProjectSchedulingModel model = GanttSample.Project();
+            // Wednesday off: Build starts Thursday.
+            model.Calendar.SetNonWorking(new DateTime(2024, 1, 10), new DateTime(2024, 1, 10));
+
+            Assert.Equal(new DateTime(2024, 1, 11, 8, 0, 0), GanttSample.Find(model, "Build").StartTime);
+        }
+
+        [Fact]
+        public void CyclicLinkIsRefused()
+        {
+            ProjectSchedulingModel model = GanttSample.Project();
+            IActivity design = GanttSample.Find(model, "Design"), test = GanttSample.Find(model, "Test");
+
+            Assert.Throws<BadConstraintPathException>(() => GanttSample.Link(model, test, design));
+            Assert.Equal(3, model.Constraints.Count);
+        }
+    }
+}

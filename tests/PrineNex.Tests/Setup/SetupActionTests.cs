@@ -1,0 +1,208 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Xml.Linq;
+using GarraTo.Setup.Example;
+using Microsoft.Deployment.WindowsInstaller;
+using Microsoft.Web.Administration;
+using PrineNex.Common.Data.BusinessObjects;
+using PrineNex.Tests.GarraToData;
+using Xunit;
+
+namespace PrineNex.Tests.Setup
+{
+    /// <summary>
+    /// The installer's custom actions, each called by name from the example host with the
+    /// properties the installer would set. The database actions set AppConfig's database type, so
+    /// these run in the AppConfig collection.
+    /// </summary>
+    [Collection("AppConfig")]
+    public class SetupActionTests
+    {
+        private static Session Run(string action, out ActionResult result, params string[] properties)
+        {
+            Session session = InstallerHost.CreateSession(properties.Select(p => p.Split(new[] { '=' }, 2)).ToDictionary(p => p[0], p => p[1]));
+            result = InstallerHost.Run(action, session);
+            return session;
+        }
+
+        /// <summary>
+        /// Where a file the action wrote to a Windows path (joined with '\') is: Mono maps the '\'
+        /// to '/' when it opens files under MONO_IOMAP, else the '\' stays in the name.
+        /// </summary>
+        private static string Written(string windowsPath)
+        {
+            return string.IsNullOrEmpty(Environment.GetEnvironmentVariable("MONO_IOMAP")) ? windowsPath : windowsPath.Replace('\\', '/');
+        }
+
+        private static string TempDirectory()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "garrato-setup-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        [Fact]
+        public void CreateEventSource_RegistersTheSourceOnce()
+        {
+            string previous = Environment.GetEnvironmentVariable("MONO_EVENTLOG_TYPE");
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + TempDirectory());
+            try
+            {
+                ActionResult result;
+                Run("CreateEventSource", out result, "CustomActionData=sourceName=GarraTo PM");
+                Assert.Equal(ActionResult.Success, result);
+                Assert.True(EventLog.SourceExists("GarraTo PM"));
+
+                Session again = Run("CreateEventSource", out result, "CustomActionData=sourceName=GarraTo PM");
+                Assert.Contains("Source already Exists", again.LogLines);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", previous);
+            }
+        }
+
+        [Fact]
+        public void ResolveDatabaseConnection_ReadsConnectInfoFileOrPair()
+        {
+            string file = Path.Combine(TempDirectory(), "connect.info");
+            File.WriteAllText(file, "Devart.Data.MySql;;;server=db;database=pm");
+            ActionResult result;
+
+            Session fromFile = Run("ResolveDatabaseConnection", out result, "CONNECTINFO=" + file, "CONNECTIONSTRING=ignored", "PROVIDERNAME=ignored");
+            Assert.Equal("Devart.Data.MySql", fromFile["DataBaseProviderName"]);
+            Assert.Equal("server=db;database=pm", fromFile["DataBaseConnectionString"]);
+
+            Session fromPair = Run("ResolveDatabaseConnection", out result, "CONNECTIONSTRING=Data Source=x", "PROVIDERNAME=System.Data.SqlClient");
+            Assert.Equal("System.Data.SqlClient", fromPair["DataBaseProviderName"]);
+            Assert.Equal("Data Source=x", fromPair["DataBaseConnectionString"]);
+
+            // Two separators are not the "provider;;;connection string" form: nothing is set.
+            Session malformed = Run("ResolveDatabaseConnection", out result, "CONNECTINFO=a;;;b;;;c");
+            Assert.Equal(string.Empty, malformed["DataBaseConnectionString"]);
+        }
+
+        [Fact]
+        public void SaveConnectInfoAndCreateConfigurationFile_WriteTheFiles()
+        {
+            string installDir = TempDirectory();
+            Directory.CreateDirectory(Path.Combine(installDir, "Configuration"));
+            ActionResult result;
+
+            Run("SaveConnectInfo", out result, "INSTALLDIR=" + installDir, "CONNECTIONSTRING=Devart.Data.MySql;;;server=db");
+            Assert.Equal(ActionResult.Success, result);
+            Assert.Equal("Devart.Data.MySql;;;server=db", File.ReadAllText(Written(installDir + "\\Configuration\\connect.info")).Trim());
+
+            Run("CreateConfigurationFile", out result, "CustomActionData=webServiceUrl=https://pm.example/ws;installDir=" + installDir);
+            Assert.Equal(ActionResult.Success, result);
+            XElement setting = XDocument.Parse(File.ReadAllText(Written(installDir + "\\Configuration\\settings.xml"))).Root.Elements("Setting").First();
+            Assert.Equal("WebServiceUrl", (string)setting.Attribute("name"));
+            Assert.Equal("https://pm.example/ws", (string)setting.Attribute("value"));
+        }
+
+        [Fact]
+        public void SetWebAppDefaultValues_TakesInstallPathAndKeepsGivenPort()
+        {
+            ActionResult result;
+            Session session = Run("SetWebAppDefaultValues", out result, "INSTALLPATH=/srv/garrato", "WEBSITEPORT=8443");
+
+            Assert.Equal("/srv/garrato", session["WEBSITEPATH"]);
+            Assert.Equal("GarraTo PM", session["WEBSITENAME"]);
+            Assert.Equal("8443", session["WEBSITEPORT"]);
+        }
+
+        [Fact]
+        public void CreateOrUpdateDatabase_CreatesSeedsThenUpdates()
+        {
+            string timeZone = TimeZoneInfo.CreateCustomTimeZone("W. Europe Standard Time", TimeSpan.FromHours(1), "(UTC+01:00) Berlin", "W. Europe Standard Time").ToSerializedString();
+            try
+            {
+                using (var db = new TestDatabase())
+                {
+                    string[] properties =
+                    {
+                        "LICENSES=KEY-1;KEY-2", "LANGUAGE=de-DE", "TIMEZONE=" + Convert.ToBase64String(Encoding.UTF8.GetBytes(timeZone)),
+                        "DataBaseProviderName=" + db.ProviderName, "DataBaseConnectionString=" + db.ConnectionString
+                    };
+                    ActionResult result;
+
+                    Run("CreateOrUpdateDatabase", out result, properties);
+                    Assert.Equal(ActionResult.Success, result);
+                    Assert.Equal(2L, Convert.ToInt64(db.Scalar("SELECT COUNT(*) FROM MasterLicense")));
+                    Assert.Equal("Beratung", db.Scalar("SELECT Name FROM `Group` WHERE OrdinalPosition = 0"));
+                    Assert.Equal(timeZone, db.Scalar("SELECT Value FROM Configuration WHERE `Key` = 'TimeZone'"));
+
+                    Session again = Run("CreateOrUpdateDatabase", out result, properties);
+                    Assert.Equal(ActionResult.Failure, result);
+                    Assert.Contains("ActionError: Database exists", again.LogLines);
+
+                    properties[0] = "LICENSES=KEY-2;KEY-3";
+                    Run("CreateOrUpdateDatabase", out result, properties.Concat(new[] { "UPDATEDB=True" }).ToArray());
+                    Assert.Equal(ActionResult.Success, result);
+                    Assert.Equal(3L, Convert.ToInt64(db.Scalar("SELECT COUNT(*) FROM MasterLicense")));
+                    Assert.Equal(4L, Convert.ToInt64(db.Scalar("SELECT COUNT(*) FROM `Group`")));
+                }
+            }
+            finally
+            {
+                BusinessObject.IsSetupMode = false;
+            }
+        }
+
+        [Fact]
+        public void IisSiteGetsCertificateBindingAndSidIsTranslated()
+        {
+            string configuration = Path.Combine(TempDirectory(), "applicationHost.config");
+            Environment.SetEnvironmentVariable(ServerManager.ConfigurationPathVariable, configuration);
+            InstallerHost.PrepareMachine();
+            ActionResult result;
+
+            Run("AddIisWebSite", out result, "CustomActionData=siteName=GarraTo PM;path=/srv/garrato;port=8443");
+            Assert.Equal(ActionResult.Success, result);
+            Run("UpdateBinding", out result, "CustomActionData=siteName=GarraTo PM;port=8443");
+            Assert.Equal(ActionResult.Success, result);
+
+            Site site = new ServerManager(configuration).Sites.Single(s => s.Name == "GarraTo PM");
+            Binding binding = site.Bindings.Single();
+            Assert.Equal("*:8443:", binding.BindingInformation);
+            Assert.Equal(ObjectState.Started, site.State);
+            Assert.Equal("GarraTo AppPool", site.ApplicationDefaults.ApplicationPoolName);
+            var store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
+            store.Open(OpenFlags.ReadOnly);
+            X509Certificate2 certificate = store.Certificates.OfType<X509Certificate2>().First(c => c.Subject.Contains("GarraTo WebApp Certificate"));
+            store.Close();
+            Assert.Equal(certificate.GetCertHash(), binding.CertificateHash);
+
+            Session session = Run("TranslateSidToName", out result, "PROPERTY_TO_BE_TRANSLATED=ADMINS", "ADMINS=S-1-5-32-544");
+            Assert.Equal(@"BUILTIN\Administrators", session["ADMINS"]);
+        }
+
+        [Fact]
+        public void NativeImagesAndServiceInstall_RunAsFarAsMonoAllows()
+        {
+            // The action adds '\' to the install folder, as Windows folders end; on Linux that
+            // names the folder "...\", made here. ngen does not exist under Mono: it is only logged.
+            string installFolder = Path.Combine(TempDirectory(), "GarraTo");
+            Directory.CreateDirectory(installFolder + "\\");
+            File.WriteAllBytes(Path.Combine(installFolder + "\\", "GarraTo.dll"), new byte[0]);
+            ActionResult result;
+
+            Session ngen = Run("CreateNativeImages", out result, "CustomActionData=win64=yes;installFolder=" + installFolder);
+            Assert.Equal(ActionResult.Success, result);
+            Assert.Contains(ngen.LogLines, l => l.StartsWith("Starting ngen with arguments: install") && l.EndsWith("GarraTo.dll\" /queue:1"));
+
+            // Mono has no Windows folder, so InstallUtil is not found.
+            Session install = Run("InstallService", out result, "CustomActionData=bitness=x64;installDir=/opt/garrato");
+            Assert.Equal(ActionResult.Failure, result);
+            Assert.Contains(install.LogLines, l => l.Contains(@"Microsoft.NET\Framework64\v4.0.30319") && l.Contains(@"IWA.WindowsServices.exe"));
+
+            Session uninstall = Run("UnInstallService", out result, "CustomActionData=bitness=arm;installDir=/opt/garrato");
+            Assert.Equal(ActionResult.Failure, result);
+            Assert.Contains("ActionError: Unknown bitness for ServiceInstall", uninstall.LogLines);
+        }
+    }
+}
