@@ -640,6 +640,7 @@ namespace PrineNex.Common
 
                     switch (AppConfig.Application)
                     {
+                        case AppKeys.Webserver:
                         case AppKeys.GarraTo_PM:
                             _applicationPath = System.IO.Path.GetDirectoryName(new Uri(typeof(AppConfig).Assembly.CodeBase).LocalPath);
                             break;

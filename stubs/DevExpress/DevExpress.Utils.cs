@@ -190,7 +190,12 @@ namespace DevExpress.Utils
         public int LeftIndent { get; set; }
     }
 
-    public class ToolTipItem : BaseToolTipItem { }
+    public class ToolTipItem : BaseToolTipItem
+    {
+        public Font Font { get; set; }
+        public DefaultBoolean AllowHtmlText { get; set; }
+        public int MaxWidth { get; set; }
+    }
 
     public class ToolTipTitleItem : ToolTipItem { }
 
@@ -201,6 +206,8 @@ namespace DevExpress.Utils
     {
         public List<BaseToolTipItem> Items { get; } = new List<BaseToolTipItem>();
         public int MaxWidth { get; set; }
+        public bool FixedTooltipWidth { get; set; }
+        public DefaultBoolean AllowHtmlText { get; set; }
 
         public override string ToString()
         {
@@ -214,11 +221,90 @@ namespace DevExpress.Utils
         }
     }
 
-    /// <summary>Shows tool tips for controls through a WinForms tool tip.</summary>
+    public delegate void ToolTipControllerBeforeShowEventHandler(object sender, ToolTipControllerShowEventArgs e);
+
+    /// <summary>The tool tip about to be shown for a control; handlers may change its text.</summary>
+    public class ToolTipControllerShowEventArgs : EventArgs
+    {
+        public ToolTipControllerShowEventArgs() { }
+        public ToolTipControllerShowEventArgs(Control selectedControl, string toolTip) { SelectedControl = selectedControl; ToolTip = toolTip; }
+        public Control SelectedControl { get; private set; }
+        public object SelectedObject { get; set; }
+        public string ToolTip { get; set; }
+        public string Title { get; set; }
+        public SuperToolTip SuperTip { get; set; }
+        public ToolTipType ToolTipType { get; set; }
+        public bool Show { get; set; } = true;
+        public bool AutoHide { get; set; }
+        public DefaultBoolean AllowHtmlText { get; set; }
+    }
+
+    public delegate void ToolTipControllerGetActiveObjectInfoEventHandler(object sender, ToolTipControllerGetActiveObjectInfoEventArgs e);
+
+    /// <summary>Asks which object under the mouse has a tool tip; a handler sets Info.</summary>
+    public class ToolTipControllerGetActiveObjectInfoEventArgs : EventArgs
+    {
+        public ToolTipControllerGetActiveObjectInfoEventArgs(Control selectedControl, object selectedObject, Point controlMousePosition) { SelectedControl = selectedControl; SelectedObject = selectedObject; ControlMousePosition = controlMousePosition; }
+        public Control SelectedControl { get; private set; }
+        public object SelectedObject { get; set; }
+        public Point ControlMousePosition { get; private set; }
+        public ToolTipControlInfo Info { get; set; }
+    }
+
+    /// <summary>The tool tip of an object: its text and the object it belongs to.</summary>
+    public class ToolTipControlInfo
+    {
+        public ToolTipControlInfo(object obj, string text) { Object = obj; Text = text; }
+        public ToolTipControlInfo(object obj, string text, string title) : this(obj, text) { Title = title; }
+        public object Object { get; set; }
+        public string Text { get; set; }
+        public string Title { get; set; }
+        public SuperToolTip SuperTip { get; set; }
+        public ToolTipType ToolTipType { get; set; }
+    }
+
+    /// <summary>
+    /// Shows tool tips for controls through a WinForms tool tip. Before a tip shows, GetActiveObjectInfo
+    /// may supply it and BeforeShow may change it; an empty text shows nothing.
+    /// </summary>
     public class ToolTipController : Component
     {
         private static ToolTipController _defaultController;
         private readonly ToolTip _toolTip = new ToolTip();
+        private bool _showingChanged;
+        private ToolStripDropDown _hint;
+        private Timer _hintTimer;
+
+        public ToolTipController() { _toolTip.Popup += ToolTip_Popup; }
+
+        public event ToolTipControllerBeforeShowEventHandler BeforeShow;
+        public event ToolTipControllerGetActiveObjectInfoEventHandler GetActiveObjectInfo;
+
+        private void ToolTip_Popup(object sender, PopupEventArgs e)
+        {
+            if (_showingChanged || e.AssociatedControl == null)
+                return;
+            Control control = e.AssociatedControl;
+            string text = _toolTip.GetToolTip(control);
+            if (GetActiveObjectInfo != null)
+            {
+                var info = new ToolTipControllerGetActiveObjectInfoEventArgs(control, null, control.PointToClient(Control.MousePosition));
+                GetActiveObjectInfo(this, info);
+                if (info.Info != null)
+                    text = info.Info.Text;
+            }
+            var args = new ToolTipControllerShowEventArgs(control, text);
+            if (BeforeShow != null)
+                BeforeShow(this, args);
+            if (args.ToolTip == _toolTip.GetToolTip(control) && args.Show)
+                return;
+            e.Cancel = true;
+            if (!args.Show || string.IsNullOrEmpty(args.ToolTip))
+                return;
+            _showingChanged = true;
+            try { _toolTip.Show(args.ToolTip, control, control.PointToClient(Control.MousePosition), _toolTip.AutoPopDelay); }
+            finally { _showingChanged = false; }
+        }
 
         public static ToolTipController DefaultController { get { return _defaultController ?? (_defaultController = new ToolTipController()); } }
         public int InitialDelay { get { return _toolTip.InitialDelay; } set { _toolTip.InitialDelay = value; } }
@@ -229,16 +315,73 @@ namespace DevExpress.Utils
         public bool Rounded { get; set; }
         public bool ShowBeak { get; set; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public DefaultBoolean CloseOnClick { get; set; }
+        public int SuperTipMaxWidth { get; set; }
 
         public void SetSuperTip(Control control, SuperToolTip superTip) { _toolTip.SetToolTip(control, superTip == null ? null : superTip.ToString()); }
         public void SetToolTip(Control control, string text) { _toolTip.SetToolTip(control, text); }
         public string GetToolTip(Control control) { return _toolTip.GetToolTip(control); }
-        public void HideHint() { _toolTip.RemoveAll(); }
+        public void HideHint() { _toolTip.RemoveAll(); HideHintCore(); }
+
+        /// <summary>
+        /// Shows the args' tool tip (its super tip's texts, else its text) at a screen point, with no
+        /// control to attach to: in a small drop-down that closes on a click when CloseOnClick is set,
+        /// and after AutoPopDelay when AutoHide is set.
+        /// </summary>
+        public void ShowHint(ToolTipControllerShowEventArgs args, Point screenPosition)
+        {
+            HideHintCore();
+            string text = args.SuperTip != null ? args.SuperTip.ToString() : args.ToolTip;
+            if (!args.Show || string.IsNullOrEmpty(text))
+                return;
+            ToolStripLabel label = new ToolStripLabel(text);
+            if (args.SuperTip != null)
+            {
+                foreach (BaseToolTipItem item in args.SuperTip.Items)
+                {
+                    ToolTipItem textItem = item as ToolTipItem;
+                    if (textItem != null && textItem.Font != null)
+                        label.Font = textItem.Font;
+                    if (item.Image != null)
+                        label.Image = item.Image;
+                }
+            }
+            _hint = new ToolStripDropDown { AutoClose = false };
+            _hint.Items.Add(label);
+            if (CloseOnClick == DefaultBoolean.True)
+                label.Click += delegate { HideHintCore(); };
+            if (args.AutoHide)
+            {
+                _hintTimer = new Timer { Interval = AutoPopDelay > 0 ? AutoPopDelay : 5000 };
+                _hintTimer.Tick += delegate { HideHintCore(); };
+                _hintTimer.Start();
+            }
+            _hint.Show(new Point(screenPosition.X + 16, screenPosition.Y + 16));
+        }
+
+        /// <summary>Closes the hint that ShowHint opened.</summary>
+        public void HideHintCore()
+        {
+            if (_hintTimer != null)
+            {
+                _hintTimer.Dispose();
+                _hintTimer = null;
+            }
+            if (_hint != null)
+            {
+                _hint.Close();
+                _hint.Dispose();
+                _hint = null;
+            }
+        }
 
         protected override void Dispose(bool disposing)
         {
             if (disposing)
+            {
+                HideHintCore();
                 _toolTip.Dispose();
+            }
             base.Dispose(disposing);
         }
     }
@@ -315,5 +458,98 @@ namespace DevExpress.Utils.Localization
     public abstract class XtraLocalizer<T> where T : struct
     {
         public virtual string GetLocalizedString(T id) { return id.ToString(); }
+    }
+}
+
+namespace DevExpress.Utils.Design
+{
+    /// <summary>Converts an object to and from its properties, shown expandable in a property grid.</summary>
+    public class UniversalTypeConverterEx : ExpandableObjectConverter { }
+}
+
+namespace DevExpress.Utils.Paint
+{
+    /// <summary>Text drawing helpers.</summary>
+    public class XPaint
+    {
+        public static XPaint Graphics { get; } = new XPaint();
+
+        /// <summary>
+        /// Draws the text in the bounds with the part matching highlightText (found from
+        /// matchStartIndex, case-insensitive) on the highlight colour.
+        /// </summary>
+        public void DrawMultiColorString(GraphicsCache cache, Rectangle bounds, string text, string highlightText, AppearanceObject appearance, Color foreColor, Color highlightBackColor, bool useHotkeyPrefix, int matchStartIndex)
+        {
+            text = text ?? string.Empty;
+            Font font = appearance != null ? appearance.Font : Control.DefaultFont;
+            int start = string.IsNullOrEmpty(highlightText) || matchStartIndex < 0 ? -1 : text.IndexOf(highlightText, Math.Min(matchStartIndex, text.Length), StringComparison.CurrentCultureIgnoreCase);
+            TextFormatFlags flags = TextFormatFlags.NoPadding | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | (useHotkeyPrefix ? 0 : TextFormatFlags.NoPrefix);
+            if (start < 0)
+            {
+                TextRenderer.DrawText(cache.Graphics, text, font, bounds, foreColor, flags);
+                return;
+            }
+            string before = text.Substring(0, start), match = text.Substring(start, highlightText.Length), after = text.Substring(start + highlightText.Length);
+            int x = bounds.X;
+            foreach (string part in new[] { before, match, after })
+            {
+                if (part.Length == 0)
+                    continue;
+                int width = TextRenderer.MeasureText(cache.Graphics, part, font, bounds.Size, flags).Width;
+                Rectangle partBounds = new Rectangle(x, bounds.Y, Math.Max(0, Math.Min(width, bounds.Right - x)), bounds.Height);
+                if (ReferenceEquals(part, match))
+                    cache.FillRectangle(highlightBackColor, partBounds);
+                TextRenderer.DrawText(cache.Graphics, part, font, partBounds, foreColor, flags);
+                x += width;
+            }
+        }
+    }
+}
+
+namespace DevExpress.Utils.Drawing.Animation
+{
+    /// <summary>A control that runs animations.</summary>
+    public interface ISupportXtraAnimation
+    {
+        bool CanAnimate { get; }
+        Control OwnerControl { get; }
+    }
+
+    /// <summary>Keeps the objects being animated; removing one stops its animations.</summary>
+    public class XtraAnimator
+    {
+        private static readonly List<ISupportXtraAnimation> Animated = new List<ISupportXtraAnimation>();
+
+        public static XtraAnimator Current { get; } = new XtraAnimator();
+        public static int Count { get { return Animated.Count; } }
+        public static void AddObject(ISupportXtraAnimation obj) { if (!Animated.Contains(obj)) Animated.Add(obj); }
+        public static void RemoveObject(ISupportXtraAnimation obj) { Animated.Remove(obj); }
+    }
+}
+
+namespace DevExpress.Utils.Drawing
+{
+    public enum ObjectState { Normal = 0, Hot = 1, Pressed = 2, Disabled = 4, Selected = 8 }
+
+    /// <summary>What a painter draws: where, in which state, with which cache.</summary>
+    public class ObjectInfoArgs
+    {
+        public GraphicsCache Cache { get; set; }
+        public Rectangle Bounds { get; set; }
+        public ObjectState State { get; set; }
+        public Graphics Graphics { get { return Cache != null ? Cache.Graphics : null; } }
+    }
+
+    /// <summary>Draws one kind of object.</summary>
+    public class ObjectPainter
+    {
+        public virtual void DrawObject(ObjectInfoArgs e) { }
+
+        /// <summary>Draws the object with the painter on the cache.</summary>
+        public static void DrawObject(GraphicsCache cache, ObjectPainter painter, ObjectInfoArgs e)
+        {
+            e.Cache = cache;
+            painter.DrawObject(e);
+        }
     }
 }

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the Windows advapi32.dll, which does not exist under Mono: only the functions the
- * product's code calls. Mapped with <dllmap dll="advapi32.dll" target="libadvapi32.so" /> in the
+ * product's code calls. Mapped with <dllmap dll="advapi32.dll" target="libprinenexnative.so" /> in the
  * calling assembly's .config.
  */
 

@@ -5,16 +5,21 @@ namespace PrineNex.Common.Gantt
     /// </summary>
     public enum TimeUnit : int
     {
+        Millennium,
         Century,
         Decade,
         Year,
         HalfYear,
+        SixMonth = HalfYear,
         Quarter,
         Month,
+        HalfMonth,
         Week,
         Day,
         HalfDay,
         Hour,
+        HalfHour,
+        QuarterHour,
         Minute,
         Second,
         Millisecond,

@@ -89,6 +89,8 @@ namespace PrineNex.Common.Gantt
 			{
 				switch (unit)
 				{
+					case TimeUnit.Millennium:
+						return calendar.AddYears(time, 1000 * steps);
 					case TimeUnit.Century:
 						return calendar.AddYears(time, 100 * steps);
 					case TimeUnit.Decade:
@@ -101,6 +103,8 @@ namespace PrineNex.Common.Gantt
 						return calendar.AddMonths(time, 3 * steps);
 					case TimeUnit.Month:
 						return calendar.AddMonths(time, steps);
+					case TimeUnit.HalfMonth:
+						return AddHalfMonths(time, steps);
 					case TimeUnit.Week:
 						return calendar.AddWeeks(time, steps);
 					case TimeUnit.Day:
@@ -109,6 +113,10 @@ namespace PrineNex.Common.Gantt
 						return calendar.AddHours(time, 12 * steps);
 					case TimeUnit.Hour:
 						return calendar.AddHours(time, steps);
+					case TimeUnit.HalfHour:
+						return calendar.AddMinutes(time, 30 * steps);
+					case TimeUnit.QuarterHour:
+						return calendar.AddMinutes(time, 15 * steps);
 					case TimeUnit.Minute:
 						return calendar.AddMinutes(time, steps);
 					case TimeUnit.Second:
@@ -165,6 +173,8 @@ namespace PrineNex.Common.Gantt
 		{
 			switch (unit)
 			{
+				case TimeUnit.Millennium:
+					return new DateTime(time.Year - time.Year % 1000, 1, 1, 0, 0, 0, time.Kind);
 				case TimeUnit.Century:
 					return new DateTime(time.Year - time.Year % 100, 1, 1, 0, 0, 0, time.Kind);
 				case TimeUnit.Decade:
@@ -177,6 +187,8 @@ namespace PrineNex.Common.Gantt
 					return new DateTime(time.Year, (time.Month - 1) / 3 * 3 + 1, 1, 0, 0, 0, time.Kind);
 				case TimeUnit.Month:
 					return new DateTime(time.Year, time.Month, 1, 0, 0, 0, time.Kind);
+				case TimeUnit.HalfMonth:
+					return new DateTime(time.Year, time.Month, time.Day < 16 ? 1 : 16, 0, 0, 0, time.Kind);
 				case TimeUnit.Week:
 					int back = ((int)time.DayOfWeek - (int)format.FirstDayOfWeek + 7) % 7;
 					return time.Date.Ticks >= TimeSpan.TicksPerDay * back ? time.Date.AddDays(-back) : DateTime.MinValue;
@@ -186,6 +198,10 @@ namespace PrineNex.Common.Gantt
 					return time.Date.AddHours(time.Hour < 12 ? 0 : 12);
 				case TimeUnit.Hour:
 					return new DateTime(time.Year, time.Month, time.Day, time.Hour, 0, 0, time.Kind);
+				case TimeUnit.HalfHour:
+					return new DateTime(time.Year, time.Month, time.Day, time.Hour, time.Minute - time.Minute % 30, 0, time.Kind);
+				case TimeUnit.QuarterHour:
+					return new DateTime(time.Year, time.Month, time.Day, time.Hour, time.Minute - time.Minute % 15, 0, time.Kind);
 				case TimeUnit.Minute:
 					return new DateTime(time.Year, time.Month, time.Day, time.Hour, time.Minute, 0, time.Kind);
 				case TimeUnit.Second:
@@ -197,12 +213,31 @@ namespace PrineNex.Common.Gantt
 			}
 		}
 
+		// Half months run from the 1st to the 15th and from the 16th to the end of the month;
+		// this numbers them from year 0.
+		private static long HalfMonthIndex(DateTime time)
+		{
+			return (time.Year * 12L + time.Month - 1) * 2 + (time.Day < 16 ? 0 : 1);
+		}
+
+		// Moves the time by whole half months, keeping its offset from the start of its half
+		// month (the 17th plus one half month is the 2nd of the next month).
+		private static DateTime AddHalfMonths(DateTime time, int steps)
+		{
+			DateTime start = TrimTimeUnit(null, time, TimeUnit.HalfMonth);
+			long index = HalfMonthIndex(start) + steps;
+			DateTime target = new DateTime((int)(index / 24), (int)(index % 24 / 2) + 1, index % 2 == 0 ? 1 : 16, 0, 0, 0, time.Kind);
+			return target + (time - start);
+		}
+
 		// The number of whole units from one unit start to another.
 		private static long CountUnits(DateTime from, DateTime to, TimeUnit unit)
 		{
 			int months = (to.Year - from.Year) * 12 + to.Month - from.Month;
 			switch (unit)
 			{
+				case TimeUnit.Millennium:
+					return (to.Year - from.Year) / 1000;
 				case TimeUnit.Century:
 					return (to.Year - from.Year) / 100;
 				case TimeUnit.Decade:
@@ -215,6 +250,8 @@ namespace PrineNex.Common.Gantt
 					return months / 3;
 				case TimeUnit.Month:
 					return months;
+				case TimeUnit.HalfMonth:
+					return HalfMonthIndex(to) - HalfMonthIndex(from);
 				case TimeUnit.Week:
 					return (to - from).Ticks / (7 * TimeSpan.TicksPerDay);
 				case TimeUnit.Day:
@@ -223,6 +260,10 @@ namespace PrineNex.Common.Gantt
 					return (to - from).Ticks / (12 * TimeSpan.TicksPerHour);
 				case TimeUnit.Hour:
 					return (to - from).Ticks / TimeSpan.TicksPerHour;
+				case TimeUnit.HalfHour:
+					return (to - from).Ticks / (30 * TimeSpan.TicksPerMinute);
+				case TimeUnit.QuarterHour:
+					return (to - from).Ticks / (15 * TimeSpan.TicksPerMinute);
 				case TimeUnit.Minute:
 					return (to - from).Ticks / TimeSpan.TicksPerMinute;
 				case TimeUnit.Second:

@@ -7,6 +7,7 @@ namespace PrineNex.Common.Windows.Controls
     using Configuration;
     using Microsoft.Win32;
     using Utils;
+    using PrineNex.Common.Utils;
 
     /// <summary>
     /// Ein TextBox-Element mit automatischer Textvervollständigung

@@ -6,7 +6,6 @@ using System.Drawing;
 using DevExpress.XtraEditors.Controls;
 
 using PrineNex.Common.Data.BusinessObjects;
-using PrineNex.Common.BaseClasses;
 
 namespace PrineNex.Common.Windows.Controls
 {

@@ -10,7 +10,6 @@ using PrineNex.Common.Data.BusinessObjects;
 using PrineNex.Common.Resources;
 using PrineNex.Common.Threading;
 using PrineNex.Common.Windows.Outlook;
-using PrineNex.Common.Windows.Resources;
 using PrineNex.Common.Windows.Views;
 
 namespace PrineNex.Common.Windows.Controls

@@ -4,17 +4,12 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using DevExpress.XtraLayout.Helpers;
 using PrineNex.Common.Exceptions;
-using PrineNex.Common.Properties;
 using PrineNex.Common.Resources;
-using PrineNex.Common.Typography;
-using PrineNex.Common.Security.Authorisation;
 using PrineNex.Common.Windows.Forms;
 using PrineNex.Common.Windows.Outlook;
 using PrineNex.Common.Windows.Views;
 using DevExpress.XtraEditors;
-using PrineNex.Common.Windows.Themes;
 
 #endregion
 

@@ -2,9 +2,7 @@
 
 using DevExpress.XtraEditors;
 using PrineNex.Common.Exceptions;
-using PrineNex.Common.Properties;
 using PrineNex.Common.Resources;
-using PrineNex.Common.Typography;
 using PrineNex.Common.Windows.Forms;
 using PrineNex.Common.Windows.Outlook;
 using PrineNex.Common.Windows.Views;

@@ -12,7 +12,6 @@ using DevExpress.Utils.Menu;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
 using PrineNex.Common.Resources;
-using PrineNex.Common.Typography;
 using PrineNex.Common.Windows.Views;
 using System.Drawing.Design;
 

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Mask;
 using PrineNex.Common.Data.BusinessObjects;
-using PrineNex.Common.Utilities.ValueFormat;
 using PrineNex.Common.Windows.Outlook;
 using PrineNex.Common.Windows.Views;
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Drawing;
 
-using PrineNex.Common.Serialization;
 using PrineNex.Common.Telemetry;
 using PrineNex.Common.Resources;
 using PrineNex.Common.Threading;

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using PrineNex.Common.Serialization;
 using PrineNex.Common.Controls;
 namespace PrineNex.Common.Windows.Controls
 {

@@ -15,7 +15,6 @@ using DevExpress.XtraBars;
 using DevExpress.XtraBars.Localization;
 using DevExpress.XtraBars.Ribbon;
 
-using PrineNex.Common.BusinessLogic;
 using PrineNex.Common.Resources;
 using PrineNex.Common.Windows.Controls.Localization;
 using PrineNex.Common.Windows.Configuration;

@@ -5,6 +5,7 @@ using DevExpress.Skins;
 using DevExpress.Utils.Drawing;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Drawing;
+using DevExpress.XtraEditors.ViewInfo;
 
 namespace PrineNex.Common.Windows.Controls
 {

@@ -801,7 +801,7 @@ namespace PrineNex.Common.Windows.Controls
                         string message0 = IQResourceManager.StringResources.GetString("PrineNex.Common.Windows.Controls.IQTreeView_InvalidNodeLabelEdit");
                         string title = IQResourceManager.StringResources.GetString("PrineNex.Common.Windows.Controls.IQTreeView_LabelEdit");
 
-                        MessageBox.Show(message0, title);
+                        System.Windows.Forms.MessageBox.Show(message0, title);
 
                         e.Node.BeginEdit();
                     }
@@ -814,7 +814,7 @@ namespace PrineNex.Common.Windows.Controls
                     string message0 = IQResourceManager.StringResources.GetString("PrineNex.Common.Windows.Controls.IQTreeView_InvalidNodeLabel");
                     string title = IQResourceManager.StringResources.GetString("PrineNex.Common.Windows.Controls.IQTreeView_LabelEdit");
 
-                    MessageBox.Show(message0, title);
+                    System.Windows.Forms.MessageBox.Show(message0, title);
 
                     e.Node.BeginEdit();
                 }

@@ -3,13 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using PrineNex.Common.Business.Thesaurus;
 using PrineNex.Common.Data.BusinessObjects;
 using PrineNex.Common.Resources;
 using PrineNex.Common.Windows.Views;
-using PrineNex.Common.Data.Repositories.IQQuery;
-using PrineNex.Common.Utilities.Extensions;
-using PrineNex.Common.Data.Repositories;
 using PrineNex.Common.Windows.Outlook;
 using System.Linq;
 

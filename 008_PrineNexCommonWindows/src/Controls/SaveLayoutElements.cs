@@ -8,6 +8,6 @@ namespace PrineNex.Common.Windows.Controls
     [Flags]
     public enum SaveLayoutElements
     {
-        All = 0, SplitterPosition = 0x1, Orientation = 0x2, PanelVisibility = 0x3
+        All = 0, Default = All, SplitterPosition = 0x1, Orientation = 0x2, PanelVisibility = 0x3
     }
 }

@@ -74,7 +74,7 @@ namespace PrineNex.Common.Windows.Domain
         public static readonly ADProperty GUID = new ADProperty("objectGuid", typeof(byte[]));
         public static readonly ADProperty STREET = new ADProperty("streetAddress", typeof(string));
         public static readonly ADProperty TITLE = new ADProperty("title", typeof(string));
-        public static readonly ADProperty ZIP = new ADProperty("zip", typeof(string));
+        public static readonly ADProperty ZIP = new ADProperty("postalCode", typeof(string));
         public static readonly ADProperty X400ADDRESS = new ADProperty("legacyExchangeDN", typeof(string));
         public static readonly ADProperty SAMACCOUNT = new ADProperty("sAMAccountName", typeof(string));
     }

@@ -13,6 +13,8 @@ using PrineNex.Common.Windows.Properties;
 
 namespace PrineNex.Common.Windows.Outlook
 {
+    using Resources = PrineNex.Common.Windows.Properties.Resources;
+
     /// <summary>
     /// Address-book contact record. Several getters fill missing data lazily by raising DataRequest
     /// whenever their backing field is still null.
@@ -32,7 +34,7 @@ namespace PrineNex.Common.Windows.Outlook
 
         #region Member Fields
 
-        [ColumnInfo(true)]
+        [ColumnInfo(true, false)]
         private Guid _outlookContactId;
         private string _entryId;
         private byte[] _image;
@@ -131,7 +133,7 @@ namespace PrineNex.Common.Windows.Outlook
         #region Business Properties
 
         [FieldName("_outlookContactId")]
-        [ColumnInfo(true)]
+        [ColumnInfo(true, false)]
         public Guid OutlookContactId
         {
             get { return _outlookContactId; }

@@ -2,11 +2,8 @@ using System;
 using System.Windows.Forms;
 using PrineNex.Common.Data;
 using PrineNex.Common.Data.BusinessObjects;
-using PrineNex.Common.Extensions;
 using PrineNex.Common.Windows.Controls;
 using PrineNex.Common.Windows.Outlook;
-using PrineNex.Common.Windows.Reporting;
-using PrineNex.Common.Windows.Tracing;
 
 namespace PrineNex.Common.Windows.Views
 {

@@ -4,7 +4,6 @@ using DevExpress.Skins;
 using DevExpress.XtraBars;
 using PrineNex.Common.Resources;
 using PrineNex.Common.Windows.Outlook;
-using PrineNex.Common.Windows.Tracing;
 
 namespace PrineNex.Common.Windows.Views
 {

@@ -48,7 +48,7 @@ namespace PrineNex.Common.Windows.Views
             base.OnLoad(e);
             // The icon is set again after the base load, so it stays in place even if base.OnLoad
             // changes it.
-            Icon = Resources.Help;
+            Icon = Properties.Resources.Help;
             ShowIcon = true;
         }
 

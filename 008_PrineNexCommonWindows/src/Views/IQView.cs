@@ -1044,7 +1044,7 @@ namespace PrineNex.Common.Windows.Views
         /// Iterate child controls and remove all their events
         /// </summary>
         /// <param name="controls">Child controls including all custom controls</param>
-        private void DisposeChildControls(ControlCollection controls)
+        private void DisposeChildControls(Control.ControlCollection controls)
         {
             foreach (Control childControl in controls)
             {

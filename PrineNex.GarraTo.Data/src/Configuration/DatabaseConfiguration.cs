@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Microsoft.Win32;
 using PrineNex.Common.Data.SQL;
 
 namespace PrineNex.GarraTo.Data.Configuration
@@ -50,6 +51,25 @@ namespace PrineNex.GarraTo.Data.Configuration
             DBMSType dbType = DatabaseProviderNames.GetDbType(parts[0]);
             var builder = new DatabaseConnectionStringBuilder(parts[1], dbType, false);
             return new DatabaseConfiguration(parts[0], builder.ConnectionString);
+        }
+
+        /// <summary>
+        /// Reads the values ProviderName and ConnectionString (possibly encrypted) under the key
+        /// of the current user's hive, or of the machine's when localMachine is set.
+        /// </summary>
+        public static DatabaseConfiguration LoadFromRegistry(string keyPath, bool localMachine)
+        {
+            using (RegistryKey key = (localMachine ? Registry.LocalMachine : Registry.CurrentUser).OpenSubKey(keyPath))
+            {
+                if (key == null)
+                {
+                    throw new InvalidOperationException("No database configuration under " + keyPath);
+                }
+
+                string providerName = (string)key.GetValue("ProviderName");
+                var builder = new DatabaseConnectionStringBuilder((string)key.GetValue("ConnectionString"), DatabaseProviderNames.GetDbType(providerName), false);
+                return new DatabaseConfiguration(providerName, builder.ConnectionString);
+            }
         }
     }
 }

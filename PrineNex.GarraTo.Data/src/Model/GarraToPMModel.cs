@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using PrineNex.Common.Data.BusinessObjects;
-using PrineNex.Common.Data.SQL;
 using PrineNex.GarraTo.Data.Configuration;
 using PrineNex.GarraTo.Data.Utils;
 

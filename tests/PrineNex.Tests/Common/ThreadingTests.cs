@@ -31,6 +31,8 @@ namespace PrineNex.Tests.Common
                     return;
                 Thread thread = new Thread(() =>
                 {
+                    // other tests may have registered on threads without a message loop
+                    IQAppDomain._invoker = null;
                     IQAppDomain.Register();
                     _uiThreadId = Thread.CurrentThread.ManagedThreadId;
                     UiReady.Set();

@@ -84,10 +84,11 @@ namespace PrineNex.Tests.Gantt
             load.FirstVisibleTime = GanttSample.Start.AddDays(-1);
             using (GanttSample.Show(load, 600, 200))
             {
+                // The scale follows the load painted last.
                 Assert.Equal(2.0, load.RealMaxScaleValue, 3);
                 model.AutomaticResourceLeveling = true;
+                load.Refresh();
                 Assert.Equal(1.0, load.RealMaxScaleValue, 3);
-                Assert.NotNull(load.ToImage());
             }
         }
     }

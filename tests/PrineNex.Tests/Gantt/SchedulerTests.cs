@@ -82,5 +82,20 @@ namespace PrineNex.Tests.Gantt
             Assert.Throws<BadConstraintPathException>(() => GanttSample.Link(model, test, design));
             Assert.Equal(3, model.Constraints.Count);
         }
+
+        [Fact]
+        public void MovedTaskKeepsItsWorkAndAStretchedTaskGetsMoreWork()
+        {
+            ProjectSchedulingModel model = GanttSample.Project();
+            SchedulingActivity docs = (SchedulingActivity)GanttSample.Find(model, "Docs");
+
+            // Eight hours from Friday 13:00: four on Friday, four on Monday morning.
+            docs.StartTime = new DateTime(2024, 1, 12, 13, 0, 0);
+            Assert.Equal(new DateTime(2024, 1, 15, 12, 0, 0), docs.EndTime);
+            Assert.Equal(TimeSpan.FromHours(8), docs.Duration);
+
+            docs.EndTime = new DateTime(2024, 1, 15, 17, 0, 0);
+            Assert.Equal(TimeSpan.FromHours(12), docs.Duration);
+        }
     }
 }

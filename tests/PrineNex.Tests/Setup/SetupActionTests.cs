@@ -20,8 +20,19 @@ namespace PrineNex.Tests.Setup
     /// these run in the AppConfig collection.
     /// </summary>
     [Collection("AppConfig")]
-    public class SetupActionTests
+    public class SetupActionTests : IDisposable
     {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "garrato-setup-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(ServerManager.ConfigurationPathVariable, null);
+            if (Directory.Exists(_root))
+            {
+                Directory.Delete(_root, true);
+            }
+        }
+
         private static Session Run(string action, out ActionResult result, params string[] properties)
         {
             Session session = InstallerHost.CreateSession(properties.Select(p => p.Split(new[] { '=' }, 2)).ToDictionary(p => p[0], p => p[1]));
@@ -38,9 +49,9 @@ namespace PrineNex.Tests.Setup
             return string.IsNullOrEmpty(Environment.GetEnvironmentVariable("MONO_IOMAP")) ? windowsPath : windowsPath.Replace('\\', '/');
         }
 
-        private static string TempDirectory()
+        private string TempDirectory()
         {
-            string path = Path.Combine(Path.GetTempPath(), "garrato-setup-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            string path = Path.Combine(_root, Guid.NewGuid().ToString("N").Substring(0, 8));
             Directory.CreateDirectory(path);
             return path;
         }
@@ -150,6 +161,41 @@ namespace PrineNex.Tests.Setup
             finally
             {
                 BusinessObject.IsSetupMode = false;
+            }
+        }
+
+        [Fact]
+        public void CreateBackup_CopiesTheDatabaseFilesWhenTheServerCannotBackUp()
+        {
+            string data = TempDirectory();
+            File.WriteAllText(Path.Combine(data, "Pm.mdf"), "data");
+            File.WriteAllText(Path.Combine(data, "Pm_log.ldf"), "log");
+            string config = TempDirectory();
+            Directory.CreateDirectory(Path.Combine(config, "GarraTo PM"));
+            string keyPath = PrineNex.Common.AppConfig.RegistryRootKey + "\\Common\\Database";
+            string previous = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            try
+            {
+                using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(keyPath))
+                {
+                    key.SetValue("ProviderName", "MySql.Data.MySqlClient");
+                    key.SetValue("ConnectionString", "server=127.0.0.1;AttachDbFilename=" + Path.Combine(data, "Pm.mdf"));
+                }
+
+                ActionResult result;
+                Session session = Run("CreateBackup", out result);
+
+                Assert.Equal(ActionResult.Success, result);
+                Assert.Contains(session.LogLines, l => l.StartsWith("PersonalBackup: Backup via SQL failed"));
+                string[] copies = Directory.GetFiles(config, "*", SearchOption.AllDirectories).Select(f => f.Replace('\\', '/')).Select(Path.GetFileName).ToArray();
+                Assert.Contains(copies, f => f.StartsWith("Pm_") && f.EndsWith(".mdf"));
+                Assert.Contains(copies, f => f.StartsWith("Pm_log_") && f.EndsWith(".ldf"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", previous);
+                Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(keyPath, false);
             }
         }
 

@@ -19,8 +19,21 @@ namespace PrineNex.Common.Data.BusinessObjects
     /// <summary>
     /// A list of business objects.
     /// </summary>
-    public interface IBusinessObjectList<T> : IList<T> where T : BusinessObject
+    public interface IBusinessObjectList<T> : IList<T>, IMergableCollection where T : BusinessObject
     {
+    }
+
+    /// <summary>
+    /// Objects edited together: one merged object stands for all of them, and its edits are
+    /// written back to each.
+    /// </summary>
+    public interface IMergableCollection : IEnumerable
+    {
+        int Count { get; }
+
+        BusinessObject GetMergedBusinessObject();
+
+        void AssignMergedBusinessObject(BusinessObject businessObject);
     }
 
     /// <summary>
@@ -123,7 +136,7 @@ namespace PrineNex.Common.Data.BusinessObjects
 
         int? IntValue { get; set; }
 
-        decimal? DecimalValue { get; set; }
+        double? DecimalValue { get; set; }
 
         DateTime? DateTimeValue { get; set; }
 

@@ -7,6 +7,7 @@ namespace PrineNex.Common.Gantt.Data
     {
         Add,
         Delete,
+        Remove = Delete,
         PropertyChange,
         Move,
         Reset

@@ -286,7 +286,11 @@ namespace PrineNex.Common.Gantt.Data
 		/// <returns>False when a handler has cancelled the change.</returns>
 		protected bool ChangeTimeInterval(string property, object value, object oldValue, DateTime start, DateTime end)
 		{
-			ActivitiesChangeEventArgs e = new ActivitiesChangeEventArgs(this, property, value, oldValue);
+			return ChangeTimeInterval(new ActivitiesChangeEventArgs(this, property, value, oldValue), start, end);
+		}
+
+		private bool ChangeTimeInterval(ActivitiesChangeEventArgs e, DateTime start, DateTime end)
+		{
 			OnActivityChanging(e);
 			if (e.Cancel)
 				return false;
@@ -322,7 +326,13 @@ namespace PrineNex.Common.Gantt.Data
 			}
 			DateTimeInterval span = new DateTimeInterval(start, end);
 			if (span != TimeInterval)
-				ChangeTimeInterval("TimeInterval", span, TimeInterval, span.Start, span.End);
+			{
+				// Following the children is an internal adjustment, not an edit of its own (undo
+				// managers skip it).
+				ActivitiesChangeEventArgs e = new ActivitiesChangeEventArgs(this, "TimeInterval", span, TimeInterval);
+				e.Synthetic = true;
+				ChangeTimeInterval(e, span.Start, span.End);
+			}
 		}
 
 		/// <summary>

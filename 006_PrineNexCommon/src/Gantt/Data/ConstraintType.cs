@@ -8,6 +8,8 @@ namespace PrineNex.Common.Gantt.Data
         StartToStart,
         StartToEnd,
         EndToStart,
-        EndToEnd
+        EndToEnd,
+        FinishStart = EndToStart,
+        FinishFinish = EndToEnd
     }
 }

@@ -129,7 +129,11 @@ namespace PrineNex.Common.Windows.Forms
 			/// <summary>
 			/// Indicates that a empty area of the Treetable is being clicked.
 			/// </summary>
-			None
+			None,
+			/// <summary>
+			/// Indicates that the mouse is over the text of an item: the <see cref="Cell"/> value.
+			/// </summary>
+			ItemText = Cell
 		}
 
 		/// <summary>

@@ -5,10 +5,8 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraEditors.ViewInfo;
-using PrineNex.Common.Application;
 using System.Globalization;
-using PrineNex.Common.Utilities;
-using PrineNex.Common.Resources.IQResourceManager;
+using static PrineNex.Common.Resources.IQResourceManager;
 using CheckState = System.Windows.Forms.CheckState;
 
 namespace PrineNex.Common.Windows.Controls.Calendar
@@ -63,15 +61,15 @@ namespace PrineNex.Common.Windows.Controls.Calendar
         private void InitializeComponent()
         {
             this.popupContainerEdit = new DevExpress.XtraEditors.PopupContainerEdit();
-            this.lbRecentProjects = new PrineNex.Common.Windows.Controls.Calendar.IQCheckedListBox();
-            this.lbFavorites = new PrineNex.Common.Windows.Controls.Calendar.IQCheckedListBox();
+            this.lbRecentProjects = new PrineNex.Common.Windows.Controls.IQCheckedListBox();
+            this.lbFavorites = new PrineNex.Common.Windows.Controls.IQCheckedListBox();
             this.chkAllProjects = new DevExpress.XtraEditors.CheckEdit();
             this.chkSelectAllRecentProjects = new DevExpress.XtraEditors.CheckEdit();
             this.chkSelectAllProjectFavorites = new DevExpress.XtraEditors.CheckEdit();
             this.popupControlProjects = new DevExpress.XtraEditors.PopupContainerControl();
-            this.btnResetProjectFilter = new PrineNex.Common.Windows.Controls.Calendar.IQButton();
-            this.btnApply = new PrineNex.Common.Windows.Controls.Calendar.IQButton();
-            this.tlpProjects = new PrineNex.Common.Windows.Controls.Calendar.IQTableLayoutPanel();
+            this.btnResetProjectFilter = new PrineNex.Common.Windows.Controls.IQButton();
+            this.btnApply = new PrineNex.Common.Windows.Controls.IQButton();
+            this.tlpProjects = new PrineNex.Common.Windows.Controls.IQTableLayoutPanel();
             this.popupContainerEdit.SuspendLayout();
             this.popupControlProjects.SuspendLayout();
             this.lbRecentProjects.SuspendLayout();

@@ -112,6 +112,49 @@ namespace PrineNex.Common.Windows.Controls.Dashboard
 
         #endregion Properties
 
+        #region Constructor
+
+        /// <summary>
+        /// Reads a binary or function operator of a dashboard item's filter. The left operand names
+        /// a data item of the item, whose data member becomes the property of the data source's
+        /// object type; the right operand gives the value. Other operators, and operands that name
+        /// no data item, leave the operator invalid.
+        /// </summary>
+        public IQSimpleOperator(CriteriaOperator condition, DevExpress.DashboardCommon.DashboardItem item)
+        {
+            CriteriaOperator left = null;
+            CriteriaOperator right = null;
+
+            if (condition is BinaryOperator)
+            {
+                var binary = (BinaryOperator)condition;
+                OperatorType = ConvertBinaryOperatorType(binary.OperatorType);
+                left = binary.LeftOperand;
+                right = binary.RightOperand;
+            }
+            else if (condition is FunctionOperator)
+            {
+                var function = (FunctionOperator)condition;
+                OperatorType = ConvertFunctionOperatorType(function.OperatorType);
+                left = function.Operands.FirstOrDefault();
+                right = function.Operands.Skip(1).FirstOrDefault();
+            }
+
+            var value = right as OperandValue;
+            RightOperand = value != null ? value.Value : null;
+
+            IDashboardDataSource dataSource = item.GetDataSource();
+            DataItem dataItem = (dataSource != null && dataSource.Data != null) ? item.GetDataItemRepository(left, dataSource) : null;
+            LeftOperand = dataItem != null ? dataSource.Data.GetType().GetProperty(dataItem.DataMember) : null;
+
+            if (LeftOperand == null)
+            {
+                OperatorType = null;
+            }
+        }
+
+        #endregion Constructor
+
         #region Methods
 
         #region private

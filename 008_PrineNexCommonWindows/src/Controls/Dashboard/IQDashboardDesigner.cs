@@ -8,7 +8,7 @@ using DevExpress.DataAccess.ConnectionParameters;
 using PrineNex.Common.Data.BusinessObjects;
 using System.Xml;
 using System.IO;
-using PrineNex.Common.Resources.IQResourceManager;
+using static PrineNex.Common.Resources.IQResourceManager;
 using System.Windows.Forms;
 
 namespace PrineNex.Common.Windows.Controls.Dashboard

@@ -572,7 +572,7 @@ namespace PrineNex.Common.Windows.Controls.Dashboard {
             }
             if (property == null || property.PropertyType == typeof(Guid) || property.DisplayName.ToUpper().EndsWith("ID") || property.DisplayName.ToUpper().EndsWith("ACCESS"))
                 return false;
-            var visible = MemberVisibilityAttribute.IsVisibleMember(property, Section.Reports);
+            var visible = MemberVisibilityAttribute.IsVisibleMember(property, Section.Report);
             switch (visible) {
                 case (Visiblity.Hidden): {
                         return false;

@@ -890,7 +890,7 @@ namespace PrineNex.Common.Windows.Controls.Gantt
       this.DrawGanttSheetRow += this.IQGanttChart_DrawGanttSheetRow;
 
       // TimeScale
-      if (OutlookAppConfig.CurrentOutlookVersion != OutlookVersion.NotOutlook17 &&
+      if (OutlookAppConfig.CurrentOutlookVersion != OutlookVersion.None &&
         OutlookAppConfig.CurrentOutlookVersion != OutlookVersion.Outlook2002 &&
         OutlookAppConfig.CurrentOutlookVersion != OutlookVersion.Outlook2003)
       {
@@ -3120,12 +3120,12 @@ namespace PrineNex.Common.Windows.Controls.Gantt
             if (OutlookAppConfig.CurrentStyle.IsUpperCaseCaption())
               columnManExp.HeaderText = columnManExp.HeaderText.ToUpper();
 
-            if (customExpand.Type == DataTypes.generalCurrencyBoolean
-              || customExpand.Type == DataTypes.numericInteger)
+            if (customExpand.Type == DataTypes.Currency
+              || customExpand.Type == DataTypes.Int)
             {
               columnManExp.HorizontalTextAlignment = StringAlignment.Far;
             }
-            else if (customExpand.Type == DataTypes.generalCheckBox)
+            else if (customExpand.Type == DataTypes.Bool)
             {
               columnManExp.HorizontalTextAlignment = StringAlignment.Center;
             }

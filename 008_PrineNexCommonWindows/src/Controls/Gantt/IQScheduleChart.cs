@@ -18,13 +18,12 @@ using PrineNex.Common.Windows.Utils;
 using PrineNex.Common.Windows.Forms.Printing;
 using PrineNex.Common.Gantt.Windows.Forms.Printing;
 using PrineNex.Common.Resources;
-using PrineNex.Common.Windows.ADObjectPicker.Design;
 using PrineNex.Common.Windows.Views;
 using PrineNex.Common.Windows.Controls.Grid;
 using PrineNex.Common.Windows.Controls;
-using PrineNex.Common.Windows.Views.CommandArgs;
 using PrineNex.Common.Windows.Configuration;
 using PrineNex.Common.Windows.Outlook;
+using IResource = PrineNex.Common.Gantt.Data.IResource;
 
 namespace PrineNex.Common.Windows.Controls.Gantt
 {

@@ -23,7 +23,6 @@ namespace PrineNex.Common.Windows.Controls.Grid
     using PrineNex.Common.Data.BusinessObjects.MetaData;
     using PrineNex.Common.Resources;
     using PrineNex.Common.Threading;
-    using PrineNex.Common.Transfer;
     using System;
     using System.Collections;
     using System.Collections.Generic;

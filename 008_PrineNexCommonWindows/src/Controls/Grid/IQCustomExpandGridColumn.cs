@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using DevExpress.XtraEditors.Repository;
 using PrineNex.Common.Data.BusinessObjects;
-using PrineNex.Common.Presentation.ExtensionMethods;
 
 namespace PrineNex.Common.Windows.Controls.Grid
 {
@@ -15,7 +14,7 @@ namespace PrineNex.Common.Windows.Controls.Grid
         public IQCustomExpandGridColumn(ICustomExpand customExpand)
         {
             CustomExpand = customExpand;
-            if (customExpand != null && customExpand.Type == DataTypes.Numbers)
+            if (customExpand != null && customExpand.Type == DataTypes.Currency)
             {
                 // A copy of the current culture is made so that the currency symbol can be changed
                 // without altering the thread's culture.
@@ -24,7 +23,7 @@ namespace PrineNex.Common.Windows.Controls.Grid
                 DisplayFormat.Format = culture;
                 DisplayFormat.FormatString = "{0:c}";
             }
-            else if (customExpand != null && customExpand.Type == DataTypes.BooleanValue)
+            else if (customExpand != null && customExpand.Type == DataTypes.Bool)
             {
                 var repositoryItemCheckEdit1 = new RepositoryItemCheckEdit();
                 // A null value shows as a grayed indeterminate check rather than as unchecked.

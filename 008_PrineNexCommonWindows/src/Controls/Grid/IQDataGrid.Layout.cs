@@ -5,7 +5,6 @@ using DevExpress.XtraGrid.Columns.Serialization;
 using DevExpress.XtraGrid.Registrator;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraLayout;
-using PrineNex.Common.Application;
 using System.ComponentModel;
 using PrineNex.Common.Windows.Controls.Grid;
 

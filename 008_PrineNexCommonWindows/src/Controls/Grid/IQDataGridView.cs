@@ -36,7 +36,6 @@ using PrineNex.Common.Data.BusinessObjects;
 using PrineNex.Common.Data.BusinessObjects.MetaData;
 using PrineNex.Common.Resources;
 using PrineNex.Common.Threading;
-using PrineNex.Common.Windows.Components;
 using PrineNex.Common.Windows.Configuration;
 using PrineNex.Common.Windows.Controls.Grid;
 using PrineNex.Common.Windows.Outlook;
@@ -1284,12 +1283,12 @@ namespace PrineNex.Common.Windows.Controls.Grid
                 if ( ShowGroupPanel )
                 {
                     ToolStripMenuItem expandAllItem = new ToolStripMenuItem( ResourceManager.GetString( "CONTEXTMENU_EXPANDGRROUPS" ) );
-                    expandAllItem.Image = Resources.Expand_All;
+                    expandAllItem.Image = Properties.Resources.Expand_All;
                     expandAllItem.Click += new EventHandler( expandAllItem_Click );
                     this.ContextMenuStrip.Items.Add( expandAllItem );
 
                     ToolStripMenuItem collapseAllItem = new ToolStripMenuItem( ResourceManager.GetString( "CONTEXTMENU_COLLAPSEGROUPS" ) );
-                    collapseAllItem.Image = Resources.Collapse_All;
+                    collapseAllItem.Image = Properties.Resources.Collapse_All;
                     collapseAllItem.Click += new EventHandler( collapseAllItem_Click );
                     this.ContextMenuStrip.Items.Add( collapseAllItem );
 
@@ -1297,7 +1296,7 @@ namespace PrineNex.Common.Windows.Controls.Grid
                 }
 
                 ToolStripMenuItem fieldChooserItem = new ToolStripMenuItem( ResourceManager.GetString( "wndchooseFields" ) );
-                fieldChooserItem.Image = Resources.Field;
+                fieldChooserItem.Image = Properties.Resources.Field;
                 fieldChooserItem.Click += new EventHandler( fieldChooserItem_Click );
                 this.ContextMenuStrip.Items.Add( fieldChooserItem );
             }
@@ -2900,7 +2899,7 @@ namespace PrineNex.Common.Windows.Controls.Grid
                 }
                 else
                 {
-                    items.Add( GridView.GetRow( handle ) );
+                    items.Add( (T)GridView.GetRow( handle ) );
                 }
             }
 
@@ -2921,7 +2920,7 @@ namespace PrineNex.Common.Windows.Controls.Grid
                 }
                 else
                 {
-                    items.Add( GridView.GetRow( rowHandle ) );
+                    items.Add( (T)GridView.GetRow( rowHandle ) );
                 }
             }
 

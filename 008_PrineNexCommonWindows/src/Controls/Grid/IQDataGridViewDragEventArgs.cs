@@ -14,7 +14,6 @@ using DevExpress.XtraGrid.Columns;
 using PrineNex.Common.Collections;
 using PrineNex.Common.Resources;
 using PrineNex.Common.Windows.Outlook;
-using PrineNex.Common.Application;
 using PrineNex.Common.Collections.Generics;
 using PrineNex.Common.Data.BusinessObjects;
 using DevExpress.XtraBars;

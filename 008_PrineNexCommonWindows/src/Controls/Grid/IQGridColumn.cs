@@ -58,8 +58,8 @@ namespace PrineNex.Common.Windows.Controls.Grid
         throw new ArgumentNullException("No prompt name attribute defined");
       }
 
-      strings strRes = IQResourceManager.StringResources;
-      images imgRes = IQResourceManager.ImagesResources;
+      IQResourceManager strRes = IQResourceManager.StringResources;
+      IQEmbeddedResourceManager imgRes = IQResourceManager.ImagesResources;
 
       string name = namePropert.Name;
 
@@ -360,9 +360,9 @@ namespace PrineNex.Common.Windows.Controls.Grid
             // The text gets the cell width minus the icon and padding, e.g. a 100 px cell with a
             // 24 px icon and 6 px padding leaves 70 px.
             int textWidth = e.Bounds.Width - ImgWidth - padding;
-            int textLeft = alignment == ImageAlignment.Left ? left + ImgWidth + padding : left;
+            int textLeft = alignment == Grid.ImageAlignment.Left ? left + ImgWidth + padding : left;
             // A right-aligned icon sits the padding width in from the cell's right edge.
-            int imageLeft = alignment == ImageAlignment.Left ? left : left + width - ImgWidth - padding;
+            int imageLeft = alignment == Grid.ImageAlignment.Left ? left : left + width - ImgWidth - padding;
 
             Rectangle textBounds = new Rectangle(textLeft, top, textWidth, e.Bounds.Height);
             Rectangle imgageBound = new Rectangle(imageLeft, top, ImgWidth, ImgHeight);
@@ -372,7 +372,7 @@ namespace PrineNex.Common.Windows.Controls.Grid
             StringFormat textFromat = e.Appearance.TextOptions.GetStringFormat();
             textFromat.Trimming = StringTrimming.EllipsisCharacter;
             textFromat.FormatFlags = StringFormatFlags.NoWrap;
-            if (alignment == ImageAlignment.Right)
+            if (alignment == Grid.ImageAlignment.Right)
             {
               // Right-aligned text is cut with "..." in advance so it cannot run under the icon.
               value = Trim(value, e.Appearance.Font, textWidth);

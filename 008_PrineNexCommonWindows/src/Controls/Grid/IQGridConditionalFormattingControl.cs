@@ -4,7 +4,6 @@ namespace PrineNex.Common.Windows.Controls.Grid
     using DevExpress.XtraEditors.Repository;
     using DevExpress.XtraGrid.Columns;
     using DevExpress.XtraPivotGrid;
-    using PrineNex.Common.Windows.Design.Controllers;
     using System.ComponentModel;
     using System.Windows.Forms;
 

@@ -1,8 +1,6 @@
 using DevExpress.Skins;
 using DevExpress.Utils;
-using DevExpress.Utils.Zoom;
 using DevExpress.XtraEditors.ViewInfo;
-using DevExpress.XtraEditors.Zoom;
 using DevExpress.XtraGrid.Drawing;
 using DevExpress.XtraGrid.Views.Layout;
 using DevExpress.XtraGrid.Views.Layout.ViewInfo;

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using DevExpress.XtraSplashScreen;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid;
@@ -11,7 +10,6 @@ using PrineNex.Common.Data.BusinessObjects;
 using PrineNex.Common.Resources;
 using PrineNex.Common.Windows.Outlook;
 using System.Drawing.Printing;
-using PrineNex.Common.Application;
 using System.Diagnostics.CodeAnalysis;
 using DevExpress.Utils;
 

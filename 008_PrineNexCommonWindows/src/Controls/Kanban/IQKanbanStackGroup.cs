@@ -4,7 +4,6 @@ namespace PrineNex.Common.Windows.Controls.Kanban
     using DevExpress.XtraBars.Docking2010.Views.Widget;
     using PrineNex.Common.Collections.Generics;
     using PrineNex.Common.Data.BusinessObjects;
-    using PrineNex.Common.Logic.AsyncBusyControl;
     using PrineNex.Common.Resources;
     using System;
     using System.Collections.Generic;

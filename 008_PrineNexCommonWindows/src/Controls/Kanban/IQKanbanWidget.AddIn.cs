@@ -9,7 +9,6 @@ using PrineNex.Common.Windows.Outlook;
 using PrineNex.Common.Resources;
 using DevExpress.Utils;
 using System.Collections.Generic;
-using PrineNex.Common.Application;
 using System.Drawing;
 using System.Linq;
 using System.ComponentModel;

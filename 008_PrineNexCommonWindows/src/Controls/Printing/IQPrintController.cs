@@ -18,7 +18,8 @@ namespace PrineNex.Common.Windows.Controls.Printing {
             // original arguments.
             e = new PrintPageEventArgs(graphics, e.MarginBounds,
                     e.PageBounds, e.PageSettings);
-            return base.OnStartPage(document, e);
+            base.OnStartPage(document, e);
+            return graphics;
         }
     }
 }

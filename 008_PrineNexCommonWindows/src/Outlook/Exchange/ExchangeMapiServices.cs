@@ -44,7 +44,7 @@ namespace PrineNex.Common.Windows.Outlook.Exchange
                         int min = (int)precision.TotalMinutes;
                         var freeBusyInterval = recipient != null
                             ? recipient.FreeBusy(dt, min, true)
-                            : session.GetFreeBusy(contact.EntryId, start, min);
+                            : session.GetFreeBusy(contact.EntryId, dt, min);
                         if (string.IsNullOrEmpty(freeBusyInterval))
                             break;
                         freeBusy += freeBusyInterval;

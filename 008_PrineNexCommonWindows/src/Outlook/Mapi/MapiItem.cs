@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Runtime.InteropServices;
 using PrineNex.Common.Utils;
-using PrineNex.Common.Resources.IQResourceManager;
+using static PrineNex.Common.Resources.IQResourceManager;
 
 namespace PrineNex.Common.Windows.Outlook.Mapi
 {

@@ -12,6 +12,6 @@ namespace PrineNex.Common.Windows.Outlook.UI
         GarraToAddressBooks = 2,
         OutlookAddressBooks = 4,
         GlobalAddressList = 8,
-        LDAPAddressList = 22
+        LDAPAddressList = 16
     }
 }

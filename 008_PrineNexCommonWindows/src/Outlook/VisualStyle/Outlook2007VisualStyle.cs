@@ -5,6 +5,8 @@ using DevExpress.XtraScheduler.Drawing;
 using PrineNex.Common.Windows.Properties;
 namespace PrineNex.Common.Windows.Outlook.VisualStyle
 {
+    using Resources = PrineNex.Common.Windows.Properties.Resources;
+
     /// <summary>
     /// Where a switch is used, schemes that are not listed get the Blue values through the default
     /// branch.

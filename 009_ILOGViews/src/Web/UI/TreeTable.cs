@@ -11,6 +11,7 @@ using System.Windows.Forms;
 
 namespace ILOG.Views.Web.UI
 {
+    using Windows = PrineNex.Common.Windows;
 
     /*
      * The TreeTable control.

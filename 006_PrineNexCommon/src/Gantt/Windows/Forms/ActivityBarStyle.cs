@@ -171,7 +171,15 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 			/// <summary>
 			/// The position is outside the bounds of the gantt
 			/// </summary>
-			None
+			None,
+			/// <summary>
+			/// The bar is moved as a whole: the <see cref="Bar"/> value
+			/// </summary>
+			BarMove = Bar,
+			/// <summary>
+			/// The end of the bar is dragged: the <see cref="EndSymbol"/> value
+			/// </summary>
+			BarEndDrag = EndSymbol
 		}
 
 		/// <summary>

@@ -270,6 +270,12 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 				case BarSymbolShape.LeftTriangle:
 					path.AddPolygon(new[] { new PointF(r, -r), new PointF(r, r), new PointF(-r, 0) });
 					break;
+				case BarSymbolShape.LeftPoint:
+					path.AddPolygon(new[] { new PointF(-r, -r), new PointF(r, -r), new PointF(-r, r) });
+					break;
+				case BarSymbolShape.RightPoint:
+					path.AddPolygon(new[] { new PointF(-r, -r), new PointF(r, -r), new PointF(r, r) });
+					break;
 				case BarSymbolShape.Square:
 					path.AddRectangle(new RectangleF(-r, -r, 2 * r, 2 * r));
 					break;

@@ -115,6 +115,21 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 		FilledCircleDownTriangle,
 		CircleDiamond,
 		FilledCircleDiamond,
-		SmallRectangle
+		SmallRectangle,
+
+		/// <summary>
+		/// Rhombus: the <see cref="Diamond"/> shape.
+		/// </summary>
+		Rhombus = Diamond,
+
+		/// <summary>
+		/// Triangle under the start of a summary bar, its point down at the left edge
+		/// </summary>
+		LeftPoint = SmallRectangle + 1,
+
+		/// <summary>
+		/// Triangle under the end of a summary bar, its point down at the right edge
+		/// </summary>
+		RightPoint
 	}
 }

@@ -28,6 +28,11 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 		/// to the <see cref="GanttChart.RowHeight"/> level of departure
 		/// and arrival of the constraint.
 		/// </summary>
-		Horizontal
+		Horizontal,
+
+		/// <summary>
+		/// Constraint links drawn with right angles: the <see cref="Horizontal"/> style.
+		/// </summary>
+		RightAngle = Horizontal
 	}
 }

@@ -46,7 +46,10 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 			Reservation,
 
 			/// ILUsage:nodoc
-			None
+			None,
+
+			/// A position on a row holding an activity: the Activity value
+			Position = Activity
 		}
 
 		/// ILUsage:nodoc

@@ -864,6 +864,8 @@ namespace PrineNex.Common.Gantt.Windows.Forms
             {
                 case TimeUnit.HalfDay:
                 case TimeUnit.Hour:
+                case TimeUnit.HalfHour:
+                case TimeUnit.QuarterHour:
                 case TimeUnit.Minute:
                 case TimeUnit.Second:
                 case TimeUnit.Millisecond:
@@ -890,6 +892,8 @@ namespace PrineNex.Common.Gantt.Windows.Forms
                 case TimeUnit.Day:
                 case TimeUnit.HalfDay:
                 case TimeUnit.Hour:
+                case TimeUnit.HalfHour:
+                case TimeUnit.QuarterHour:
                 case TimeUnit.Minute:
                 case TimeUnit.Second:
                 case TimeUnit.Millisecond:
@@ -913,6 +917,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
         {
             switch (timeUnit)
             {
+                case TimeUnit.Millennium:
                 case TimeUnit.Century:
                 case TimeUnit.Decade:
                 case TimeUnit.Year:
@@ -925,12 +930,15 @@ namespace PrineNex.Common.Gantt.Windows.Forms
                     return "MMM";
                 case TimeUnit.Week:
                     return "WW";
+                case TimeUnit.HalfMonth:
                 case TimeUnit.Day:
                     return "dd";
                 case TimeUnit.HalfDay:
                     return "TTT";
                 case TimeUnit.Hour:
                     return "HHH";
+                case TimeUnit.HalfHour:
+                case TimeUnit.QuarterHour:
                 case TimeUnit.Minute:
                     return "mm";
                 case TimeUnit.Second:

@@ -7,7 +7,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Web.UI.Design;
 using System.Web.UI;
-using ILOG.Views.Windows.Forms;
+using PrineNex.Common.Windows.Forms;
 using ILOG.Views.Internal;
 using ILOG.Views.Windows.Forms.Design;
 using ILOG.Views.Windows.Forms.Design.Resources;

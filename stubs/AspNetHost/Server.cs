@@ -2,7 +2,7 @@
 // Mono 6.8: it was built against Mono.Security TLS types that Mono 6.8 removed (mono/mono#18500).
 // This serves one ASP.NET application over plain HTTP the way xsp4 does: System.Web's ApplicationHost
 // runs the application in its own domain, and each request goes through HttpRuntime as a worker request.
-// Usage: mono Server.exe --root DIR --port N   (runs until killed)
+// Usage: mono Server.exe --root DIR --port N   (runs until killed); serve.sh here builds and starts it.
 using System;
 using System.Collections.Generic;
 using System.IO;

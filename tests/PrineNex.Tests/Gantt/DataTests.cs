@@ -1,0 +1,106 @@
+using System;
+using System.Data;
+using PrineNex.Common.Gantt.Data;
+using PrineNex.Common.Gantt.Windows.Forms;
+using Xunit;
+
+namespace PrineNex.Tests.Gantt
+{
+    [Collection("Gantt WinForms")]
+    public class DataTests
+    {
+        private static DataSet Plan()
+        {
+            DataSet set = new DataSet();
+            DataTable tasks = set.Tables.Add("Tasks");
+            tasks.Columns.Add("ID");
+            tasks.Columns.Add("Parent");
+            tasks.Columns.Add("Name");
+            tasks.Columns.Add("Start", typeof(DateTime));
+            tasks.Columns.Add("End", typeof(DateTime));
+            tasks.Rows.Add("T1", null, "Release", new DateTime(2024, 1, 8), new DateTime(2024, 1, 12));
+            tasks.Rows.Add("T2", "T1", "Code", new DateTime(2024, 1, 8), new DateTime(2024, 1, 10));
+            tasks.Rows.Add("T3", "T1", "Ship", new DateTime(2024, 1, 10), new DateTime(2024, 1, 12));
+            DataTable links = set.Tables.Add("Links");
+            links.Columns.Add("From");
+            links.Columns.Add("To");
+            links.Rows.Add("T2", "T3");
+            set.AcceptChanges();
+            return set;
+        }
+
+        // Job 7: a model read from a DataSet, changed, undone and written back; activities
+        // copied and pasted through the clipboard.
+        [Fact]
+        public void DataSetToModelWithUndoAndClipboard()
+        {
+            DataSet set = Plan();
+            SimpleGanttModel model = new SimpleGanttModel();
+            GenericGanttModelAdapter adapter = new GenericGanttModelAdapter();
+            adapter.GanttModel = model;
+            adapter.ActivitiesTableName = "Tasks";
+            adapter.ActivityIDColumnName = "ID";
+            adapter.ActivityParentIDColumnName = "Parent";
+            adapter.ActivityProperties.Add(new GenericGanttModelAdapter.ColumnMapping("Name", "Name"));
+            adapter.ActivityProperties.Add(new GenericGanttModelAdapter.ColumnMapping("Start", "StartTime"));
+            adapter.ActivityProperties.Add(new GenericGanttModelAdapter.ColumnMapping("End", "EndTime"));
+            adapter.ConstraintsTableName = "Links";
+            adapter.ConstraintFromActivityIDColumnName = "From";
+            adapter.ConstraintToActivityIDColumnName = "To";
+
+            adapter.Update(set);
+            IActivity release = model.FindActivity("T1"), code = model.FindActivity("T2");
+            Assert.Single(model.Activities);
+            Assert.Equal(2, release.ChildActivities.Count);
+            Assert.NotNull(model.FindConstraint("T2", "T3"));
+
+            GanttModelUndoManager undo = new GanttModelUndoManager(model);
+            code.Name = "Code and test";
+            code.EndTime = new DateTime(2024, 1, 11);
+            undo.Undo();
+            Assert.Equal(new DateTime(2024, 1, 10), code.EndTime);
+            undo.Undo();
+            Assert.Equal("Code", code.Name);
+            undo.Redo();
+            Assert.Equal("Code and test", code.Name);
+
+            adapter.Fill(set);
+            DataRow row = set.Tables["Tasks"].Select("ID = 'T2'")[0];
+            Assert.Equal("Code and test", row["Name"]);
+            Assert.Equal(DataRowState.Modified, row.RowState);
+
+            // The copy pasted back gets new identifiers and keeps the link between its activities.
+            GanttClipboard.CopyToClipboard(new[] { release });
+            IConstraint[] links;
+            IActivity[] pasted = GanttClipboard.GetActivities(model, out links);
+            Assert.Single(pasted);
+            Assert.Equal("Release", pasted[0].Name);
+            Assert.Equal(new[] { "Code and test", "Ship" }, new[] { pasted[0].ChildActivities[0].Name, pasted[0].ChildActivities[1].Name });
+            model.Activities.AddRange(pasted);
+            model.Constraints.AddRange(links);
+            Assert.Equal(2, model.Activities.Count);
+            Assert.NotEqual("T1", pasted[0].ID);
+            Assert.Equal(2, model.Constraints.Count);
+        }
+
+        [Fact]
+        public void SummaryFollowsItsChildAndOneUndoRestoresBoth()
+        {
+            SimpleGanttModel model = new SimpleGanttModel();
+            IActivity release = model.NewActivity(), code = model.NewActivity();
+            code.TimeInterval = new PrineNex.Common.Gantt.DateTimeInterval(new DateTime(2024, 1, 8), new DateTime(2024, 1, 10));
+            release.ChildActivities.Add(code);
+            model.Activities.Add(release);
+            Assert.Equal(new DateTime(2024, 1, 10), release.EndTime);
+            GanttModelUndoManager undo = new GanttModelUndoManager(model);
+
+            code.EndTime = new DateTime(2024, 1, 15);
+            Assert.Equal(new DateTime(2024, 1, 15), release.EndTime);
+
+            undo.Undo();
+            Assert.Equal(new DateTime(2024, 1, 10), code.EndTime);
+            Assert.Equal(new DateTime(2024, 1, 10), release.EndTime);
+            Assert.False(undo.CanUndo);
+        }
+    }
+}

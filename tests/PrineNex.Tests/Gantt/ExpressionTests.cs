@@ -1,0 +1,33 @@
+using System;
+using PrineNex.Common.Gantt.Data;
+using PrineNex.Common.Gantt.Windows.Forms;
+using Xunit;
+
+namespace PrineNex.Tests.Gantt
+{
+    public class ExpressionTests
+    {
+        // Job 8: bar styles pick activities with filter expressions and label them with text
+        // templates; a wrong filter is refused with its error message.
+        [Fact]
+        public void FiltersAndTemplatesAreEvaluatedOnActivities()
+        {
+            ProjectSchedulingModel model = GanttSample.Project();
+            IActivity design = GanttSample.Find(model, "Design"), docs = GanttSample.Find(model, "Docs");
+
+            ActivityBarStyle longTasks = new ActivityBarStyle();
+            longTasks.StyleFor = "Normal && Duration >= #0.16:00:00# && Name != \"Build\"";
+            Assert.True(longTasks.Accept(design));
+            Assert.False(longTasks.Accept(docs));
+            Assert.False(longTasks.Accept(GanttSample.Find(model, "Build")));
+
+            ActivityBarText label = longTasks.RightText;
+            label.Value = "Name + \" until \" + {EndTime:dd.MM HH:mm}";
+            Assert.Equal("Design until 09.01 17:00", label.GetText(design));
+
+            FormatException error = Assert.Throws<FormatException>(() => longTasks.StyleFor = "Duration ~ 2");
+            Assert.StartsWith("Error: unknown token '~'", error.Message);
+            Assert.Equal("Normal && Duration >= #0.16:00:00# && Name != \"Build\"", longTasks.StyleFor);
+        }
+    }
+}

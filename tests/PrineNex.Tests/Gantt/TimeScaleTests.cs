@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using PrineNex.Common.Gantt;
+using PrineNex.Common.Gantt.Data;
+using PrineNex.Common.Gantt.Windows.Forms;
+using Xunit;
+
+namespace PrineNex.Tests.Gantt
+{
+    [Collection("Gantt WinForms")]
+    public class TimeScaleTests
+    {
+        // Job 5: the time scale samples time in its units and zooms; the time scroll bar scrolls
+        // the chart to the time of its value.
+        [Fact]
+        public void TimeScaleSamplesAndScrollBarScrollsTheChart()
+        {
+            // Two-day steps counted from Saturday 6 January, within Monday 10:00 to Saturday.
+            DefaultTimeSampler sampler = new DefaultTimeSampler(new DateTime(2024, 1, 8, 10, 0, 0), new DateTime(2024, 1, 13), TimeUnit.Day, 2);
+            sampler.ReferenceDate = new DateTime(2024, 1, 6);
+            List<DateTime> samples = new List<DateTime>();
+            foreach (DateTime t in sampler)
+                samples.Add(t);
+            Assert.Equal(new[] { new DateTime(2024, 1, 10), new DateTime(2024, 1, 12) }, samples);
+
+            ProjectSchedulingModel model = GanttSample.Project();
+            GanttChart chart = new GanttChart();
+            chart.GanttModel = model;
+            chart.FirstVisibleTime = GanttSample.Start;
+            TimeScrollBar bar = new TimeScrollBar(chart);
+            using (GanttSample.Show(chart, 900, 300))
+            {
+                Assert.NotEmpty(chart.TimeScale.Rows);
+                TimeSpan visible = chart.VisibleDuration;
+                chart.ZoomIn();
+                Assert.True(chart.VisibleDuration < visible);
+
+                DateTime target = GanttSample.Start.AddDays(3);
+                bar.Value = bar.GetValue(target);
+                Assert.InRange(chart.FirstVisibleTime, target.AddHours(-2), target.AddHours(2));
+                Assert.InRange(bar.GetTime(bar.Value), target.AddHours(-2), target.AddHours(2));
+            }
+        }
+    }
+}
