@@ -59,6 +59,7 @@ namespace DevExpress.Utils
     {
         public FormatType FormatType { get; set; }
         public string FormatString { get; set; } = string.Empty;
+        public IFormatProvider Format { get; set; }
 
         public string GetDisplayText(object value)
         {
@@ -117,6 +118,8 @@ namespace DevExpress.Utils
                 cache.Graphics.DrawString(text ?? string.Empty, Font, GetForeBrush(cache), bounds, format);
             }
         }
+
+        public void DrawString(GraphicsCache cache, string text, Rectangle bounds, Font font, StringFormat format) { cache.Graphics.DrawString(text ?? string.Empty, font, GetForeBrush(cache), bounds, format); }
 
         public void Assign(AppearanceObject source)
         {
@@ -458,6 +461,15 @@ namespace DevExpress.Utils.Localization
     public abstract class XtraLocalizer<T> where T : struct
     {
         public virtual string GetLocalizedString(T id) { return id.ToString(); }
+        public static void SetActiveLocalizerProvider(DevExpress.Utils.Localization.Internal.DefaultActiveLocalizerProvider<T> provider) { }
+    }
+}
+
+namespace DevExpress.Utils.Localization.Internal
+{
+    public class DefaultActiveLocalizerProvider<T> where T : struct
+    {
+        public DefaultActiveLocalizerProvider(DevExpress.Utils.Localization.XtraLocalizer<T> localizer) { }
     }
 }
 

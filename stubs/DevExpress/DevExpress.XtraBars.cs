@@ -163,6 +163,8 @@ namespace DevExpress.XtraBars
 
         public RepositoryItem Edit { get; set; }
         public int EditWidth { get; set; } = 100;
+        public event ItemCancelEventHandler ShowingEditor;
+        public event ItemClickEventHandler ShownEditor;
         public int Width { get { return EditWidth; } set { EditWidth = value; } }
         public event EventHandler EditValueChanged;
 
@@ -347,6 +349,7 @@ namespace DevExpress.XtraBars
         public BarAndDockingController() { LookAndFeel = new DevExpress.LookAndFeel.UserLookAndFeel(this); }
         public BarAndDockingController(IContainer container) : this() { container.Add(this); }
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; private set; }
+        public BarManagerProperties PropertiesBar { get; } = new BarManagerProperties();
         public void BeginInit() { }
         public void EndInit() { }
     }
@@ -1103,5 +1106,16 @@ namespace DevExpress.XtraBars.Ribbon.ViewInfo
         public Rectangle Bounds { get; private set; }
         public Rectangle CaptionBounds { get; private set; }
         public Rectangle DescriptionBounds { get; private set; }
+    }
+}
+
+namespace DevExpress.XtraBars
+{
+    /// <summary>Bar settings of a bar and docking controller.</summary>
+    public class BarManagerProperties
+    {
+        public bool AllowLinkLighting { get; set; } = true;
+        public System.Drawing.Size DefaultGlyphSize { get; set; }
+        public System.Drawing.Size DefaultLargeGlyphSize { get; set; }
     }
 }

@@ -73,6 +73,7 @@ namespace DevExpress.XtraEditors.Controls
         public object Tag { get; set; }
         public string ToolTip { get; set; }
         public bool IsLeft { get; set; }
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
         public bool EnableImageTransparency { get; set; }
         public ImageLocation ImageLocation { get; set; }
 
@@ -422,6 +423,7 @@ namespace DevExpress.XtraEditors.Repository
         public virtual string EditorTypeName { get { return "TextEdit"; } }
         public event EventHandler EditValueChanged;
         public event ChangingEventHandler EditValueChanging;
+        public event EventHandler Click;
 
         internal void RaiseEditValueChanged(object sender) { if (EditValueChanged != null) EditValueChanged(sender, EventArgs.Empty); }
         internal void RaiseEditValueChanging(object sender, ChangingEventArgs e) { if (EditValueChanging != null) EditValueChanging(sender, e); }
@@ -695,6 +697,8 @@ namespace DevExpress.XtraEditors.Repository
         public object ValueGrayed { get; set; }
         public StyleIndeterminate NullStyle { get; set; }
         public HorzAlignment GlyphAlignment { get; set; }
+        public Image PictureChecked { get; set; }
+        public Image PictureUnchecked { get; set; }
         public override string EditorTypeName { get { return "CheckEdit"; } }
         public override BaseEdit CreateEditor() { return new CheckEdit(); }
     }
@@ -703,7 +707,8 @@ namespace DevExpress.XtraEditors.Repository
     {
         public PictureSizeMode SizeMode { get; set; }
         public bool ShowMenu { get; set; } = true;
-        public HorzAlignment PictureAlignment { get; set; }
+        public ContentAlignment PictureAlignment { get; set; }
+        public System.Drawing.Drawing2D.InterpolationMode PictureInterpolationMode { get; set; }
         public override string EditorTypeName { get { return "PictureEdit"; } }
     }
 
@@ -2200,6 +2205,10 @@ namespace DevExpress.XtraEditors
         public object SelectedItem { get { return SelectedIndex >= 0 ? Items[SelectedIndex] : null; } }
         public object SelectedValue { get { return SelectedIndex >= 0 ? Items[SelectedIndex].Value : null; } }
         public int ItemCount { get { return Items.Count; } }
+        public int CheckedItemsCount { get { return CheckedIndices.Count; } }
+        // the WinForms checked list box refuses multi-selection, so the mode is kept here only
+        public System.Windows.Forms.SelectionMode SelectionMode { get; set; } = System.Windows.Forms.SelectionMode.One;
+        public DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo GetViewInfo() { return new DevExpress.XtraEditors.ViewInfo.CheckedListBoxViewInfo(_list.ItemHeight); }
         public event DevExpress.XtraEditors.Controls.ItemCheckEventHandler ItemCheck;
         public event DevExpress.XtraEditors.Controls.ItemCheckingEventHandler ItemChecking;
         public event EventHandler SelectedIndexChanged;
@@ -2274,9 +2283,11 @@ namespace DevExpress.XtraEditors
     /// the nearest value, the arrow keys and the wheel step it. While dragging, the value is shown in
     /// a tool tip, which BeforeShowValueToolTip may change or cancel.
     /// </summary>
-    public class TrackBarControl : BaseEdit
+    public class TrackBarControl : BaseEdit, ISupportInitialize
     {
         private DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo _viewInfo;
+        public void BeginInit() { }
+        public void EndInit() { }
         private readonly ToolTip _valueToolTip = new ToolTip();
         private bool _dragging;
 
@@ -2579,6 +2590,13 @@ namespace DevExpress.XtraEditors.Registrator
 
 namespace DevExpress.XtraEditors.ViewInfo
 {
+    /// <summary>The layout of a checked list: the height of one item.</summary>
+    public class CheckedListBoxViewInfo : BaseEditViewInfo
+    {
+        public CheckedListBoxViewInfo(int itemHeight) : base(null) { ItemHeight = itemHeight; }
+        public int ItemHeight { get; private set; }
+    }
+
     /// <summary>The layout of an editor for drawing: its settings, bounds and state.</summary>
     public class BaseEditViewInfo
     {
@@ -3040,4 +3058,10 @@ namespace DevExpress.XtraEditors
             Invalidate();
         }
     }
+}
+
+namespace DevExpress.XtraEditors
+{
+    /// <summary>A rich text editor; edits its value as plain text.</summary>
+    public class RichTextEdit : BaseEdit { }
 }

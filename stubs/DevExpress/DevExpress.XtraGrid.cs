@@ -2741,9 +2741,9 @@ namespace DevExpress.XtraGrid.Views.Base
             WriteValue(element, "Tag", condition.Tag);
             AppearanceObject appearance = condition.Appearance;
             if (appearance.Options.UseBackColor || appearance.BackColor != Color.Empty)
-                element.SetAttribute("BackColor", appearance.BackColor.ToArgb().ToString(CultureInfo.InvariantCulture));
+                element.SetAttribute("BackColor", ColorText(appearance.BackColor));
             if (appearance.Options.UseForeColor || appearance.ForeColor != Color.Empty)
-                element.SetAttribute("ForeColor", appearance.ForeColor.ToArgb().ToString(CultureInfo.InvariantCulture));
+                element.SetAttribute("ForeColor", ColorText(appearance.ForeColor));
             if (appearance.Options.UseFont && appearance.Font != null)
                 element.SetAttribute("Font", new FontConverter().ConvertToInvariantString(appearance.Font));
             return element;
@@ -2768,12 +2768,12 @@ namespace DevExpress.XtraGrid.Views.Base
             condition.Tag = ReadValue(element, "Tag");
             if (element.HasAttribute("BackColor"))
             {
-                condition.Appearance.BackColor = Color.FromArgb(int.Parse(element.GetAttribute("BackColor"), CultureInfo.InvariantCulture));
+                condition.Appearance.BackColor = ReadColor(element.GetAttribute("BackColor"));
                 condition.Appearance.Options.UseBackColor = true;
             }
             if (element.HasAttribute("ForeColor"))
             {
-                condition.Appearance.ForeColor = Color.FromArgb(int.Parse(element.GetAttribute("ForeColor"), CultureInfo.InvariantCulture));
+                condition.Appearance.ForeColor = ReadColor(element.GetAttribute("ForeColor"));
                 condition.Appearance.Options.UseForeColor = true;
             }
             if (element.HasAttribute("Font"))
@@ -2782,6 +2782,18 @@ namespace DevExpress.XtraGrid.Views.Base
                 condition.Appearance.Options.UseFont = true;
             }
             return condition;
+        }
+
+        // A named colour is written by its name, any other as its ARGB value.
+        private static string ColorText(Color color)
+        {
+            return color.IsNamedColor ? color.Name : color.ToArgb().ToString(CultureInfo.InvariantCulture);
+        }
+
+        private static Color ReadColor(string text)
+        {
+            int argb;
+            return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out argb) ? Color.FromArgb(argb) : Color.FromName(text);
         }
 
         // A value is written with its type, so numbers, dates, booleans, strings and enums come back as they were.

@@ -14,6 +14,7 @@ namespace DevExpress.XtraPrinting.Localization
     public class PreviewLocalizer : DevExpress.Utils.Localization.XtraLocalizer<PreviewStringId>
     {
         private static PreviewLocalizer _active = new PreviewLocalizer();
+        public static string GetString(PreviewStringId id) { return Active.GetLocalizedString(id); }
         public static PreviewLocalizer Active { get { return _active; } set { _active = value ?? new PreviewLocalizer(); } }
     }
 }

@@ -365,7 +365,7 @@ namespace DevExpress.XtraScheduler
             set
             {
                 _filter = value;
-                _storage.OnAppointmentsChanged(_items);
+                _storage.OnAppointmentsReloaded();
             }
         }
 
@@ -382,7 +382,7 @@ namespace DevExpress.XtraScheduler
                         _items.Add(CreateAppointment(row));
                 }
             }
-            _storage.OnAppointmentsChanged(_items);
+            _storage.OnAppointmentsReloaded();
         }
 
         private Appointment CreateAppointment(object row)
@@ -541,7 +541,10 @@ namespace DevExpress.XtraScheduler
             get { return _resources; }
         }
 
+        /// <summary>Raised when appointments were changed (edited); loading them from the data source is no change.</summary>
         public event PersistentObjectsEventHandler AppointmentsChanged;
+
+        internal event EventHandler Reloaded;
 
         /// <summary>The resource with the id; with no resources, a resource standing for "any".</summary>
         public Resource CreateResource(object resourceId)
@@ -550,7 +553,14 @@ namespace DevExpress.XtraScheduler
             return resource ?? new Resource(resourceId, string.Empty);
         }
 
-        internal void OnAppointmentsChanged(IList appointments)
+        internal void OnAppointmentsReloaded()
+        {
+            if (Reloaded != null)
+                Reloaded(this, EventArgs.Empty);
+        }
+
+        /// <summary>Reports appointments as changed.</summary>
+        public void RaiseAppointmentsChanged(IList appointments)
         {
             if (AppointmentsChanged != null)
                 AppointmentsChanged(this, new PersistentObjectsEventArgs(appointments));
@@ -1150,10 +1160,10 @@ namespace DevExpress.XtraScheduler
             get { return SchedulerViewType.Week; }
         }
 
+        /// <summary>Seven days from the start date.</summary>
         protected override IEnumerable<DateTime> GetVisibleDays(DateTime start)
         {
-            DateTime first = DateTimeHelper.GetStartOfWeek(start, CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek);
-            return Enumerable.Range(0, 7).Select(i => first.AddDays(i));
+            return Enumerable.Range(0, 7).Select(i => start.Date.AddDays(i));
         }
     }
 
@@ -1342,15 +1352,15 @@ namespace DevExpress.XtraScheduler
             set
             {
                 if (_storage != null)
-                    _storage.AppointmentsChanged -= Storage_AppointmentsChanged;
+                    _storage.Reloaded -= Storage_Reloaded;
                 _storage = value;
                 if (_storage != null)
-                    _storage.AppointmentsChanged += Storage_AppointmentsChanged;
+                    _storage.Reloaded += Storage_Reloaded;
                 Invalidate();
             }
         }
 
-        private void Storage_AppointmentsChanged(object sender, PersistentObjectsEventArgs e)
+        private void Storage_Reloaded(object sender, EventArgs e)
         {
             _selectedAppointments.RemoveAll(a => !_storage.Appointments.Items.Contains(a) || !_storage.Appointments.IsVisible(a));
             Invalidate();

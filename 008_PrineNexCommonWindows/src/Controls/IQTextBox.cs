@@ -124,6 +124,82 @@ namespace PrineNex.Common.Windows.Controls
             }
         }
 
+        /// <summary>
+        /// Gets or sets the grey hint shown in the empty box while it has no focus.
+        /// </summary>
+        [DefaultValue(null)]
+        public string HintText
+        {
+            get { return _hintText; }
+            set
+            {
+                if (_hintMode)
+                {
+                    HideHint();
+                }
+                _hintText = value;
+                if (!MaskBox.Focused && string.IsNullOrEmpty(Text))
+                {
+                    ShowHint();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets whether the box shows the hint (its text is then the hint, not a value).
+        /// </summary>
+        [Browsable(false)]
+        public bool HintMode
+        {
+            get { return _hintMode; }
+        }
+
+        private string _hintText;
+        private bool _hintMode;
+        private Color _hintSavedForeColor;
+
+        private void ShowHint()
+        {
+            if (_hintMode || string.IsNullOrEmpty(_hintText))
+            {
+                return;
+            }
+            if (!_hintEventsHooked)
+            {
+                MaskBox.Enter += (s, e) => HideHint();
+                MaskBox.Leave += (s, e) => { if (string.IsNullOrEmpty(Text)) ShowHint(); };
+                _hintEventsHooked = true;
+            }
+            _hintMode = true;
+            _hintSavedForeColor = MaskBox.ForeColor;
+            MaskBox.ForeColor = SystemColors.GrayText;
+            Text = _hintText;
+        }
+
+        private bool _hintEventsHooked;
+
+        protected override void OnTextChanged(EventArgs e)
+        {
+            // text set while the hint shows replaces the hint
+            if (_hintMode && Text != _hintText)
+            {
+                _hintMode = false;
+                MaskBox.ForeColor = _hintSavedForeColor;
+            }
+            base.OnTextChanged(e);
+        }
+
+        private void HideHint()
+        {
+            if (!_hintMode)
+            {
+                return;
+            }
+            _hintMode = false;
+            MaskBox.ForeColor = _hintSavedForeColor;
+            Text = string.Empty;
+        }
+
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);

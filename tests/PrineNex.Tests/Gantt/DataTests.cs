@@ -102,5 +102,31 @@ namespace PrineNex.Tests.Gantt
             Assert.Equal(new DateTime(2024, 1, 10), release.EndTime);
             Assert.False(undo.CanUndo);
         }
+
+        // The model's Changing events may cancel a change or replace its value, for property
+        // changes and for additions alike; an item made by another model is refused.
+        [Fact]
+        public void ChangingHandlersCancelOrReplaceAndForeignItemsAreRefused()
+        {
+            SimpleGanttModel model = new SimpleGanttModel();
+            IResource ann = model.NewResource();
+            model.Resources.Add(ann);
+            model.ResourcesChanging += (s, e) =>
+            {
+                if (e.Property == "Name")
+                    e.Value = ((string)e.Value).Trim();
+                e.Cancel = e.Property == "MaxUnits" || e.Action == ResourcesAction.Add;
+            };
+            ann.Name = " Ann ";
+            ann.MaxUnits = 2f;
+            model.Resources.Add(model.NewResource());
+            Assert.Equal("Ann", ann.Name);
+            Assert.Equal(1f, ann.MaxUnits);
+            Assert.Single(model.Resources);
+
+            IActivity foreign = new SimpleGanttModel().NewActivity();
+            Assert.Throws<ArgumentException>(() => model.Activities.Add(foreign));
+            Assert.Throws<ArgumentException>(() => model.Constraints.Add(new SimpleGanttModel().NewConstraint(foreign, new SimpleGanttModel().NewActivity(), ConstraintType.EndToStart)));
+        }
     }
 }

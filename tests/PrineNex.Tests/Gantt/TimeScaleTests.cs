@@ -10,6 +10,28 @@ namespace PrineNex.Tests.Gantt
     [Collection("Gantt WinForms")]
     public class TimeScaleTests
     {
+        private static List<DateTime> Samples(DateTime start, DateTime end, TimeUnit unit, int steps, DateTime reference)
+        {
+            DefaultTimeSampler sampler = new DefaultTimeSampler(start, end, unit, steps) { ReferenceDate = reference };
+            List<DateTime> samples = new List<DateTime>();
+            foreach (DateTime t in sampler)
+                samples.Add(t);
+            return samples;
+        }
+
+        // Job 5: half months start on the 1st and the 16th; half-hour pairs of quarter hours are
+        // counted from the reference time.
+        [Fact]
+        public void HalfMonthAndQuarterHourStepOnTheirBoundaries()
+        {
+            Assert.Equal(new[] { new DateTime(2024, 1, 16), new DateTime(2024, 2, 1), new DateTime(2024, 2, 16) },
+                Samples(new DateTime(2024, 1, 10), new DateTime(2024, 2, 20), TimeUnit.HalfMonth, 1, DateTime.MinValue));
+            DateTime day = new DateTime(2024, 1, 8);
+            Assert.Equal(new[] { day.AddMinutes(45), day.AddMinutes(75) },
+                Samples(day.AddMinutes(20), day.AddMinutes(90), TimeUnit.QuarterHour, 2, day.AddMinutes(15)));
+            Assert.Equal(new DateTime(2024, 3, 2, 6, 0, 0), TimeUtil.AddTimeUnit(new DateTime(2024, 2, 17, 6, 0, 0), TimeUnit.HalfMonth, 1));
+        }
+
         // Job 5: the time scale samples time in its units and zooms; the time scroll bar scrolls
         // the chart to the time of its value.
         [Fact]

@@ -92,6 +92,38 @@ namespace PrineNex.Tests.WebSqlClient
         public DbSet<EfItem> Items { get; set; }
     }
 
+    public class EfRunner : MarshalByRefObject
+    {
+        public int[] SaveTwoAndFindEight(string connectionString)
+        {
+            WebSqlProviderServicesConfiguration configuration = new FactoryWebSqlConfiguration();
+            DbConfiguration.SetConfiguration(configuration);
+
+            using (IQDbConnection connection = new IQDbConnection { ConnectionString = connectionString })
+            {
+                connection.Open();
+                DbModelBuilder builder = new DbModelBuilder();
+                builder.Entity<EfItem>().ToTable("ef_items", WebSqlServerFixture.Database)
+                    .Property(i => i.Id).HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.None);
+                DbCompiledModel model = builder.Build(new DbProviderInfo(configuration.InvariantName, "2008")).Compile();
+
+                int saved;
+                using (EfItemContext context = new EfItemContext(connection, model))
+                {
+                    context.Items.Add(new EfItem { Id = 7, Name = "seven" });
+                    context.Items.Add(new EfItem { Id = 8, Name = "eight" });
+                    saved = context.SaveChanges();
+                }
+
+                using (EfItemContext context = new EfItemContext(connection, model))
+                {
+                    string name = "eight";
+                    return new[] { saved, context.Items.Where(i => i.Name == name).ToList().Single().Id };
+                }
+            }
+        }
+    }
+
     /// <summary>
     /// The web SQL client against the stand-in of its server. One class, so the tests run one at a
     /// time: the client's retry state is shared by the whole process.
@@ -281,36 +313,28 @@ namespace PrineNex.Tests.WebSqlClient
                 AppDomain.CurrentDomain.SetData("connection", factory.CreateConnection().GetType().FullName);
         }
 
+        // Entity Framework takes one configuration per AppDomain, fixed by the first context
+        // anywhere in it: the provider's is set in a domain of its own, as at a program's start.
         [Fact]
         public void EntityFrameworkSendsItsSqlThroughTheChannel()
         {
-            WebSqlProviderServicesConfiguration configuration = new FactoryWebSqlConfiguration();
-            DbConfiguration.SetConfiguration(configuration);
-
             using (IQDbConnection connection = this._fixture.Open())
             {
                 Command(connection, "DROP TABLE IF EXISTS ef_items").ExecuteNonQuery();
                 Command(connection, "CREATE TABLE ef_items (Id INT PRIMARY KEY, Name VARCHAR(50))").ExecuteNonQuery();
+            }
 
-                DbModelBuilder builder = new DbModelBuilder();
-                builder.Entity<EfItem>().ToTable("ef_items", WebSqlServerFixture.Database)
-                    .Property(i => i.Id).HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.None);
-                DbCompiledModel model = builder.Build(new DbProviderInfo(configuration.InvariantName, "2008")).Compile();
-
-                using (EfItemContext context = new EfItemContext(connection, model))
-                {
-                    context.Items.Add(new EfItem { Id = 7, Name = "seven" });
-                    context.Items.Add(new EfItem { Id = 8, Name = "eight" });
-                    Assert.Equal(2, context.SaveChanges());
-                }
-                Assert.Equal("Commit", this._fixture.Server.Actions.Last());
-
-                using (EfItemContext context = new EfItemContext(connection, model))
-                {
-                    string name = "eight";
-                    EfItem item = context.Items.Where(i => i.Name == name).ToList().Single();
-                    Assert.Equal(8, item.Id);
-                }
+            AppDomain domain = AppDomain.CreateDomain("ef", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                EfRunner runner = (EfRunner)domain.CreateInstanceAndUnwrap(typeof(EfRunner).Assembly.FullName, typeof(EfRunner).FullName);
+                int[] savedAndFound = runner.SaveTwoAndFindEight(this._fixture.Server.ConnectionString("prinenex", "prinenex"));
+                Assert.Equal(new[] { 2, 8 }, savedAndFound);
+                Assert.Contains("Commit", this._fixture.Server.Actions);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
             }
         }
 

@@ -32,13 +32,13 @@ namespace PrineNex.Tests.WindowsGantt
                 DateTime evening = new DateTime(2024, 1, 12, 18, 30, 0);
                 Assert.Equal(evening.AddMinutes(30), iterator.GetNextTime(evening));
 
+                // Near the top of the bar, above the progress bar drawn in its middle.
                 RectangleF bar = sheet.GetActivityBounds(GanttSample.Find(model, "Build"));
-                int y = (int)(bar.Top + bar.Height / 2);
+                int y = (int)bar.Top + 1;
                 Func<int, DateTime> next = x =>
                 {
                     GanttSample.Mouse(sheet, "OnMouseDown", x, y);
                     DateTime time = iterator.GetNextTime(evening);
-                    Console.WriteLine("DBG " + x + " " + sheet.InteractiveBarStyleInfo.Type + " " + sheet.InteractiveActivity + " " + bar);
                     GanttSample.Mouse(sheet, "OnMouseUp", x, y);
                     return time;
                 };

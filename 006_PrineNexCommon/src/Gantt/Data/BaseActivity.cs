@@ -11,11 +11,8 @@ namespace PrineNex.Common.Gantt.Data
 	/// is raised through the model as ActivitiesChanging (which may cancel it) then
 	/// ActivitiesChanged. A summary activity spans the time of its children.
 	/// </summary>
-	public abstract class BaseActivity : IActivity, ICustomTypeDescriptor
+	public abstract class BaseActivity : BaseGanttTreeItem<IActivity, ActivitiesChangeEventArgs>, IActivity
 	{
-		private BaseGanttModel _model;
-		private bool _inModel;
-		private BaseActivity _parent;
 		private string _id;
 		private string _name;
 		private string _info;
@@ -32,32 +29,11 @@ namespace PrineNex.Common.Gantt.Data
 		/// <summary>
 		/// Creates an activity of the given model, starting today with a duration of one day.
 		/// </summary>
-		protected BaseActivity(BaseGanttModel model)
+		protected BaseActivity(BaseGanttModel model) : base(model, GanttItemKinds.Activities)
 		{
-			_model = model;
 			_start = DateTime.Today;
 			_end = _start.AddDays(1);
 			_children = new BaseActivityCollection(this);
-		}
-
-		internal BaseGanttModel Model
-		{
-			get { return _model; }
-		}
-
-		internal void SetModelInternal(BaseGanttModel model)
-		{
-			_model = model;
-		}
-
-		internal void SetInModel(bool inModel)
-		{
-			_inModel = inModel;
-		}
-
-		internal void SetParent(BaseActivity parent)
-		{
-			_parent = parent;
 		}
 
 		/// <summary>
@@ -68,24 +44,9 @@ namespace PrineNex.Common.Gantt.Data
 			UpdateSummaryTimeInterval();
 		}
 
-		/// <summary>
-		/// Gets the model of the activity.
-		/// </summary>
-		[Browsable(false)]
-		[GanttProperty(false)]
-		public IGanttModel GanttModel
+		internal override void OnChildrenChanged()
 		{
-			get { return _model; }
-		}
-
-		/// <summary>
-		/// Gets whether the activity has been added to its model.
-		/// </summary>
-		[Browsable(false)]
-		[GanttProperty(false)]
-		public bool IsInModel
-		{
-			get { return _inModel; }
+			OnActivityCollectionChanged();
 		}
 
 		/// <summary>
@@ -95,7 +56,7 @@ namespace PrineNex.Common.Gantt.Data
 		[GanttProperty(false)]
 		public IActivity Parent
 		{
-			get { return _parent; }
+			get { return ParentItem as IActivity; }
 		}
 
 		/// <summary>
@@ -106,17 +67,7 @@ namespace PrineNex.Common.Gantt.Data
 		public string ID
 		{
 			get { return _id; }
-			set
-			{
-				if (_id == value)
-					return;
-				ActivitiesChangeEventArgs e = new ActivitiesChangeEventArgs(this, "ID", value, _id);
-				OnActivityChanging(e);
-				if (e.Cancel)
-					return;
-				_id = (string)e.Value;
-				OnActivityChanged(e);
-			}
+			set { SetProperty(ref _id, value, "ID"); }
 		}
 
 		/// <summary>
@@ -126,17 +77,7 @@ namespace PrineNex.Common.Gantt.Data
 		public virtual string Name
 		{
 			get { return _name; }
-			set
-			{
-				if (_name == value)
-					return;
-				ActivitiesChangeEventArgs e = new ActivitiesChangeEventArgs(this, "Name", value, _name);
-				OnActivityChanging(e);
-				if (e.Cancel)
-					return;
-				_name = (string)e.Value;
-				OnActivityChanged(e);
-			}
+			set { SetProperty(ref _name, value, "Name"); }
 		}
 
 		/// <summary>
@@ -146,17 +87,7 @@ namespace PrineNex.Common.Gantt.Data
 		public string Info
 		{
 			get { return _info; }
-			set
-			{
-				if (_info == value)
-					return;
-				ActivitiesChangeEventArgs e = new ActivitiesChangeEventArgs(this, "Info", value, _info);
-				OnActivityChanging(e);
-				if (e.Cancel)
-					return;
-				_info = (string)e.Value;
-				OnActivityChanged(e);
-			}
+			set { SetProperty(ref _info, value, "Info"); }
 		}
 
 		/// <summary>
@@ -175,17 +106,7 @@ namespace PrineNex.Common.Gantt.Data
 		public virtual bool Milestone
 		{
 			get { return _milestone; }
-			set
-			{
-				if (_milestone == value)
-					return;
-				ActivitiesChangeEventArgs e = new ActivitiesChangeEventArgs(this, "Milestone", value, _milestone);
-				OnActivityChanging(e);
-				if (e.Cancel)
-					return;
-				_milestone = (bool)e.Value;
-				OnActivityChanged(e);
-			}
+			set { SetProperty(ref _milestone, value, "Milestone"); }
 		}
 
 		/// <summary>
@@ -298,8 +219,9 @@ namespace PrineNex.Common.Gantt.Data
 			_end = end;
 			OnActivityChanged(e);
 			OnTimeIntervalChanged();
-			if (_parent != null)
-				_parent.UpdateSummaryTimeInterval();
+			BaseActivity parent = ParentItem as BaseActivity;
+			if (parent != null)
+				parent.UpdateSummaryTimeInterval();
 			return true;
 		}
 
@@ -346,14 +268,7 @@ namespace PrineNex.Common.Gantt.Data
 			{
 				if (value < 0f || value > 1f)
 					throw new ArgumentOutOfRangeException("value", "WorkComplete must be between 0 and 1.");
-				if (_workComplete == value)
-					return;
-				ActivitiesChangeEventArgs e = new ActivitiesChangeEventArgs(this, "WorkComplete", value, _workComplete);
-				OnActivityChanging(e);
-				if (e.Cancel)
-					return;
-				_workComplete = (float)e.Value;
-				OnActivityChanged(e);
+				SetProperty(ref _workComplete, value, "WorkComplete");
 			}
 		}
 
@@ -402,8 +317,7 @@ namespace PrineNex.Common.Gantt.Data
 		/// </summary>
 		protected void OnActivityChanging(ActivitiesChangeEventArgs e)
 		{
-			if (_inModel)
-				_model.OnActivitiesChanging(e);
+			RaiseChanging(e);
 		}
 
 		/// <summary>
@@ -411,77 +325,12 @@ namespace PrineNex.Common.Gantt.Data
 		/// </summary>
 		protected void OnActivityChanged(ActivitiesChangeEventArgs e)
 		{
-			if (_inModel)
-				_model.OnActivitiesChanged(e);
+			RaiseChanged(e);
 		}
 
 		public override string ToString()
 		{
 			return _name != null ? _name : (_id != null ? _id : base.ToString());
 		}
-
-		#region ICustomTypeDescriptor: the properties include the custom properties of the model
-
-		AttributeCollection ICustomTypeDescriptor.GetAttributes()
-		{
-			return TypeDescriptor.GetAttributes(this, true);
-		}
-
-		string ICustomTypeDescriptor.GetClassName()
-		{
-			return TypeDescriptor.GetClassName(this, true);
-		}
-
-		string ICustomTypeDescriptor.GetComponentName()
-		{
-			return TypeDescriptor.GetComponentName(this, true);
-		}
-
-		TypeConverter ICustomTypeDescriptor.GetConverter()
-		{
-			return TypeDescriptor.GetConverter(this, true);
-		}
-
-		EventDescriptor ICustomTypeDescriptor.GetDefaultEvent()
-		{
-			return TypeDescriptor.GetDefaultEvent(this, true);
-		}
-
-		PropertyDescriptor ICustomTypeDescriptor.GetDefaultProperty()
-		{
-			return TypeDescriptor.GetDefaultProperty(this, true);
-		}
-
-		object ICustomTypeDescriptor.GetEditor(Type editorBaseType)
-		{
-			return TypeDescriptor.GetEditor(this, editorBaseType, true);
-		}
-
-		EventDescriptorCollection ICustomTypeDescriptor.GetEvents()
-		{
-			return TypeDescriptor.GetEvents(this, true);
-		}
-
-		EventDescriptorCollection ICustomTypeDescriptor.GetEvents(Attribute[] attributes)
-		{
-			return TypeDescriptor.GetEvents(this, attributes, true);
-		}
-
-		PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties()
-		{
-			return GanttDescriptor.GetProperties(this, typeof(IActivity), _model, null);
-		}
-
-		PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties(Attribute[] attributes)
-		{
-			return GanttDescriptor.GetProperties(this, typeof(IActivity), _model, attributes);
-		}
-
-		object ICustomTypeDescriptor.GetPropertyOwner(PropertyDescriptor pd)
-		{
-			return this;
-		}
-
-		#endregion
 	}
 }

@@ -1,6 +1,3 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 
@@ -10,9 +7,8 @@ namespace PrineNex.Common.Gantt.Data
 	/// The reservations of one activity (or of one resource). Read-only for users: the model
 	/// keeps it up to date as reservations are added to or removed from the model.
 	/// </summary>
-	public class BaseReadOnlyReservationCollection : ICollection, IEnumerable<IReservation>
+	public class BaseReadOnlyReservationCollection : BaseReadOnlyItemCollection<IReservation>
 	{
-		private readonly List<IReservation> _list = new List<IReservation>();
 		private readonly bool _ofActivity;
 
 		/// <summary>
@@ -26,45 +22,12 @@ namespace PrineNex.Common.Gantt.Data
 
 		internal void OnReservationAdded(IReservation reservation)
 		{
-			_list.Add(reservation);
+			AddItem(reservation);
 		}
 
 		internal void OnReservationRemoved(IReservation reservation)
 		{
-			_list.Remove(reservation);
-		}
-
-		/// <summary>
-		/// Gets the reservation at the given index.
-		/// </summary>
-		public IReservation this[int index]
-		{
-			get { return _list[index]; }
-		}
-
-		public int Count
-		{
-			get { return _list.Count; }
-		}
-
-		public bool Contains(IReservation reservation)
-		{
-			return _list.Contains(reservation);
-		}
-
-		public void CopyTo(Array array, int index)
-		{
-			((ICollection)_list).CopyTo(array, index);
-		}
-
-		public bool IsSynchronized
-		{
-			get { return false; }
-		}
-
-		public object SyncRoot
-		{
-			get { return this; }
+			RemoveItem(reservation);
 		}
 
 		/// <summary>
@@ -75,7 +38,7 @@ namespace PrineNex.Common.Gantt.Data
 		public override string ToString()
 		{
 			StringBuilder text = new StringBuilder();
-			foreach (IReservation reservation in _list)
+			foreach (IReservation reservation in this)
 			{
 				object other = _ofActivity ? (object)reservation.Resource : reservation.Activity;
 				if (other == null)
@@ -87,16 +50,6 @@ namespace PrineNex.Common.Gantt.Data
 					text.Append(" [").Append((reservation.Units * 100f).ToString("0.##", CultureInfo.CurrentCulture)).Append("%]");
 			}
 			return text.ToString();
-		}
-
-		public IEnumerator<IReservation> GetEnumerator()
-		{
-			return _list.GetEnumerator();
-		}
-
-		IEnumerator IEnumerable.GetEnumerator()
-		{
-			return _list.GetEnumerator();
 		}
 	}
 }

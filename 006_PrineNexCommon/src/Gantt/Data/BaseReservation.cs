@@ -10,10 +10,8 @@ namespace PrineNex.Common.Gantt.Data
 	/// reservations. Every property change is raised through the model as ReservationsChanging
 	/// (which may cancel it) then ReservationsChanged.
 	/// </summary>
-	public abstract class BaseReservation : IReservation, ICustomTypeDescriptor
+	public abstract class BaseReservation : BaseGanttItem<IReservation, ReservationsChangeEventArgs>, IReservation
 	{
-		private BaseGanttModel _model;
-		private bool _inModel;
 		private readonly IActivity _activity;
 		private IResource _resource;
 		private string _info;
@@ -23,42 +21,12 @@ namespace PrineNex.Common.Gantt.Data
 		/// Creates a reservation of the given model, of a resource by an activity.
 		/// </summary>
 		protected BaseReservation(BaseGanttModel model, IActivity activity, IResource resource)
+			: base(model, GanttItemKinds.Reservations)
 		{
 			if (activity == null)
 				throw new ArgumentNullException("activity");
-			_model = model;
 			_activity = activity;
 			_resource = resource;
-		}
-
-		internal void SetModelInternal(BaseGanttModel model)
-		{
-			_model = model;
-		}
-
-		internal void SetInModel(bool inModel)
-		{
-			_inModel = inModel;
-		}
-
-		/// <summary>
-		/// Gets the model of the reservation.
-		/// </summary>
-		[Browsable(false)]
-		[GanttProperty(false)]
-		public IGanttModel GanttModel
-		{
-			get { return _model; }
-		}
-
-		/// <summary>
-		/// Gets whether the reservation has been added to its model.
-		/// </summary>
-		[Browsable(false)]
-		[GanttProperty(false)]
-		public bool IsInModel
-		{
-			get { return _inModel; }
 		}
 
 		/// <summary>
@@ -77,17 +45,7 @@ namespace PrineNex.Common.Gantt.Data
 		public IResource Resource
 		{
 			get { return _resource; }
-			set
-			{
-				if (_resource == value)
-					return;
-				ReservationsChangeEventArgs e = new ReservationsChangeEventArgs(this, "Resource", value, _resource);
-				OnReservationChanging(e);
-				if (e.Cancel)
-					return;
-				_resource = (IResource)e.Value;
-				OnReservationChanged(e);
-			}
+			set { SetProperty(ref _resource, value, "Resource"); }
 		}
 
 		/// <summary>
@@ -97,17 +55,7 @@ namespace PrineNex.Common.Gantt.Data
 		public string Info
 		{
 			get { return _info; }
-			set
-			{
-				if (_info == value)
-					return;
-				ReservationsChangeEventArgs e = new ReservationsChangeEventArgs(this, "Info", value, _info);
-				OnReservationChanging(e);
-				if (e.Cancel)
-					return;
-				_info = (string)e.Value;
-				OnReservationChanged(e);
-			}
+			set { SetProperty(ref _info, value, "Info"); }
 		}
 
 		/// <summary>
@@ -122,14 +70,7 @@ namespace PrineNex.Common.Gantt.Data
 			{
 				if (value < 0f)
 					throw new ArgumentOutOfRangeException("value", "Units must not be negative.");
-				if (_units == value)
-					return;
-				ReservationsChangeEventArgs e = new ReservationsChangeEventArgs(this, "Units", value, _units);
-				OnReservationChanging(e);
-				if (e.Cancel)
-					return;
-				_units = (float)e.Value;
-				OnReservationChanged(e);
+				SetProperty(ref _units, value, "Units");
 			}
 		}
 
@@ -138,8 +79,7 @@ namespace PrineNex.Common.Gantt.Data
 		/// </summary>
 		protected void OnReservationChanging(ReservationsChangeEventArgs e)
 		{
-			if (_inModel)
-				_model.OnReservationsChanging(e);
+			RaiseChanging(e);
 		}
 
 		/// <summary>
@@ -147,77 +87,12 @@ namespace PrineNex.Common.Gantt.Data
 		/// </summary>
 		protected void OnReservationChanged(ReservationsChangeEventArgs e)
 		{
-			if (_inModel)
-				_model.OnReservationsChanged(e);
+			RaiseChanged(e);
 		}
 
 		public override string ToString()
 		{
 			return _activity + " / " + _resource;
 		}
-
-		#region ICustomTypeDescriptor: the properties include the custom properties of the model
-
-		AttributeCollection ICustomTypeDescriptor.GetAttributes()
-		{
-			return TypeDescriptor.GetAttributes(this, true);
-		}
-
-		string ICustomTypeDescriptor.GetClassName()
-		{
-			return TypeDescriptor.GetClassName(this, true);
-		}
-
-		string ICustomTypeDescriptor.GetComponentName()
-		{
-			return TypeDescriptor.GetComponentName(this, true);
-		}
-
-		TypeConverter ICustomTypeDescriptor.GetConverter()
-		{
-			return TypeDescriptor.GetConverter(this, true);
-		}
-
-		EventDescriptor ICustomTypeDescriptor.GetDefaultEvent()
-		{
-			return TypeDescriptor.GetDefaultEvent(this, true);
-		}
-
-		PropertyDescriptor ICustomTypeDescriptor.GetDefaultProperty()
-		{
-			return TypeDescriptor.GetDefaultProperty(this, true);
-		}
-
-		object ICustomTypeDescriptor.GetEditor(Type editorBaseType)
-		{
-			return TypeDescriptor.GetEditor(this, editorBaseType, true);
-		}
-
-		EventDescriptorCollection ICustomTypeDescriptor.GetEvents()
-		{
-			return TypeDescriptor.GetEvents(this, true);
-		}
-
-		EventDescriptorCollection ICustomTypeDescriptor.GetEvents(Attribute[] attributes)
-		{
-			return TypeDescriptor.GetEvents(this, attributes, true);
-		}
-
-		PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties()
-		{
-			return GanttDescriptor.GetProperties(this, typeof(IReservation), _model, null);
-		}
-
-		PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties(Attribute[] attributes)
-		{
-			return GanttDescriptor.GetProperties(this, typeof(IReservation), _model, attributes);
-		}
-
-		object ICustomTypeDescriptor.GetPropertyOwner(PropertyDescriptor pd)
-		{
-			return this;
-		}
-
-		#endregion
 	}
 }

@@ -11,11 +11,8 @@ namespace PrineNex.Common.Gantt.Data
 	/// is raised through the model as ResourcesChanging (which may cancel it) then
 	/// ResourcesChanged.
 	/// </summary>
-	public abstract class BaseResource : IResource, ICustomTypeDescriptor
+	public abstract class BaseResource : BaseGanttTreeItem<IResource, ResourcesChangeEventArgs>, IResource
 	{
-		private BaseGanttModel _model;
-		private bool _inModel;
-		private BaseResource _parent;
 		private string _id;
 		private string _name;
 		private string _info;
@@ -26,50 +23,9 @@ namespace PrineNex.Common.Gantt.Data
 		/// <summary>
 		/// Creates a resource of the given model, with a capacity of one unit.
 		/// </summary>
-		protected BaseResource(BaseGanttModel model)
+		protected BaseResource(BaseGanttModel model) : base(model, GanttItemKinds.Resources)
 		{
-			_model = model;
 			_children = new BaseResourceCollection(this);
-		}
-
-		internal BaseGanttModel Model
-		{
-			get { return _model; }
-		}
-
-		internal void SetModelInternal(BaseGanttModel model)
-		{
-			_model = model;
-		}
-
-		internal void SetInModel(bool inModel)
-		{
-			_inModel = inModel;
-		}
-
-		internal void SetParent(BaseResource parent)
-		{
-			_parent = parent;
-		}
-
-		/// <summary>
-		/// Gets the model of the resource.
-		/// </summary>
-		[Browsable(false)]
-		[GanttProperty(false)]
-		public IGanttModel GanttModel
-		{
-			get { return _model; }
-		}
-
-		/// <summary>
-		/// Gets whether the resource has been added to its model.
-		/// </summary>
-		[Browsable(false)]
-		[GanttProperty(false)]
-		public bool IsInModel
-		{
-			get { return _inModel; }
 		}
 
 		/// <summary>
@@ -79,7 +35,7 @@ namespace PrineNex.Common.Gantt.Data
 		[GanttProperty(false)]
 		public IResource Parent
 		{
-			get { return _parent; }
+			get { return ParentItem as IResource; }
 		}
 
 		/// <summary>
@@ -90,17 +46,7 @@ namespace PrineNex.Common.Gantt.Data
 		public string ID
 		{
 			get { return _id; }
-			set
-			{
-				if (_id == value)
-					return;
-				ResourcesChangeEventArgs e = new ResourcesChangeEventArgs(this, "ID", value, _id);
-				OnResourceChanging(e);
-				if (e.Cancel)
-					return;
-				_id = (string)e.Value;
-				OnResourceChanged(e);
-			}
+			set { SetProperty(ref _id, value, "ID"); }
 		}
 
 		/// <summary>
@@ -110,17 +56,7 @@ namespace PrineNex.Common.Gantt.Data
 		public virtual string Name
 		{
 			get { return _name; }
-			set
-			{
-				if (_name == value)
-					return;
-				ResourcesChangeEventArgs e = new ResourcesChangeEventArgs(this, "Name", value, _name);
-				OnResourceChanging(e);
-				if (e.Cancel)
-					return;
-				_name = (string)e.Value;
-				OnResourceChanged(e);
-			}
+			set { SetProperty(ref _name, value, "Name"); }
 		}
 
 		/// <summary>
@@ -130,17 +66,7 @@ namespace PrineNex.Common.Gantt.Data
 		public string Info
 		{
 			get { return _info; }
-			set
-			{
-				if (_info == value)
-					return;
-				ResourcesChangeEventArgs e = new ResourcesChangeEventArgs(this, "Info", value, _info);
-				OnResourceChanging(e);
-				if (e.Cancel)
-					return;
-				_info = (string)e.Value;
-				OnResourceChanged(e);
-			}
+			set { SetProperty(ref _info, value, "Info"); }
 		}
 
 		/// <summary>
@@ -155,14 +81,7 @@ namespace PrineNex.Common.Gantt.Data
 			{
 				if (value < 0f)
 					throw new ArgumentOutOfRangeException("value", "MaxUnits must not be negative.");
-				if (_maxUnits == value)
-					return;
-				ResourcesChangeEventArgs e = new ResourcesChangeEventArgs(this, "MaxUnits", value, _maxUnits);
-				OnResourceChanging(e);
-				if (e.Cancel)
-					return;
-				_maxUnits = (float)e.Value;
-				OnResourceChanged(e);
+				SetProperty(ref _maxUnits, value, "MaxUnits");
 			}
 		}
 
@@ -205,8 +124,7 @@ namespace PrineNex.Common.Gantt.Data
 		/// </summary>
 		protected void OnResourceChanging(ResourcesChangeEventArgs e)
 		{
-			if (_inModel)
-				_model.OnResourcesChanging(e);
+			RaiseChanging(e);
 		}
 
 		/// <summary>
@@ -214,77 +132,12 @@ namespace PrineNex.Common.Gantt.Data
 		/// </summary>
 		protected void OnResourceChanged(ResourcesChangeEventArgs e)
 		{
-			if (_inModel)
-				_model.OnResourcesChanged(e);
+			RaiseChanged(e);
 		}
 
 		public override string ToString()
 		{
 			return _name != null ? _name : (_id != null ? _id : base.ToString());
 		}
-
-		#region ICustomTypeDescriptor: the properties include the custom properties of the model
-
-		AttributeCollection ICustomTypeDescriptor.GetAttributes()
-		{
-			return TypeDescriptor.GetAttributes(this, true);
-		}
-
-		string ICustomTypeDescriptor.GetClassName()
-		{
-			return TypeDescriptor.GetClassName(this, true);
-		}
-
-		string ICustomTypeDescriptor.GetComponentName()
-		{
-			return TypeDescriptor.GetComponentName(this, true);
-		}
-
-		TypeConverter ICustomTypeDescriptor.GetConverter()
-		{
-			return TypeDescriptor.GetConverter(this, true);
-		}
-
-		EventDescriptor ICustomTypeDescriptor.GetDefaultEvent()
-		{
-			return TypeDescriptor.GetDefaultEvent(this, true);
-		}
-
-		PropertyDescriptor ICustomTypeDescriptor.GetDefaultProperty()
-		{
-			return TypeDescriptor.GetDefaultProperty(this, true);
-		}
-
-		object ICustomTypeDescriptor.GetEditor(Type editorBaseType)
-		{
-			return TypeDescriptor.GetEditor(this, editorBaseType, true);
-		}
-
-		EventDescriptorCollection ICustomTypeDescriptor.GetEvents()
-		{
-			return TypeDescriptor.GetEvents(this, true);
-		}
-
-		EventDescriptorCollection ICustomTypeDescriptor.GetEvents(Attribute[] attributes)
-		{
-			return TypeDescriptor.GetEvents(this, attributes, true);
-		}
-
-		PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties()
-		{
-			return GanttDescriptor.GetProperties(this, typeof(IResource), _model, null);
-		}
-
-		PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties(Attribute[] attributes)
-		{
-			return GanttDescriptor.GetProperties(this, typeof(IResource), _model, attributes);
-		}
-
-		object ICustomTypeDescriptor.GetPropertyOwner(PropertyDescriptor pd)
-		{
-			return this;
-		}
-
-		#endregion
 	}
 }

@@ -97,15 +97,7 @@ namespace PrineNex.Common.Gantt.Data
 		// Changes the working duration only, raising its change; false when unchanged or cancelled.
 		private bool SetWorkDuration(TimeSpan value)
 		{
-			if (_duration == value)
-				return false;
-			ActivitiesChangeEventArgs e = new ActivitiesChangeEventArgs(this, "Duration", value, _duration);
-			OnActivityChanging(e);
-			if (e.Cancel)
-				return false;
-			_duration = (TimeSpan)e.Value;
-			OnActivityChanged(e);
-			return true;
+			return SetProperty(ref _duration, value, "Duration");
 		}
 
 		/// <summary>
@@ -220,17 +212,7 @@ namespace PrineNex.Common.Gantt.Data
 		public ActivityConstraintType Constraint
 		{
 			get { return _constraint; }
-			set
-			{
-				if (_constraint == value)
-					return;
-				ActivitiesChangeEventArgs e = new ActivitiesChangeEventArgs(this, "Constraint", value, _constraint);
-				OnActivityChanging(e);
-				if (e.Cancel)
-					return;
-				_constraint = (ActivityConstraintType)e.Value;
-				OnActivityChanged(e);
-			}
+			set { SetProperty(ref _constraint, value, "Constraint"); }
 		}
 
 		/// <summary>
@@ -241,17 +223,7 @@ namespace PrineNex.Common.Gantt.Data
 		public DateTime ConstraintDate
 		{
 			get { return _constraintDate; }
-			set
-			{
-				if (_constraintDate == value)
-					return;
-				ActivitiesChangeEventArgs e = new ActivitiesChangeEventArgs(this, "ConstraintDate", value, _constraintDate);
-				OnActivityChanging(e);
-				if (e.Cancel)
-					return;
-				_constraintDate = (DateTime)e.Value;
-				OnActivityChanged(e);
-			}
+			set { SetProperty(ref _constraintDate, value, "ConstraintDate"); }
 		}
 
 		/// <summary>
@@ -267,14 +239,7 @@ namespace PrineNex.Common.Gantt.Data
 			{
 				if (value < 0 || value > 1000)
 					throw new ArgumentOutOfRangeException("value", "Priority must be between 0 and 1000.");
-				if (_priority == value)
-					return;
-				ActivitiesChangeEventArgs e = new ActivitiesChangeEventArgs(this, "Priority", value, _priority);
-				OnActivityChanging(e);
-				if (e.Cancel)
-					return;
-				_priority = (int)e.Value;
-				OnActivityChanged(e);
+				SetProperty(ref _priority, value, "Priority");
 			}
 		}
 
@@ -357,17 +322,7 @@ namespace PrineNex.Common.Gantt.Data
 		public DateTime ActualStartTime
 		{
 			get { return _actualStart; }
-			set
-			{
-				if (_actualStart == value)
-					return;
-				ActivitiesChangeEventArgs e = new ActivitiesChangeEventArgs(this, "ActualStartTime", value, _actualStart);
-				OnActivityChanging(e);
-				if (e.Cancel)
-					return;
-				_actualStart = (DateTime)e.Value;
-				OnActivityChanged(e);
-			}
+			set { SetProperty(ref _actualStart, value, "ActualStartTime"); }
 		}
 
 		/// <summary>
@@ -378,17 +333,7 @@ namespace PrineNex.Common.Gantt.Data
 		public DateTime ActualEndTime
 		{
 			get { return _actualEnd; }
-			set
-			{
-				if (_actualEnd == value)
-					return;
-				ActivitiesChangeEventArgs e = new ActivitiesChangeEventArgs(this, "ActualEndTime", value, _actualEnd);
-				OnActivityChanging(e);
-				if (e.Cancel)
-					return;
-				_actualEnd = (DateTime)e.Value;
-				OnActivityChanged(e);
-			}
+			set { SetProperty(ref _actualEnd, value, "ActualEndTime"); }
 		}
 
 		/// <summary>
@@ -399,17 +344,7 @@ namespace PrineNex.Common.Gantt.Data
 		public TimeSpan ActualDuration
 		{
 			get { return _actualDuration; }
-			set
-			{
-				if (_actualDuration == value)
-					return;
-				ActivitiesChangeEventArgs e = new ActivitiesChangeEventArgs(this, "ActualDuration", value, _actualDuration);
-				OnActivityChanging(e);
-				if (e.Cancel)
-					return;
-				_actualDuration = (TimeSpan)e.Value;
-				OnActivityChanged(e);
-			}
+			set { SetProperty(ref _actualDuration, value, "ActualDuration"); }
 		}
 
 		/// <summary>
@@ -538,14 +473,7 @@ namespace PrineNex.Common.Gantt.Data
 			{
 				if (value.Ticks < 0)
 					throw new ArgumentOutOfRangeException("value", "LevelingDelay must not be negative.");
-				if (_levelingDelay == value)
-					return;
-				ActivitiesChangeEventArgs e = new ActivitiesChangeEventArgs(this, "LevelingDelay", value, _levelingDelay);
-				OnActivityChanging(e);
-				if (e.Cancel)
-					return;
-				_levelingDelay = (TimeSpan)e.Value;
-				OnActivityChanged(e);
+				SetProperty(ref _levelingDelay, value, "LevelingDelay");
 			}
 		}
 

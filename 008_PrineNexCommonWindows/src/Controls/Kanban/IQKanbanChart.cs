@@ -823,12 +823,12 @@ namespace PrineNex.Common.Windows.Controls.Kanban
                 if (document.IsMaximized)
                 {
                     BusinessObjectList<T> selectedMaximizedDocuments = new BusinessObjectList<T>();
-                    selectedMaximizedDocuments.Add(document.BusinessObject);
+                    selectedMaximizedDocuments.Add((T)document.BusinessObject);
                     return selectedMaximizedDocuments;
                 }
                 else if (document.GetSelected())
                 {
-                    selectedDocuments.Add(document.BusinessObject);
+                    selectedDocuments.Add((T)document.BusinessObject);
                 }
             }
             return selectedDocuments;
@@ -837,7 +837,7 @@ namespace PrineNex.Common.Windows.Controls.Kanban
         public void SetSelectedBusinessObject<T>(BusinessObject businessObject) where T : BusinessObject
         {
             var businessObjects = new BusinessObjectList<T>();
-            businessObjects.Add(businessObject);
+            businessObjects.Add((T)businessObject);
             this.SetSelectedBusinessObjects(businessObjects);
         }
 

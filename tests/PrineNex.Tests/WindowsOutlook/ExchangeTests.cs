@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+using Microsoft.Exchange.WebServices.Data;
+using PrineNex.Common.Windows.Domain;
+using PrineNex.Common.Windows.Outlook;
+using PrineNex.Common.Windows.Outlook.Exchange;
+using Redemption;
+using Xunit;
+
+namespace PrineNex.Tests.WindowsOutlook
+{
+    [Collection("WindowsOutlook")]
+    public class ExchangeTests
+    {
+        private static Contact NewContact(string name, string email)
+        {
+            var contact = new Contact { DisplayName = name, GivenName = name.Split(' ')[0], Surname = name.Split(' ')[1], CompanyName = "Builders Ltd" };
+            if (email != null)
+            {
+                contact.EmailAddresses[EmailAddressKey.EmailAddress1] = email;
+            }
+            return contact;
+        }
+
+        [Fact]
+        public void ReadsExchangeContactsAndFreeBusy()
+        {
+            ExchangeServer.Reset();
+            var mailbox = ExchangeServer.AddMailbox(new Uri("https://mail.example.test/EWS/Exchange.asmx"));
+            var suppliers = mailbox.AddContactsFolder("Suppliers");
+            var bob = mailbox.AddContact(suppliers, NewContact("Bob Builder", "bob@example.test"));
+            bob.PhysicalAddresses[PhysicalAddressKey.Business] = new PhysicalAddressEntry { Street = "Main St 1", City = "Berlin", PostalCode = "10115" };
+            bob.PhoneNumbers[PhoneNumberKey.BusinessPhone] = "+49 30 1234";
+            mailbox.AddContact(suppliers, NewContact("Bea Bricks", "bea@example.test"));
+            mailbox.AddContact(suppliers, NewContact("Bill Nomail", null));
+            var start = new DateTime(2030, 1, 7, 0, 0, 0);
+            mailbox.AddCalendarEvent("bob@example.test", start.AddDays(1), start.AddDays(1).AddHours(2), LegacyFreeBusyStatus.Busy);
+            mailbox.AddCalendarEvent("bob@example.test", start.AddDays(50), start.AddDays(51), LegacyFreeBusyStatus.OOF);
+
+            var ews = new ExchangeWebServices("https://mail.example.test");
+            Assert.Equal(ExchangeServerState.Online, ews.State);
+            Assert.Equal(new[] { "Contacts", "Suppliers" }, ews.GetAllContactFolders().Select(f => f.DisplayName));
+
+            var opts = new QueryOptions<string> { FilterText = "bob" };
+            opts.FilterProperties.Add("DisplayName");
+            var found = ews.GetAllContacts(suppliers.Id.UniqueId, opts);
+            var contact = (OutlookContact)Assert.Single(found);
+            Assert.Equal("Berlin", contact.Location);
+            Assert.Equal("+49 30 1234", contact.Phone);
+            Assert.Equal("SMTP", contact.Type);
+            // Contacts without an e-mail address are dropped.
+            Assert.Equal(2, ews.GetAllContacts(suppliers.Id.UniqueId).Count);
+            Assert.Equal("Bob Builder", ews.GetContactByEntryId(bob.Id.UniqueId).Name);
+
+            // 60 days are asked for in 42-day windows.
+            var events = ews.GetFreeBusy(contact, start, start.AddDays(60));
+            Assert.Equal(new[] { FreeBusyEvent.IQLegacyFreeBusyStatus.Busy, FreeBusyEvent.IQLegacyFreeBusyStatus.OOF }, events.Select(e => e.FreeBusyState).ToArray());
+            Assert.Equal(TimeSpan.FromHours(2), events[0].Duration);
+
+            Assert.Equal(ExchangeServerState.Offline, new ExchangeWebServices("https://other.example.test").State);
+            Assert.Equal(ExchangeServerState.MissingUrl, new ExchangeWebServices(null).State);
+        }
+    }
+}
