@@ -8,8 +8,8 @@ using PrineNex.Common.Windows.Controls;
 using PrineNex.Common.Windows.Views;
 
 /// <summary>
-/// Opens a form of the base views with the wrapped editors (text, date, number, hours,
-/// drop-down list, check box), a group box and a comment panel; a click on "Check" validates
+/// Opens a form of the base views with the wrapped editors (text, date, number, duration,
+/// drop-down list, check box), a tab control and a comment panel; a click on "Check" validates
 /// the form and shows the outcome in a message dialog.
 /// <c>Example.exe --png file.png</c> saves the window as an image and exits.
 /// </summary>
@@ -33,7 +33,7 @@ public class ExampleForm : IQForm
         };
         IQDatePicker start = new IQDatePicker { Name = "dpStart", DateTime = new DateTime(2024, 3, 5) };
         IQNumericEditBox budget = new IQNumericEditBox { Name = "txtBudget", Value = 12500 };
-        IQHourMinuteEdit duration = new IQHourMinuteEdit { Name = "duration", Duration = TimeSpan.FromHours(20) };
+        IQDurationEdit duration = new IQDurationEdit { Name = "duration", WorkingDayHours = 8, Duration = TimeSpan.FromHours(20) };
         IQDropDownList state = new IQDropDownList { Name = "lstState" };
         state.Items.Add("Planned");
         state.Items.Add("Running");
@@ -52,10 +52,12 @@ public class ExampleForm : IQForm
         AddField(fields, string.Empty, urgent);
         AddField(fields, string.Empty, check);
 
-        IQGroupBox notes = new IQGroupBox { Name = "grpComment", Text = "Comment", Dock = DockStyle.Fill };
-        notes.Controls.Add(new IQCommentPanel { Dock = DockStyle.Fill });
+        IQTab tabs = new IQTab { Name = "tabNotes", Dock = DockStyle.Fill };
+        IQCommentPanel comment = new IQCommentPanel { Dock = DockStyle.Fill };
+        tabs.TabPages.Add("Comment").Controls.Add(comment);
+        tabs.TabPages.Add("History").Controls.Add(new IQLabel { Text = "No changes yet.", Dock = DockStyle.Fill });
 
-        Controls.Add(notes);
+        Controls.Add(tabs);
         Controls.Add(fields);
     }
 

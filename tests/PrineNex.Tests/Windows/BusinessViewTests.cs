@@ -84,7 +84,6 @@ namespace PrineNex.Tests.Windows
             protected override void UnlockObject() { }
         }
 
-#if WINDOWS_VIEWS // needs IQBusinessObjectUserControl (kept out: its base IQUserControlBase waits for the Outlook area, and IQKanbanChart)
         public class TasksForm : IQBusinessObjectForm
         {
             public IQBusinessObjectTextBox TxtName;
@@ -99,7 +98,6 @@ namespace PrineNex.Tests.Windows
                 Name = "TasksForm";
             }
         }
-#endif
 
         public BusinessViewTests()
         {
@@ -148,7 +146,6 @@ namespace PrineNex.Tests.Windows
             }
         }
 
-#if WINDOWS_VIEWS // needs IQBusinessObjectUserControl (kept out: its base IQUserControlBase waits for the Outlook area, and IQKanbanChart)
         // Job 2: a form over several objects edits their shared values and writes them into each.
         [Fact]
         public void FormOverAListWritesTheEditToEveryObject()
@@ -171,6 +168,5 @@ namespace PrineNex.Tests.Windows
                 Assert.Equal(2, model.Added.Count);
             }
         }
-#endif
     }
 }

@@ -82,7 +82,6 @@ namespace PrineNex.Tests.Windows
             }
         }
 
-#if WINDOWS_VIEWS // needs IQBusinessObjectUserControl (kept out: its base IQUserControlBase waits for the Outlook area, and IQKanbanChart)
         // Job 4: the duration editor shows a duration in the chosen unit and reads a typed one back.
         [Fact]
         public void DurationEditConvertsBetweenUnits()
@@ -109,7 +108,6 @@ namespace PrineNex.Tests.Windows
                 Assert.Equal(2, changes);
             }
         }
-#endif
 
         // Job 4: the drop-down lists pick items by value and tell the selection change.
         [Fact]
@@ -143,7 +141,6 @@ namespace PrineNex.Tests.Windows
             }
         }
 
-#if WINDOWS_VIEWS // needs IQBusinessObjectUserControl (kept out: its base IQUserControlBase waits for the Outlook area, and IQKanbanChart)
         // Job 4: the tab control asks for the content of an empty page and tells the page change;
         // the split container collapses and expands its side panel.
         [Fact]
@@ -174,7 +171,6 @@ namespace PrineNex.Tests.Windows
                 Assert.Equal(DevExpress.XtraTab.ViewInfo.XtraTabHitTest.PageHeader, tab.CalcHitInfo(new Point(5, 5)).HitTest);
             }
         }
-#endif
 
         // Job 4: the auto-complete text box remembers entered texts for the next box of the same name.
         [Fact]

@@ -83,7 +83,6 @@ namespace PrineNex.Tests.Windows
             Assert.Equal("Delete the project?", shownText);
         }
 
-#if WINDOWS_VIEWS // needs IQBusinessObjectUserControl (kept out: its base IQUserControlBase waits for the Outlook area, and IQKanbanChart)
         // Job 3: the contact details dialog shows the contact's name, address and phone numbers.
         [Fact]
         public void ContactDialogShowsTheContact()
@@ -105,7 +104,6 @@ namespace PrineNex.Tests.Windows
                 Assert.Equal("Met at the fair", dialog.TxtNotes.Text);
             }
         }
-#endif
 
         private static Control Find(Control parent, string name)
         {

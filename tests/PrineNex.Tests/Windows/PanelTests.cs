@@ -93,6 +93,10 @@ namespace PrineNex.Tests.Windows
                 bitmap.Save(imageFile, ImageFormat.Png);
             File.WriteAllText(textFile, "first line");
             File.WriteAllText(otherFile, "data");
+            // the panel loads through IQAppDomain: its invoker belongs on this (pumping) thread,
+            // as on the program's UI thread, not on a thread an earlier test registered it from
+            PrineNex.Common.Threading.IQAppDomain._invoker = null;
+            PrineNex.Common.Threading.IQAppDomain.Register();
             IQPreviewPanel panel = new IQPreviewPanel();
             using (Form form = WindowsSample.Show(panel, 400, 300))
             {

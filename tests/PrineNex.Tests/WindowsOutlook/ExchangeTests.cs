@@ -60,5 +60,30 @@ namespace PrineNex.Tests.WindowsOutlook
             Assert.Equal(ExchangeServerState.Offline, new ExchangeWebServices("https://other.example.test").State);
             Assert.Equal(ExchangeServerState.MissingUrl, new ExchangeWebServices(null).State);
         }
+
+        [Fact]
+        public void MapiFreeBusyReadsEveryStretchOfTheRange()
+        {
+            var world = OutlookWorld.Create();
+            var start = new DateTime(2030, 3, 4, 8, 0, 0);
+            var calendar = world.BobsMailbox.GetDefaultFolder(rdoDefaultFolders.olFolderCalendar);
+            foreach (var day in new[] { 0, 33 })
+            {
+                var meeting = (RDOAppointmentItem)calendar.Items.Add();
+                meeting.Start = start.AddDays(day).AddHours(1);
+                meeting.End = start.AddDays(day).AddHours(2);
+                meeting.BusyStatus = rdoBusyStatus.olTentative;
+                meeting.Save();
+            }
+
+            OutlookWorld.OnSta(() =>
+            {
+                // Without an Outlook application the MAPI session answers; it gives 30 days a call.
+                var services = (ExchangeMapiServices)Activator.CreateInstance(typeof(ExchangeMapiServices), new object[] { null });
+                var events = services.GetFreeBusy(new OutlookContact { EntryId = world.Bob.EntryID }, start, start.AddDays(40));
+                Assert.Equal(new[] { start.AddHours(1), start.AddDays(33).AddHours(1) }, events.Select(e => e.StartDateTime).ToArray());
+                Assert.All(events, e => Assert.Equal(FreeBusyEvent.IQLegacyFreeBusyStatus.Tentative, e.FreeBusyState));
+            });
+        }
     }
 }

@@ -25,6 +25,7 @@ namespace PrineNex.Tests.WindowsOutlook
         {
             MapiProfile.Reset();
             OutlookAppConfig.SetCurrrentOutlookInformation("16.0.4266.1001", "White", "Tests");
+            OutlookAppConfig.ResetVisualStyle();
             var world = new OutlookWorld { Profile = MapiProfile.Get("Tests") };
             var profile = world.Profile;
 
@@ -58,6 +59,7 @@ namespace PrineNex.Tests.WindowsOutlook
         public static void OnSta(Action body)
         {
             Exception failure = null;
+            var invoker = IQAppDomain._invoker;
             var thread = new Thread(() =>
             {
                 try
@@ -69,6 +71,11 @@ namespace PrineNex.Tests.WindowsOutlook
                 catch (Exception ex)
                 {
                     failure = ex;
+                }
+                finally
+                {
+                    // The invoker's control lives on this thread, which ends here: others get theirs back.
+                    IQAppDomain._invoker = invoker;
                 }
             });
             thread.SetApartmentState(ApartmentState.STA);
