@@ -192,6 +192,28 @@ namespace PrineNex.Tests.Windows
             }
         }
 
+        // Job 4: the track bar selects the list's object at its position; null stands for "current".
+        [Fact]
+        public void TrackBarSelectsTheObjectAtItsPosition()
+        {
+            List<TestTask> snapshots = new List<TestTask> { new TestTask(), new TestTask() };
+            IQTrackBar bar = new IQTrackBar { DataSource = snapshots };
+            bar.Properties.Maximum = snapshots.Count;
+            int changes = 0;
+            bar.ValueChanged += (s, e) => changes++;
+            using (Form form = WindowsSample.Show(bar, 300, 80))
+            {
+                bar.SelectedValue = snapshots[1];
+                Assert.Equal(1, bar.Value);
+                Assert.Same(snapshots[1], bar.SelectedValue);
+
+                bar.SelectedValue = null;
+                Assert.Equal(snapshots.Count, bar.Value);
+                Assert.Null(bar.SelectedValue);
+                Assert.Equal(2, changes);
+            }
+        }
+
         // Job 4: the ribbon menu runs the clicked item, check items follow their tag, galleries keep one colour checked.
         [Fact]
         public void RibbonMenuItemsAndColourGallery()
