@@ -84,12 +84,7 @@ namespace PrineNex.Common.Gantt.Data
 		/// </summary>
 		public virtual void SerializeResources(TextWriter writer, IResource[] resources)
 		{
-			XmlDocument doc = new XmlDocument();
-			XmlElement root = doc.CreateElement(RootElement);
-			doc.AppendChild(root);
-			foreach (IResource resource in resources)
-				root.AppendChild(WriteResource(doc, resource));
-			doc.Save(writer);
+			WriteDocument(writer, resources, WriteResource);
 		}
 
 		/// <summary>
@@ -97,12 +92,7 @@ namespace PrineNex.Common.Gantt.Data
 		/// </summary>
 		public virtual void SerializeConstraints(TextWriter writer, IConstraint[] constraints)
 		{
-			XmlDocument doc = new XmlDocument();
-			XmlElement root = doc.CreateElement(RootElement);
-			doc.AppendChild(root);
-			foreach (IConstraint constraint in constraints)
-				root.AppendChild(WriteConstraint(doc, constraint));
-			doc.Save(writer);
+			WriteDocument(writer, constraints, WriteConstraint);
 		}
 
 		/// <summary>
@@ -110,17 +100,31 @@ namespace PrineNex.Common.Gantt.Data
 		/// </summary>
 		public virtual void SerializeReservations(TextWriter writer, IReservation[] reservations)
 		{
-			XmlDocument doc = new XmlDocument();
-			XmlElement root = doc.CreateElement(RootElement);
-			doc.AppendChild(root);
-			foreach (IReservation reservation in reservations)
+			WriteDocument(writer, reservations, (doc, reservation) =>
 			{
 				XmlElement element = doc.CreateElement(ReservationElement);
 				element.SetAttribute(ActivityElement, reservation.Activity.ID);
 				element.SetAttribute(ResourceElement, reservation.Resource != null ? reservation.Resource.ID : string.Empty);
 				WriteProperties(element, reservation, new string[] { "Resource" });
+				return element;
+			}, true);
+		}
+
+		/// <summary>
+		/// Writes one root element holding an element per item; with raiseSerialized, ElementSerialized
+		/// follows each element once it is in the document.
+		/// </summary>
+		private void WriteDocument<T>(TextWriter writer, T[] items, Func<XmlDocument, T, XmlElement> write, bool raiseSerialized = false)
+		{
+			XmlDocument doc = new XmlDocument();
+			XmlElement root = doc.CreateElement(RootElement);
+			doc.AppendChild(root);
+			foreach (T item in items)
+			{
+				XmlElement element = write(doc, item);
 				root.AppendChild(element);
-				OnElementSerialized(new XmlElementSerializedEventArgs(reservation, element));
+				if (raiseSerialized)
+					OnElementSerialized(new XmlElementSerializedEventArgs(item, element));
 			}
 			doc.Save(writer);
 		}
