@@ -1303,17 +1303,34 @@ namespace DevExpress.XtraGrid.Views.Base
     public delegate void RowCellCustomDrawEventHandler(object sender, RowCellCustomDrawEventArgs e);
 
     /// <summary>Lets a handler draw a cell itself (Handled) or change its appearance.</summary>
-    public class RowCellCustomDrawEventArgs : EventArgs
+    public class RowCellCustomDrawEventArgs : CustomDrawEventArgs
     {
         public RowCellCustomDrawEventArgs(GraphicsCache cache, Rectangle bounds, AppearanceObject appearance, int rowHandle, GridColumn column, object cellValue, string displayText)
+            : base(cache, bounds, appearance)
         {
-            Cache = cache;
-            Bounds = bounds;
-            Appearance = appearance;
             RowHandle = rowHandle;
             Column = column;
             CellValue = cellValue;
             DisplayText = displayText;
+        }
+
+        public int RowHandle { get; private set; }
+
+        public GridColumn Column { get; private set; }
+
+        public object CellValue { get; private set; }
+
+        public string DisplayText { get; set; }
+    }
+
+    /// <summary>What every custom draw event of a view gives: where and how to draw, and Handled.</summary>
+    public class CustomDrawEventArgs : EventArgs
+    {
+        public CustomDrawEventArgs(GraphicsCache cache, Rectangle bounds, AppearanceObject appearance)
+        {
+            Cache = cache;
+            Bounds = bounds;
+            Appearance = appearance;
         }
 
         public GraphicsCache Cache { get; private set; }
@@ -1326,14 +1343,6 @@ namespace DevExpress.XtraGrid.Views.Base
         public Rectangle Bounds { get; private set; }
 
         public AppearanceObject Appearance { get; private set; }
-
-        public int RowHandle { get; private set; }
-
-        public GridColumn Column { get; private set; }
-
-        public object CellValue { get; private set; }
-
-        public string DisplayText { get; set; }
 
         public bool Handled { get; set; }
     }
@@ -2952,58 +2961,28 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public delegate void RowObjectCustomDrawEventHandler(object sender, RowObjectCustomDrawEventArgs e);
 
-    public class RowObjectCustomDrawEventArgs : EventArgs
+    public class RowObjectCustomDrawEventArgs : CustomDrawEventArgs
     {
         public RowObjectCustomDrawEventArgs(GraphicsCache cache, int rowHandle, Rectangle bounds, AppearanceObject appearance)
+            : base(cache, bounds, appearance)
         {
-            Cache = cache;
             RowHandle = rowHandle;
-            Bounds = bounds;
-            Appearance = appearance;
-        }
-
-        public GraphicsCache Cache { get; private set; }
-
-        public Graphics Graphics
-        {
-            get { return Cache.Graphics; }
         }
 
         public int RowHandle { get; private set; }
-
-        public Rectangle Bounds { get; private set; }
-
-        public AppearanceObject Appearance { get; private set; }
-
-        public bool Handled { get; set; }
     }
 
     public delegate void ColumnHeaderCustomDrawEventHandler(object sender, ColumnHeaderCustomDrawEventArgs e);
 
-    public class ColumnHeaderCustomDrawEventArgs : EventArgs
+    public class ColumnHeaderCustomDrawEventArgs : CustomDrawEventArgs
     {
         public ColumnHeaderCustomDrawEventArgs(GraphicsCache cache, GridColumn column, Rectangle bounds, AppearanceObject appearance)
+            : base(cache, bounds, appearance)
         {
-            Cache = cache;
             Column = column;
-            Bounds = bounds;
-            Appearance = appearance;
-        }
-
-        public GraphicsCache Cache { get; private set; }
-
-        public Graphics Graphics
-        {
-            get { return Cache.Graphics; }
         }
 
         public GridColumn Column { get; private set; }
-
-        public Rectangle Bounds { get; private set; }
-
-        public AppearanceObject Appearance { get; private set; }
-
-        public bool Handled { get; set; }
     }
 
     public delegate void PopupMenuShowingEventHandler(object sender, PopupMenuShowingEventArgs e);
