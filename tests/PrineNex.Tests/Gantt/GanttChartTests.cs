@@ -20,7 +20,7 @@ namespace PrineNex.Tests.Gantt
             chart.GanttModel = model;
             TypeDescriptor.GetProperties(chart)["TableColumns"].ResetValue(chart);
             chart.FirstVisibleTime = GanttSample.Start.AddDays(-1);
-            using (Form form = GanttSample.Show(chart, 900, 400))
+            using (Form form = TestForms.Show(chart, 900, 400))
             {
                 ActivitySheet sheet = (ActivitySheet)chart.GanttSheet;
                 IActivity build = GanttSample.Find(model, "Build"), test = GanttSample.Find(model, "Test"),
@@ -43,10 +43,10 @@ namespace PrineNex.Tests.Gantt
                 int x = (int)(docsBar.Left + docsBar.Width / 2), y = (int)(docsBar.Top + docsBar.Height / 2);
                 Point target = new Point((int)(testBar.Left + testBar.Width / 2), (int)(testBar.Top + testBar.Height / 2));
                 Assert.Equal(test, sheet.HitTest(target).Activity);
-                GanttSample.Mouse(sheet, "OnMouseDown", x, y);
-                GanttSample.Mouse(sheet, "OnMouseMove", x, y - 20);
-                GanttSample.Mouse(sheet, "OnMouseMove", target.X, target.Y);
-                GanttSample.Mouse(sheet, "OnMouseUp", target.X, target.Y);
+                TestForms.Mouse(sheet, "OnMouseDown", x, y);
+                TestForms.Mouse(sheet, "OnMouseMove", x, y - 20);
+                TestForms.Mouse(sheet, "OnMouseMove", target.X, target.Y);
+                TestForms.Mouse(sheet, "OnMouseUp", target.X, target.Y);
 
                 Assert.NotNull(model.FindConstraint(docs.ID, test.ID));
                 Assert.Equal(4, model.Constraints.Count);

@@ -1,6 +1,4 @@
 using System;
-using System.Reflection;
-using System.Windows.Forms;
 using PrineNex.Common.Gantt.Data;
 using Xunit;
 
@@ -57,21 +55,5 @@ namespace PrineNex.Tests.Gantt
             return null;
         }
 
-        public static Form Show(Control control, int width, int height)
-        {
-            Form form = new Form { Width = width, Height = height, StartPosition = FormStartPosition.Manual };
-            control.Dock = DockStyle.Fill;
-            form.Controls.Add(control);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
-
-        /// <summary>Calls a protected mouse handler (OnMouseDown, OnMouseMove, OnMouseUp) of a control.</summary>
-        public static void Mouse(Control control, string handler, int x, int y)
-        {
-            MethodInfo method = typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic);
-            method.Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
-        }
     }
 }

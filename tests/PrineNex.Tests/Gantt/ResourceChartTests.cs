@@ -48,7 +48,7 @@ namespace PrineNex.Tests.Gantt
             IResource ann;
             ProjectSchedulingModel model = Crew(out ann);
             ScheduleChart schedule = Chart<ScheduleChart>(model);
-            using (GanttSample.Show(schedule, 900, 300))
+            using (TestForms.Show(schedule, 900, 300))
             {
                 ScheduleSheet sheet = (ScheduleSheet)schedule.GanttSheet;
                 Assert.Equal(2, sheet.RowCount);
@@ -63,7 +63,7 @@ namespace PrineNex.Tests.Gantt
             }
 
             ReservationChart reservations = Chart<ReservationChart>(model);
-            using (GanttSample.Show(reservations, 900, 300))
+            using (TestForms.Show(reservations, 900, 300))
             {
                 ReservationSheet sheet = (ReservationSheet)reservations.GanttSheet;
                 Assert.Equal(3, sheet.RowCount);
@@ -82,7 +82,7 @@ namespace PrineNex.Tests.Gantt
             load.GanttModel = model;
             load.Resource = ann;
             load.FirstVisibleTime = GanttSample.Start.AddDays(-1);
-            using (GanttSample.Show(load, 600, 200))
+            using (TestForms.Show(load, 600, 200))
             {
                 // The scale follows the load painted last.
                 Assert.Equal(2.0, load.RealMaxScaleValue, 3);

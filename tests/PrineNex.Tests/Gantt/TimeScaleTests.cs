@@ -50,7 +50,7 @@ namespace PrineNex.Tests.Gantt
             chart.GanttModel = model;
             chart.FirstVisibleTime = GanttSample.Start;
             TimeScrollBar bar = new TimeScrollBar(chart);
-            using (GanttSample.Show(chart, 900, 300))
+            using (TestForms.Show(chart, 900, 300))
             {
                 Assert.NotEmpty(chart.TimeScale.Rows);
                 TimeSpan visible = chart.VisibleDuration;

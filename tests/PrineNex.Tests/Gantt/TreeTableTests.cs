@@ -34,7 +34,7 @@ namespace PrineNex.Tests.Gantt
             table.Columns.Add(parts);
             table.Columns.Add(new TableColumn("Weight", "Weight") { Width = 60 });
             table.TreeModel = tree;
-            using (GanttSample.Show(table, 300, 200))
+            using (TestForms.Show(table, 300, 200))
             {
                 table.ExpandAll();
                 Assert.Equal(4, table.RowCount);

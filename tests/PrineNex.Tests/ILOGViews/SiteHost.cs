@@ -3,7 +3,6 @@ using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
@@ -26,7 +25,7 @@ namespace PrineNex.Tests.ILOGViews
 
         public SiteHost()
         {
-            string part = FindPart("009_ILOGViews");
+            string part = LocalMachine.FindPart("009_ILOGViews");
             string temp = Path.Combine(Path.GetTempPath(), "ilogviews-" + Guid.NewGuid().ToString("N"));
             site = Path.Combine(temp, "site");
             testBin = Path.Combine(temp, "testbin");
@@ -37,7 +36,7 @@ namespace PrineNex.Tests.ILOGViews
             File.WriteAllText(Path.Combine(site, "Table.aspx"), TablePageMarkup);
             File.Copy(typeof(SiteHost).Assembly.Location, Path.Combine(testBin, Path.GetFileName(typeof(SiteHost).Assembly.Location)));
 
-            int port = FreePort();
+            int port = LocalMachine.FreePort();
             Root = "http://127.0.0.1:" + port + "/";
             ProcessStartInfo start = new ProcessStartInfo("/bin/sh",
                 "\"" + Path.Combine(part, "..", "stubs", "AspNetHost", "serve.sh") + "\" \"" + site + "\" \"" +
@@ -105,25 +104,6 @@ namespace PrineNex.Tests.ILOGViews
             catch (IOException)
             {
             }
-        }
-
-        static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        static string FindPart(string name)
-        {
-            for (DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
-            {
-                if (Directory.Exists(Path.Combine(dir.FullName, name)))
-                    return Path.Combine(dir.FullName, name);
-            }
-            throw new DirectoryNotFoundException(name);
         }
     }
 }

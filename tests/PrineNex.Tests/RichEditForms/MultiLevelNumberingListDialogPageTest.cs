@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
@@ -17,8 +16,8 @@ namespace PrineNex.Tests.RichEditForms
         [Fact]
         public void DialogPageRendersLabelsLevelsChoicesAndNumberStyles()
         {
-            string part = FindPart("001_DevExpressWebASPxRichEditForms");
-            int port = FreePort();
+            string part = LocalMachine.FindPart("001_DevExpressWebASPxRichEditForms");
+            int port = LocalMachine.FreePort();
             ProcessStartInfo start = new ProcessStartInfo("/bin/sh", "serve.sh")
             {
                 WorkingDirectory = part,
@@ -82,25 +81,6 @@ namespace PrineNex.Tests.RichEditForms
                     Thread.Sleep(500);
                 }
             }
-        }
-
-        static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        static string FindPart(string name)
-        {
-            for (DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
-            {
-                if (Directory.Exists(Path.Combine(dir.FullName, name)))
-                    return Path.Combine(dir.FullName, name);
-            }
-            throw new DirectoryNotFoundException(name);
         }
     }
 }

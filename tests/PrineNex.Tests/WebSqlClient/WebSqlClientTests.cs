@@ -7,7 +7,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using MySql.Data.MySqlClient;
 using PrineNex.Common.WebSqlClient;
@@ -30,7 +29,7 @@ namespace PrineNex.Tests.WebSqlClient
                 connection.Open();
                 new MySqlCommand("CREATE DATABASE IF NOT EXISTS " + Database, connection).ExecuteNonQuery();
             }
-            this.Server = new WebSqlServerStandIn(FreePort(), Database);
+            this.Server = new WebSqlServerStandIn(LocalMachine.FreePort(), Database);
         }
 
         internal WebSqlServerStandIn Server { get; private set; }
@@ -40,15 +39,6 @@ namespace PrineNex.Tests.WebSqlClient
             IQDbConnection connection = new IQDbConnection { ConnectionString = this.Server.ConnectionString("prinenex", password) };
             connection.Open();
             return connection;
-        }
-
-        public static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         public void Dispose()
@@ -341,7 +331,7 @@ namespace PrineNex.Tests.WebSqlClient
         [Fact]
         public void RequestsWaitOnTheRetryLoopUntilTheServerAnswers()
         {
-            int port = WebSqlServerFixture.FreePort();
+            int port = LocalMachine.FreePort();
             IQDbConnection connection = new IQDbConnection { ConnectionString = "Data Source=http://127.0.0.1:" + port + "/;Initial Catalog=api;User ID=prinenex;Password=prinenex" };
             connection.Open();
 

@@ -201,7 +201,7 @@ namespace PrineNex.Tests.Windows
             bar.Properties.Maximum = snapshots.Count;
             int changes = 0;
             bar.ValueChanged += (s, e) => changes++;
-            using (Form form = WindowsSample.Show(bar, 300, 80))
+            using (Form form = TestForms.Show(bar, 300, 80))
             {
                 bar.SelectedValue = snapshots[1];
                 Assert.Equal(1, bar.Value);

@@ -38,7 +38,7 @@ namespace PrineNex.Tests.Windows
         public void CommentPanelShowsSummaryThenNote()
         {
             IQCommentPanel panel = new IQCommentPanel();
-            using (Form form = WindowsSample.Show(panel, 600, 300))
+            using (Form form = TestForms.Show(panel, 600, 300))
             {
                 SampleComment comment = new SampleComment
                 {
@@ -71,7 +71,7 @@ namespace PrineNex.Tests.Windows
                 ActionLocalized = "{tBo}: {tVal}", ActionDateTime = DateTime.Now, ChangedById = user, ProjectId = project,
                 ReplValues = new ReplaceValues { tBo = user.ToString(), tVal = "8h" }
             });
-            using (Form form = WindowsSample.Show(timeline, 500, 300))
+            using (Form form = TestForms.Show(timeline, 500, 300))
             using (Bitmap image = new Bitmap(timeline.Width, timeline.Height))
             {
                 timeline.DrawToBitmap(image, new Rectangle(Point.Empty, image.Size));
@@ -98,7 +98,7 @@ namespace PrineNex.Tests.Windows
             PrineNex.Common.Threading.IQAppDomain._invoker = null;
             PrineNex.Common.Threading.IQAppDomain.Register();
             IQPreviewPanel panel = new IQPreviewPanel();
-            using (Form form = WindowsSample.Show(panel, 400, 300))
+            using (Form form = TestForms.Show(panel, 400, 300))
             {
                 Assert.Equal(new Size(20, 10), Load<IQPictureBox>(panel, imageFile).Image.Size);
 

@@ -47,7 +47,7 @@ namespace PrineNex.Tests.Windows
         public void TypeInAnimationCompletesTheText()
         {
             Label label = new Label { Text = "Hello" };
-            using (Form form = WindowsSample.Show(label, 200, 100))
+            using (Form form = TestForms.Show(label, 200, 100))
             {
                 label.Animate(AnimationEffects.TypeIn);
                 Assert.Equal(string.Empty, label.Text);

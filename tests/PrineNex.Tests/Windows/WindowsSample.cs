@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Windows.Forms;
 using Microsoft.Win32;
 using PrineNex.Common.Resources;
 using Xunit;
@@ -46,14 +45,5 @@ namespace PrineNex.Tests.Windows
             Registry.CurrentUser.CreateSubKey("Software").Close();
         }
 
-        public static Form Show(Control control, int width, int height)
-        {
-            Form form = new Form { Width = width, Height = height, StartPosition = FormStartPosition.Manual };
-            control.Dock = DockStyle.Fill;
-            form.Controls.Add(control);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
     }
 }

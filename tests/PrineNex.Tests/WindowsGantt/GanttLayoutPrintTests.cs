@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using PrineNex.Common.Gantt.Windows.Forms;
@@ -47,14 +46,8 @@ namespace PrineNex.Tests.WindowsGantt
             Assert.IsType<IQGanttPrintDocument>(document);
 
             // No printer here: the first page is printed onto a bitmap through the document's events.
-            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
-            typeof(PrintDocument).GetMethod("OnBeginPrint", flags).Invoke(document, new object[] { new PrintEventArgs() });
-            using (Bitmap page = new Bitmap(1100, 850))
-            using (Graphics g = Graphics.FromImage(page))
+            using (Bitmap page = TestForms.PrintToBitmaps(document, 1100, 850, 1)[0])
             {
-                g.Clear(Color.White);
-                typeof(PrintDocument).GetMethod("OnPrintPage", flags).Invoke(document, new object[]
-                    { new PrintPageEventArgs(g, new Rectangle(50, 50, 1000, 750), new Rectangle(0, 0, 1100, 850), new PageSettings()) });
                 // The header line (document header, project) is drawn above the margin.
                 Assert.Contains(Enumerable.Range(0, 1100), x => page.GetPixel(x, 35).R < 128);
             }

@@ -43,7 +43,7 @@ namespace PrineNex.Tests.WindowsGantt
             PlanActivity design = PlanModel.Find(model, "Design"), build = PlanModel.Find(model, "Build"), test = PlanModel.Find(model, "Test");
             build.CustomColor = Color.Blue.ToArgb();
             IQGanttChart chart = Chart(model);
-            using (Form form = GanttSample.Show(chart, 900, 400))
+            using (Form form = TestForms.Show(chart, 900, 400))
             {
                 Assert.IsType<GanttSheetTimeIterator>(chart.GanttSheet.SnapController);
                 ActivitySheet sheet = chart.GanttSheet;

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using PrineNex.Common.Gantt.Data;
 using PrineNex.Common.Windows.Controls;
@@ -30,7 +29,7 @@ namespace PrineNex.Tests.WindowsGantt
             model.Reservations.AddRange(new[] { model.NewReservation(PlanModel.Find(model, "Build"), ann), model.NewReservation(PlanModel.Find(model, "Docs"), ann) });
 
             IQLoadChart chart = new IQLoadChart { GanttModel = model, Resource = ann, FirstVisibleTime = GanttSample.Start.AddDays(-1) };
-            using (GanttSample.Show(chart, 600, 200))
+            using (TestForms.Show(chart, 600, 200))
             {
                 Assert.Equal(2.0, chart.RealMaxScaleValue, 3);
                 chart.AddDateIndicator(Color.Red, DashStyle.Dash, 2);
@@ -41,14 +40,8 @@ namespace PrineNex.Tests.WindowsGantt
                 IQPrintDialog dialog = Application.OpenForms.OfType<IQPrintDialog>().Single();
                 PrintDocument document = dialog.Controls.OfType<PrintPreviewControl>().Single().Document;
                 // No printer here: the page is printed onto a bitmap through the document's events.
-                BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
-                typeof(PrintDocument).GetMethod("OnBeginPrint", flags).Invoke(document, new object[] { new PrintEventArgs() });
-                using (Bitmap page = new Bitmap(1100, 850))
-                using (Graphics g = Graphics.FromImage(page))
+                using (Bitmap page = TestForms.PrintToBitmaps(document, 1100, 850, 1)[0])
                 {
-                    g.Clear(Color.White);
-                    typeof(PrintDocument).GetMethod("OnPrintPage", flags).Invoke(document, new object[]
-                        { new PrintPageEventArgs(g, new Rectangle(50, 50, 1000, 750), new Rectangle(0, 0, 1100, 850), new PageSettings()) });
                     int drawn = 0;
                     for (int y = 70; y < 400; y += 3)
                         for (int x = 60; x < 1040; x += 3)

@@ -33,7 +33,7 @@ namespace PrineNex.Tests.WindowsGantt
 
             IQScheduleChart chart = new IQScheduleChart { GanttModel = model, FirstVisibleTime = GanttSample.Start.AddDays(-1) };
             TypeDescriptor.GetProperties(chart)["TableColumns"].ResetValue(chart);
-            using (GanttSample.Show(chart, 900, 300))
+            using (TestForms.Show(chart, 900, 300))
             {
                 chart.Expand(team);
                 ScheduleSheet sheet = (ScheduleSheet)chart.GanttSheet;

@@ -24,7 +24,7 @@ namespace PrineNex.Tests.WindowsGantt
             ProjectSchedulingModel model = GanttSample.Project();
             GanttChart chart = new GanttChart { GanttModel = model, FirstVisibleTime = GanttSample.Start.AddDays(-1) };
             TypeDescriptor.GetProperties(chart)["TableColumns"].ResetValue(chart);
-            using (Form form = GanttSample.Show(chart, 900, 400))
+            using (Form form = TestForms.Show(chart, 900, 400))
             {
                 ActivitySheet sheet = (ActivitySheet)chart.GanttSheet;
                 GanttSheetTimeIterator iterator = new GanttSheetTimeIterator(TimeUnit.Hour, 1) { GanttSheet = sheet };
@@ -37,9 +37,9 @@ namespace PrineNex.Tests.WindowsGantt
                 int y = (int)bar.Top + 1;
                 Func<int, DateTime> next = x =>
                 {
-                    GanttSample.Mouse(sheet, "OnMouseDown", x, y);
+                    TestForms.Mouse(sheet, "OnMouseDown", x, y);
                     DateTime time = iterator.GetNextTime(evening);
-                    GanttSample.Mouse(sheet, "OnMouseUp", x, y);
+                    TestForms.Mouse(sheet, "OnMouseUp", x, y);
                     return time;
                 };
                 Assert.Equal(new DateTime(2024, 1, 15, 8, 0, 0), next((int)bar.Left));

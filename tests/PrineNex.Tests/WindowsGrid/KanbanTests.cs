@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using DevExpress.XtraBars.Docking;
 using DevExpress.XtraBars.Docking2010.Views.Widget;
@@ -68,12 +67,6 @@ namespace PrineNex.Tests.WindowsGrid
     [Collection("WindowsGrid WinForms")]
     public class KanbanTests
     {
-        private static void Mouse(Control control, string method, MouseButtons button, int clicks, Point point)
-        {
-            control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(control, new object[] { new MouseEventArgs(button, clicks, point.X, point.Y, 0) });
-        }
-
         // Job 6: each stage's tasks become cards in its column; dragging a card's caption into the
         // next column moves the task between the stages' lists, a header button expands a card,
         // a caption double-click goes to the board instead of maximizing, the arrow key moves the
@@ -109,8 +102,8 @@ namespace PrineNex.Tests.WindowsGrid
                     var done = chart.StackGroups[1];
                     Control container = b.Container;
                     Point target = new Point(container.Parent.Width * 3 / 4, 500);
-                    Mouse(container, "OnMouseDown", MouseButtons.Left, 1, new Point(5, 5));
-                    Mouse(container, "OnMouseUp", MouseButtons.Left, 1, new Point(target.X - container.Left, target.Y - container.Top));
+                    TestForms.Mouse(container, "OnMouseDown", 5, 5);
+                    TestForms.Mouse(container, "OnMouseUp", target.X - container.Left, target.Y - container.Top);
                     Assert.Same(done, b.Parent);
                     Assert.Equal(new[] { "a" }, stages[0].Tasks.Select(t => t.Name));
                     Assert.Equal(new[] { "c", "b" }, stages[1].Tasks.Select(t => t.Name));
@@ -124,12 +117,12 @@ namespace PrineNex.Tests.WindowsGrid
                     Rectangle bounds = expand.GetScreenBounds();
                     Point local = container.PointToClient(bounds.Location);
                     Assert.Equal(CustomHeaderButtonTypes.Expand, expand.Type);
-                    Mouse(container, "OnMouseUp", MouseButtons.Left, 1, new Point(local.X + 2, local.Y + 2));
+                    TestForms.Mouse(container, "OnMouseUp", local.X + 2, local.Y + 2);
                     Assert.Equal(120, b.Height);
 
                     int headerDoubleClicks = 0;
                     chart.DocumentHeaderDoubleClick += (s, e) => headerDoubleClicks++;
-                    Mouse(container, "OnMouseDoubleClick", MouseButtons.Left, 2, new Point(5, 5));
+                    TestForms.Mouse(container, "OnMouseDoubleClick", 5, 5, clicks: 2);
                     Assert.Equal(1, headerDoubleClicks);
                     Assert.False(b.IsMaximized);
 
@@ -137,8 +130,8 @@ namespace PrineNex.Tests.WindowsGrid
                     Assert.Equal("a", chart.GetSelectedBusinessObject<GridTask>().Name);
 
                     chart.Lock();
-                    Mouse(cards[0].Container, "OnMouseDown", MouseButtons.Left, 1, new Point(5, 5));
-                    Mouse(cards[0].Container, "OnMouseUp", MouseButtons.Left, 1, new Point(target.X - cards[0].Container.Left, target.Y - cards[0].Container.Top));
+                    TestForms.Mouse(cards[0].Container, "OnMouseDown", 5, 5);
+                    TestForms.Mouse(cards[0].Container, "OnMouseUp", target.X - cards[0].Container.Left, target.Y - cards[0].Container.Top);
                     Assert.Equal(new[] { "a" }, stages[0].Tasks.Select(t => t.Name));
                 }
             });
