@@ -62,7 +62,7 @@ namespace PrineNex.Tests.ReportService
         /// </summary>
         public void SetSmtpPort(int port)
         {
-            string path = Path.Combine(Bin, "IWA.ReportService.exe.config");
+            string path = Path.Combine(Bin, "IWA.WindowsServices.exe.config");
             XDocument config = XDocument.Load(path);
             config.Descendants("network").Single().SetAttributeValue("port", port);
             config.Save(path);
@@ -71,7 +71,7 @@ namespace PrineNex.Tests.ReportService
         public Process Start(string serviceName)
         {
             var startInfo = new ProcessStartInfo("mono", MonoService + " -l:" + Path.Combine(Root, serviceName.Replace(' ', '_') + ".lock") +
-                                                         " \"-n:" + serviceName + "\" IWA.ReportService.exe")
+                                                         " \"-n:" + serviceName + "\" IWA.WindowsServices.exe")
             {
                 WorkingDirectory = Bin,
                 UseShellExecute = false
