@@ -165,6 +165,32 @@ namespace PrineNex.Tests.Setup
         }
 
         [Fact]
+        public void CreateOrUpdateDatabase_ThroughTheExampleProgram_SeedsTheTemplatesBesideIt()
+        {
+            // the example host from its own build folder, run as the README runs it
+            string configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Name;
+            string host = Path.Combine(LocalMachine.FindPart("003_GarraTo"), "example", "bin", configuration, "GarraTo.Setup.Example.exe");
+            using (var db = new TestDatabase())
+            {
+                string timeZone = Convert.ToBase64String(Encoding.UTF8.GetBytes(TimeZoneInfo.Utc.ToSerializedString()));
+                var start = new ProcessStartInfo("mono", "\"" + host + "\" CreateOrUpdateDatabase LICENSES=DEMO-KEY LANGUAGE=en-US TIMEZONE=" + timeZone +
+                                                         " DataBaseProviderName=" + db.ProviderName + " \"DataBaseConnectionString=" + db.ConnectionString + "\"")
+                {
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true
+                };
+                using (Process process = Process.Start(start))
+                {
+                    Assert.EndsWith("CreateOrUpdateDatabase: Success", process.StandardOutput.ReadToEnd().Trim());
+                    process.WaitForExit();
+                }
+
+                Assert.Equal(12L, Convert.ToInt64(db.Scalar("SELECT COUNT(*) FROM Report WHERE Data IS NOT NULL")));
+                Assert.Equal(5L, Convert.ToInt64(db.Scalar("SELECT COUNT(*) FROM Notification WHERE Data IS NOT NULL")));
+            }
+        }
+
+        [Fact]
         public void CreateBackup_CopiesTheDatabaseFilesWhenTheServerCannotBackUp()
         {
             string data = TempDirectory();

@@ -86,11 +86,13 @@ namespace PrineNex.Tests.TorvaNo
             }
         }
 
-        [Fact]
-        public void CreateDatabase_CreatesTablesAndSeedsThem()
+        [Theory]
+        [InlineData("C.UTF-8", "Activity List")]
+        [InlineData("de_DE.UTF-8", "Vorgangsliste")]   // German names and the ".de" template files
+        public void CreateDatabase_CreatesTablesAndSeedsThem(string language, string activityReport)
         {
             using (var db = new TestDatabase())
-            using (var torvaNo = new TorvaNoProcess())
+            using (var torvaNo = new TorvaNoProcess { Language = language })
             {
                 torvaNo.Run("CREATE_DATABASE", "localhost", db.Name, "FALSE", "prinenex", "prinenex", "", "AAAA-BBBB-CCCC-DDDD-EEEE", "MySQL");
 
@@ -99,6 +101,7 @@ namespace PrineNex.Tests.TorvaNo
                 Assert.Equal(7L, Convert.ToInt64(db.Scalar("SELECT COUNT(*) FROM WorkingTime")));
                 Assert.Equal(27L, Convert.ToInt64(db.Scalar("SELECT COUNT(*) FROM Configuration")));
                 Assert.Equal(2L, Convert.ToInt64(db.Scalar("SELECT COUNT(*) FROM BudgetPositionTemplateGroup")));
+                Assert.Equal(1L, Convert.ToInt64(db.Scalar("SELECT COUNT(*) FROM Report WHERE Name = '" + activityReport + "'")));
                 // report layouts and notification templates are read from the files beside the program
                 Assert.Equal(12L, Convert.ToInt64(db.Scalar("SELECT COUNT(*) FROM Report WHERE Data IS NOT NULL")));
                 Assert.Equal(5L, Convert.ToInt64(db.Scalar("SELECT COUNT(*) FROM Notification WHERE Data IS NOT NULL")));

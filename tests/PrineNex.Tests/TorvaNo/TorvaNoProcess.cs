@@ -33,6 +33,11 @@ namespace PrineNex.Tests.TorvaNo
         public string ProgramDirectory { get; set; }
 
         /// <summary>
+        /// The program's LANG (its culture); null keeps the tests' own.
+        /// </summary>
+        public string Language { get; set; }
+
+        /// <summary>
         /// The machine registry's folder (HKEY_LOCAL_MACHINE lies in LocalMachine below it).
         /// </summary>
         public string MachineRegistry
@@ -69,6 +74,8 @@ namespace PrineNex.Tests.TorvaNo
             start.EnvironmentVariables["TMPDIR"] = Path.Combine(Root, "tmp");
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             start.EnvironmentVariables["SESSIONNAME"] = sessionName ?? "Console";
+            if (Language != null)
+                start.EnvironmentVariables["LANG"] = Language;
 
             using (Process process = Process.Start(start))
             {
