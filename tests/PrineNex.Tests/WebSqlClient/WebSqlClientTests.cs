@@ -11,12 +11,13 @@ using System.Threading;
 using MySql.Data.MySqlClient;
 using PrineNex.Common.WebSqlClient;
 using PrineNex.Common.WebSqlClient.Sql;
+using WebSqlServer;
 using Xunit;
 
 namespace PrineNex.Tests.WebSqlClient
 {
     /// <summary>
-    /// Starts the server stand-in on a free port over the MariaDB database the tests use.
+    /// Starts the server stand-in (stubs/WebSqlServer) on a free port over the MariaDB database the tests use.
     /// </summary>
     public sealed class WebSqlServerFixture : IDisposable
     {
@@ -32,7 +33,7 @@ namespace PrineNex.Tests.WebSqlClient
             this.Server = new WebSqlServerStandIn(LocalMachine.FreePort(), Database);
         }
 
-        internal WebSqlServerStandIn Server { get; private set; }
+        public WebSqlServerStandIn Server { get; private set; }
 
         public IQDbConnection Open(string password = "prinenex")
         {
@@ -189,6 +190,29 @@ namespace PrineNex.Tests.WebSqlClient
                 DataSet set = new DataSet();
                 adapter.Fill(set);
                 Assert.Equal(new[] { "one", "two" }, set.Tables[0].Rows.Cast<DataRow>().Select(r => (string)r["name"]));
+            }
+        }
+
+        /// <summary>
+        /// MariaDB's reader names the customer's key in the schema of a join; every invoice row
+        /// still arrives.
+        /// </summary>
+        [Fact]
+        public void JoinReturnsEveryRow()
+        {
+            using (IQDbConnection connection = this._fixture.Open())
+            {
+                Command(connection, "DROP TABLE IF EXISTS join_invoice, join_customer").ExecuteNonQuery();
+                Command(connection, "CREATE TABLE join_customer (id INT PRIMARY KEY); CREATE TABLE join_invoice (id INT PRIMARY KEY, customer INT, amount INT)").ExecuteNonQuery();
+                Command(connection, "INSERT INTO join_customer VALUES (1), (2); INSERT INTO join_invoice VALUES (1, 1, 10), (2, 1, 20), (3, 2, 30)").ExecuteNonQuery();
+
+                int amounts = 0;
+                using (DbDataReader reader = Command(connection, "SELECT c.id, i.amount FROM join_customer c JOIN join_invoice i ON i.customer = c.id").ExecuteReader())
+                {
+                    while (reader.Read())
+                        amounts += Convert.ToInt32(reader["amount"]);
+                }
+                Assert.Equal(60, amounts);
             }
         }
 
@@ -363,7 +387,8 @@ namespace PrineNex.Tests.WebSqlClient
         {
             using (IQDbConnection connection = this._fixture.Open())
             {
-                Exception error = Assert.ThrowsAny<Exception>(() => Command(connection, "SELECT * FROM no_such_table").ExecuteReader());
+                // A framework type, which a client without MariaDB's driver can read.
+                DataException error = Assert.Throws<DataException>(() => Command(connection, "SELECT * FROM no_such_table").ExecuteReader());
                 Assert.Contains("no_such_table", error.Message);
             }
         }

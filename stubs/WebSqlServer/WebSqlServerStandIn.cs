@@ -1,6 +1,7 @@
 // Stand-in for the product's web server (its "dbquery/<Action>" endpoints), which is not in this
 // repository. It listens on 127.0.0.1, reads what IQDbCommandClient posts, runs the commands on
-// MariaDB through MySql.Data and answers with the objects the client reads back.
+// MariaDB through MySql.Data and answers with the objects the client reads back. Program.cs runs
+// it; the tests start it in their own process.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -14,13 +15,13 @@ using MySql.Data.MySqlClient;
 using PrineNex.Common.Utils;
 using PrineNex.Common.WebSqlClient.Sql;
 
-namespace PrineNex.Tests.WebSqlClient
+namespace WebSqlServer
 {
     /// <summary>
     /// Serves "http://127.0.0.1:&lt;port&gt;/api/dbquery/&lt;Action&gt;". The Authorization header
     /// ("user password", as the client builds it) is used as the MariaDB account.
     /// </summary>
-    internal sealed class WebSqlServerStandIn : IDisposable
+    public sealed class WebSqlServerStandIn : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly string _database;
@@ -167,7 +168,9 @@ namespace PrineNex.Tests.WebSqlClient
 
         /// <summary>
         /// Opens a MariaDB connection with the account the token names and runs the work; an error
-        /// of the database goes back inside the result, as the client expects it.
+        /// of the database goes back inside the result, as the client expects it, as a framework
+        /// DataException with MariaDB's message: a MySqlException could not be read by a client
+        /// that does not hold MySql.Data.
         /// </summary>
         private object Run(string token, Func<MySqlConnection, object> work, Func<Exception, object> error)
         {
@@ -199,7 +202,7 @@ namespace PrineNex.Tests.WebSqlClient
                 }
                 catch (Exception ex)
                 {
-                    return error(ex);
+                    return error(new DataException(ex.Message));
                 }
             }
         }
@@ -218,9 +221,41 @@ namespace PrineNex.Tests.WebSqlClient
             using (DbDataReader reader = dbCommand.ExecuteReader(command.Behavior))
             {
                 // Read after the results, when the reader is closed and output values are in.
-                return new IQDbDataReader(reader, dbCommand.Parameters.Cast<DbParameter>()
+                return new IQDbDataReader(WithoutKeys(reader), dbCommand.Parameters.Cast<DbParameter>()
                     .Where(p => p.Direction != ParameterDirection.Input));
             }
+        }
+
+        /// <summary>
+        /// MySql.Data's reader names the primary key of a joined table in its schema, and
+        /// IQDbDataReader's DataTable.Load takes it as the table's key and merges the rows that
+        /// share it. The result sets are copied into tables without a key, as a SQL Server reader
+        /// without KeyInfo hands them, so every row arrives.
+        /// </summary>
+        private static DbDataReader WithoutKeys(DbDataReader reader)
+        {
+            List<DataTable> tables = new List<DataTable>();
+            do
+            {
+                DataTable table = new DataTable();
+                for (int i = 0; i < reader.FieldCount; i++)
+                {
+                    // Repeated names (SELECT * over a join) are numbered, as DataTable.Load does.
+                    string name = reader.GetName(i);
+                    for (int n = 1; table.Columns.Contains(name); n++)
+                        name = reader.GetName(i) + n;
+                    table.Columns.Add(name, reader.GetFieldType(i));
+                }
+                object[] values = new object[reader.FieldCount];
+                while (reader.Read())
+                {
+                    reader.GetValues(values);
+                    table.Rows.Add(values);
+                }
+                tables.Add(table);
+            }
+            while (reader.NextResult());
+            return new DataTableReader(tables.ToArray());
         }
 
         private static object Commit(MySqlConnection connection, IQDbTransaction request)
