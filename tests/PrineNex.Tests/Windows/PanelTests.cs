@@ -106,7 +106,7 @@ namespace PrineNex.Tests.Windows
                 Assert.Equal("first line", text.Text);
                 Assert.True(text.IsLocked);
 
-                Assert.Equal("NO_PREVIEW_AVAILABLE", Load<IQPreviewHandlerHost>(panel, otherFile).Message);
+                Assert.Equal("No preview available.", Load<IQPreviewHandlerHost>(panel, otherFile).Message);
             }
             Directory.Delete(folder, true);
         }
