@@ -68,6 +68,7 @@ namespace GanttExample
             chart.GanttModel = model;
             TypeDescriptor.GetProperties(chart)["TableColumns"].ResetValue(chart);
             chart.FirstVisibleTime = model.StartDate.AddDays(-1);
+            chart.GanttTable.PreferredHeaderHeight = chart.TimeScale.PreferredHeight;
             return chart;
         }
 
@@ -97,17 +98,10 @@ namespace GanttExample
                 form.Shown += delegate
                 {
                     Application.DoEvents();
-                    Control[] parts = { gantt, schedule, load };
                     using (Bitmap image = new Bitmap(form.ClientSize.Width, form.ClientSize.Height))
                     using (Graphics g = Graphics.FromImage(image))
                     {
-                        g.Clear(SystemColors.Control);
-                        foreach (Control part in parts)
-                        {
-                            Image picture = part is HierarchyChart ? ((HierarchyChart)part).ToImage() : ((LoadChart)part).ToImage();
-                            g.DrawImage(picture, form.PointToClient(part.PointToScreen(Point.Empty)));
-                            picture.Dispose();
-                        }
+                        g.CopyFromScreen(form.PointToScreen(Point.Empty), Point.Empty, image.Size);
                         image.Save(args[1], ImageFormat.Png);
                     }
                     Console.WriteLine("saved " + args[1]);
