@@ -1,7 +1,9 @@
 // Stand-in for the Outlook desktop mail client (a host program that can't be had here). An in-memory
 // application whose session, folders and items sit on a mail profile of the Redemption stand-in, so the
 // Outlook objects and the MAPI objects of one profile show the same data. Send/receive sends what waits
-// in the Outbox. Built into PrineNex.Common.Windows (see this folder's csproj for why).
+// in the Outbox. Built into PrineNex.Common.Windows (see this folder's csproj for why). The objects the
+// product releases with Marshal.ReleaseComObject (folders, items, recipients) derive from StandIn.ComObject,
+// so they are COM objects under Mono, like those of the Redemption stand-in they are made after.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -102,7 +104,7 @@ namespace OutlookStandIn
         }
     }
 
-    public class Folder : Outlook.MAPIFolder
+    public class Folder : StandIn.ComObject, Outlook.MAPIFolder
     {
         internal Folder(Namespace session, RDOFolder folder)
         {
@@ -146,7 +148,7 @@ namespace OutlookStandIn
     }
 
     /// <summary>What every kind of item shares; the MAPI message underneath is its MAPIOBJECT.</summary>
-    public abstract class OutlookItem : Outlook._OutlookItem
+    public abstract class OutlookItem : StandIn.ComObject, Outlook._OutlookItem
     {
         internal Namespace Session { get; private set; }
         public RDOMail MAPIOBJECT { get; private set; }
@@ -239,7 +241,7 @@ namespace OutlookStandIn
     }
 
     /// <summary>A recipient of the address book; its free/busy string comes from the entry's mailbox calendar.</summary>
-    public class AddressRecipient : Outlook.Recipient
+    public class AddressRecipient : StandIn.ComObject, Outlook.Recipient
     {
         private readonly RDOAddressEntry _entry;
         internal AddressRecipient(RDOAddressEntry entry) { _entry = entry; }

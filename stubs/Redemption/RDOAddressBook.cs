@@ -39,7 +39,7 @@ namespace Redemption
 
         internal IEnumerable<RDOAddressEntry> AllEntries()
         {
-            return Lists.SelectMany(l => l.AddressEntries.List.SelectMany(e => e.WithMembers())).Concat(_oneOffs);
+            return Lists.SelectMany(l => l.AddressEntries.List.SelectMany(RDOAddressEntry.WithMembers)).Concat(_oneOffs);
         }
 
         internal RDOAddressEntry FindEntry(string entryId)
@@ -113,7 +113,7 @@ namespace Redemption
         public IEnumerator GetEnumerator() { return List.ToList().GetEnumerator(); }
     }
 
-    public class RDOAddressEntry
+    public class RDOAddressEntry : StandIn.ComObject
     {
         internal const int PR_ENTRYID = 0x0FFF0102, PR_DISPLAY_NAME = 0x3001001E, PR_ADDRTYPE = 0x3002001E, PR_EMAIL_ADDRESS = 0x3003001E,
             PR_DISPLAY_TYPE = 0x39000003, PR_SMTP_ADDRESS = 0x39FE001E, PR_ACCOUNT = 0x3A00001E, PR_GIVEN_NAME = 0x3A06001E,
@@ -216,9 +216,10 @@ namespace Redemption
             return new string(slots);
         }
 
-        internal IEnumerable<RDOAddressEntry> WithMembers()
+        /// <summary>Static, so the entry is given as its list holds it, not as the second reference its own members see (see Ole32.cs).</summary>
+        internal static IEnumerable<RDOAddressEntry> WithMembers(RDOAddressEntry entry)
         {
-            return new[] { this }.Concat(Members.List.SelectMany(m => m.WithMembers()));
+            return new[] { entry }.Concat(entry.Members.List.SelectMany(WithMembers));
         }
 
         /// <summary>A column value as MAPI tables give it: binaries as arrays of boxed bytes.</summary>
@@ -288,7 +289,7 @@ namespace Redemption
         }
     }
 
-    public class TableFilter
+    public class TableFilter : StandIn.ComObject
     {
         private readonly MAPITable _table;
         internal TableFilter(MAPITable table) { _table = table; }
@@ -314,7 +315,7 @@ namespace Redemption
     }
 
     /// <summary>Rows of an address list: Columns picks the properties, GoTo moves the cursor, GetRows reads on.</summary>
-    public class MAPITable
+    public class MAPITable : StandIn.ComObject
     {
         private readonly List<RDOAddressEntry> _all;
         private List<RDOAddressEntry> _rows;
@@ -357,7 +358,8 @@ namespace Redemption
         /// <summary>Up to Count rows from the cursor, each an array of the column values.</summary>
         public object GetRows(int Count)
         {
-            var rows = _rows.Skip(_cursor).Take(Count).Select(e => (object)_columns.Select(e.Column).ToArray()).ToArray();
+            // e.Column is called, not made a delegate: a delegate on a COM object would skip Mono's call into it (see Ole32.cs).
+            var rows = _rows.Skip(_cursor).Take(Count).Select(e => (object)_columns.Select(tag => e.Column(tag)).ToArray()).ToArray();
             _cursor += rows.Length;
             return rows;
         }

@@ -16,11 +16,10 @@ namespace Redemption
 
     public enum rdoBusyStatus { olFree = 0, olTentative = 1, olBusy = 2, olOutOfOffice = 3 }
 
-    public class RDOMail
+    public class RDOMail : StandIn.ComObject
     {
         /// <summary>Properties by MAPI tag (int) or by name (string).</summary>
         private readonly Dictionary<object, object> _fields = new Dictionary<object, object>();
-        private MapiProfile _profile;
 
         public RDOMail()
         {
@@ -29,16 +28,23 @@ namespace Redemption
             Attachments = new RDOAttachments();
         }
 
-        internal void Attach(MapiProfile profile, RDOFolder folder)
+        /// <summary>
+        /// Files the message under a profile and folder. Static, so the folder keeps the message as its creator
+        /// holds it: inside its own members a COM object is a second reference, which is no COM object (see Ole32.cs).
+        /// </summary>
+        internal static void Attach(RDOMail message, MapiProfile profile, RDOFolder folder)
         {
-            _profile = profile;
-            Parent = folder;
+            message.Profile = profile;
+            message.Parent = folder;
+            message.Self = message;
         }
 
-        internal MapiProfile Profile { get { return _profile; } }
+        internal MapiProfile Profile { get; private set; }
+        /// <summary>The message as its creator holds it (see Attach).</summary>
+        internal RDOMail Self { get; private set; }
 
         internal T Get<T>(string name) { object value; return _fields.TryGetValue(name, out value) ? (T)value : default(T); }
-        internal void Set(string name, object value) { _fields[name] = value; }
+        internal void Set(object key, object value) { _fields[key] = value; }
         internal object GetNamed(string name)
         {
             var property = GetType().GetProperties().FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase) && p.GetIndexParameters().Length == 0);
@@ -75,7 +81,7 @@ namespace Redemption
             }
             if (EntryID == null) EntryID = MapiError.NewId();
             var folder = Parent as RDOFolder;
-            if (folder != null) folder.Items.Join(this);
+            if (folder != null) folder.Items.Join(Self);
         }
 
         /// <summary>Submits the message: it lands in Sent Items and in the Inbox of every resolved recipient with a mailbox.</summary>
@@ -84,7 +90,7 @@ namespace Redemption
             Submit();
             Delete();
             EntryID = MapiError.NewId();
-            Attach(_profile, _profile.Stores.DefaultStore.GetDefaultFolder(rdoDefaultFolders.olFolderSentMail));
+            Attach(Self, Profile, Profile.Stores.DefaultStore.GetDefaultFolder(rdoDefaultFolders.olFolderSentMail));
             Save();
             Deliver(this);
         }
@@ -94,7 +100,7 @@ namespace Redemption
             if (Recipients.Count == 0) throw new COMException("MAPI_E_NO_RECIPIENTS: the message has no recipients", unchecked((int)0x80040607));
             Recipients.ResolveAll();
             Fields[0x1035001E] = "<" + Guid.NewGuid().ToString("N") + "@standin.local>";
-            SenderName = _profile.CurrentUser != null ? _profile.CurrentUser.Name : null;
+            SenderName = Profile.CurrentUser != null ? Profile.CurrentUser.Name : null;
             Sent = true;
         }
 
@@ -108,7 +114,7 @@ namespace Redemption
                 var copy = message.MemberwiseCloneDeep();
                 copy.EntryID = null;
                 copy.ReceivedTime = DateTime.Now;
-                copy.Attach(mailbox.Profile, mailbox.GetDefaultFolder(rdoDefaultFolders.olFolderInbox));
+                Attach(copy, mailbox.Profile, mailbox.GetDefaultFolder(rdoDefaultFolders.olFolderInbox));
                 copy.Save();
             }
         }
@@ -121,7 +127,7 @@ namespace Redemption
 
         public void Display(object Modal = null)
         {
-            if (_profile != null) _profile.Inspectors.Add(this);
+            if (Profile != null) Profile.Inspectors.Add(this);
         }
 
         public void SaveAs(string Path, object Type = null)
@@ -132,7 +138,7 @@ namespace Redemption
         internal RDOMail MemberwiseCloneDeep()
         {
             var copy = (RDOMail)Activator.CreateInstance(GetType());
-            foreach (var pair in _fields) copy._fields[pair.Key] = pair.Value;
+            foreach (var pair in _fields) copy.Set(pair.Key, pair.Value);
             foreach (RDORecipient r in Recipients) copy.Recipients.Copy(r);
             foreach (RDOAttachment a in Attachments) copy.Attachments.List.Add(a);
             return copy;
@@ -274,14 +280,15 @@ namespace Redemption
             return Resolved;
         }
 
-        public void Delete() { _owner.List.Remove(this); }
+        public void Delete() { _owner.Remove(this); }
     }
 
-    public class RDORecipients : IEnumerable
+    public class RDORecipients : StandIn.ComObject, IEnumerable
     {
         internal readonly List<RDORecipient> List = new List<RDORecipient>();
         internal RDORecipients(RDOMail message) { Message = message; }
         internal RDOMail Message { get; private set; }
+        internal void Remove(RDORecipient recipient) { List.Remove(recipient); }
 
         public int Count { get { return List.Count; } }
         public RDORecipient Item(object Index) { return List[Convert.ToInt32(Index) - 1]; }
@@ -382,13 +389,13 @@ namespace Redemption
             if (createNew)
             {
                 var created = new RDOMail { MsgFile = path };
-                created.Attach(profile, null);
+                RDOMail.Attach(created, profile, null);
                 return created;
             }
             if (!File.Exists(path)) throw new COMException("STG_E_FILENOTFOUND: " + path, unchecked((int)0x80030002));
             var root = XElement.Load(path);
             var message = (RDOMail)Activator.CreateInstance(typeof(RDOMail).Assembly.GetType("Redemption." + (string)root.Attribute("type")));
-            message.Attach(profile, null);
+            RDOMail.Attach(message, profile, null);
             message.MsgFile = path;
             foreach (var field in root.Elements("field"))
             {

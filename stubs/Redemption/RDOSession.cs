@@ -1,6 +1,9 @@
 // Stand-in for the Redemption MAPI library (no package is served, and MAPI needs a desktop mail profile).
 // This file: the session, its profiles, stores and folders, held in memory. MapiProfile is the stand-in's
 // host side: what a mail profile, its message stores and its address book server hold on a desktop.
+// The objects the product releases with Marshal.ReleaseComObject (folders, messages, recipients, address
+// entries, tables) derive from StandIn.ComObject, so they are COM objects under Mono (see Ole32.cs); Mono lets
+// no code touch a field of such an object but its own, so other instances are reached through members.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -34,6 +37,8 @@ namespace Redemption
     public class MapiProfile
     {
         private static readonly Dictionary<string, MapiProfile> _profiles = new Dictionary<string, MapiProfile>(StringComparer.OrdinalIgnoreCase);
+
+        static MapiProfile() { Ole32.Map(); }
 
         public static string DefaultProfileName { get; set; } = "Outlook";
 
@@ -98,6 +103,8 @@ namespace Redemption
 
     public class RDOSession
     {
+        static RDOSession() { Ole32.Map(); }
+
         private MapiProfile _profile;
 
         internal MapiProfile Profile
@@ -226,7 +233,7 @@ namespace Redemption
             Profile = profile;
             Name = name;
             EntryID = MapiError.NewId();
-            RootFolder = new RDOFolder(this, null, "Root", rdoDefaultFolders.olFolderInbox);
+            RootFolder = RDOFolder.Create(this, null, "Root", rdoDefaultFolders.olFolderInbox);
             IPMRootFolder = RootFolder.Folders.Add("Top of Information Store");
             var names = new Dictionary<rdoDefaultFolders, string>
             {
@@ -267,17 +274,27 @@ namespace Redemption
         }
     }
 
-    public class RDOFolder
+    public class RDOFolder : StandIn.ComObject
     {
-        internal RDOFolder(RDOStore store, RDOFolder parent, string name, rdoDefaultFolders defaultItemType)
+        private RDOFolder(RDOStore store, RDOFolder parent, string name, rdoDefaultFolders defaultItemType)
         {
             Store = store;
             Parent = parent;
             Name = name;
             DefaultItemType = defaultItemType;
             EntryID = MapiError.NewId();
-            Folders = new RDOFolders(this);
-            Items = new RDOItems(this);
+        }
+
+        /// <summary>
+        /// A new folder whose subfolders and items have it as their parent as created: inside its own members
+        /// (the constructor too) a COM object is a second reference, which is no COM object (see Ole32.cs).
+        /// </summary>
+        internal static RDOFolder Create(RDOStore store, RDOFolder parent, string name, rdoDefaultFolders defaultItemType)
+        {
+            var folder = new RDOFolder(store, parent, name, defaultItemType);
+            folder.Folders = new RDOFolders(folder);
+            folder.Items = new RDOItems(folder);
+            return folder;
         }
 
         public string Name { get; set; }
@@ -326,7 +343,7 @@ namespace Redemption
         {
             if (Item(Name) != null) throw new COMException("MAPI_E_COLLISION: a folder named " + Name + " exists", unchecked((int)0x80040604));
             var itemType = Type == null || Type == System.Type.Missing ? _owner.DefaultItemType : (rdoDefaultFolders)Convert.ToInt32(Type);
-            var folder = new RDOFolder(_owner.Store, _owner, Name, itemType);
+            var folder = RDOFolder.Create(_owner.Store, _owner, Name, itemType);
             List.Add(folder);
             return folder;
         }
@@ -356,7 +373,7 @@ namespace Redemption
                 case rdoDefaultFolders.olFolderJournal: item = new RDOMail { MessageClass = "IPM.Activity" }; break;
                 default: item = new RDOMail(); break;
             }
-            item.Attach(_folder.Store.Profile, _folder);
+            RDOMail.Attach(item, _folder.Store.Profile, _folder);
             return item;
         }
 

@@ -67,9 +67,6 @@ namespace PrineNex.Tests.WindowsOutlook
                     var entries = lists[0].AddressListEntries;
                     Assert.Equal(3, entries.Count);
                     Assert.All(entries, e => Assert.Equal("EX", e.Type));
-                    // Reading a placeholder fills its page from the list's MAPI table; Mono then refuses
-                    // to release that table (a .NET object here, there is no COM), after the rows were copied.
-                    Assert.Throws<ArgumentException>(() => entries[0].DisplayName);
                     Assert.Equal(new[] { "Ann Admin", "Bob Builder", "Team" }, entries.Select(e => e.DisplayName));
                     Assert.Equal("bob@example.test", entries[1].Email);
                 }
