@@ -53,6 +53,16 @@ namespace PrineNex.Tests.WindowsOutlook
             return world;
         }
 
+        /// <summary>A saved appointment in Bob's calendar.</summary>
+        public void AddToBobsCalendar(DateTime start, DateTime end, rdoBusyStatus status)
+        {
+            var appointment = (RDOAppointmentItem)BobsMailbox.GetDefaultFolder(rdoDefaultFolders.olFolderCalendar).Items.Add();
+            appointment.Start = start;
+            appointment.End = end;
+            appointment.BusyStatus = status;
+            appointment.Save();
+        }
+
         /// <summary>
         /// Runs the body on a new STA thread with the invoker registered there, and rethrows what it threw.
         /// </summary>
