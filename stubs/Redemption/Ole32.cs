@@ -13,6 +13,10 @@ namespace Redemption
     /// projects using the stand-in copy beside it. Mono looks ole32.dll up for its corlib, where an assembly's
     /// dllmap does not reach, so it is mapped here for the process; the static constructors of the entry classes
     /// (MapiProfile, RDOSession) call <see cref="Map"/> before the first such object is made.
+    /// What Mono asks of code on such objects: no field of another instance is touched (members are);
+    /// inside its own members (the constructor too) the object is a second reference, which is no COM
+    /// object, so what is handed out is the reference its creator got; and a delegate is not made on
+    /// another instance's method, which would run it on the COM reference.
     /// </summary>
     internal static class Ole32
     {

@@ -2,8 +2,8 @@
 // This file: the session, its profiles, stores and folders, held in memory. MapiProfile is the stand-in's
 // host side: what a mail profile, its message stores and its address book server hold on a desktop.
 // The objects the product releases with Marshal.ReleaseComObject (folders, messages, recipients, address
-// entries, tables) derive from StandIn.ComObject, so they are COM objects under Mono (see Ole32.cs); Mono lets
-// no code touch a field of such an object but its own, so other instances are reached through members.
+// entries, tables) derive from StandIn.ComObject, so they are COM objects under Mono (see Ole32.cs for that
+// and for what Mono then asks of their code).
 using System;
 using System.Collections;
 using System.Collections.Generic;
