@@ -64,6 +64,7 @@ namespace PrineNex.Common.Web
                     outStream.Write(buffer, 0, buffer.Length);
                     outStream.Close();
                 }
+                webRequest.GetResponse().Close();
             }
         }
 
@@ -133,6 +134,7 @@ namespace PrineNex.Common.Web
                 }
                 fs.Close();
             }
+            stream.Close();
             return;
         }
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using System.Threading.Tasks;
 using PrineNex.Common.Web;
 using Xunit;
@@ -20,13 +18,9 @@ namespace PrineNex.Tests.SharePoint
         [Fact]
         public void UploadsDownloadsAndDeletesADocument()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string host = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
+            string host = "http://127.0.0.1:" + LocalMachine.FreePort() + "/";
             ConcurrentDictionary<string, byte[]> documents = new ConcurrentDictionary<string, byte[]>();
             ConcurrentDictionary<string, string> contacts = new ConcurrentDictionary<string, string>();
-            AutoResetEvent handled = new AutoResetEvent(false);
             string source = Path.GetTempFileName();
             string target = Path.GetTempFileName();
             using (HttpListener listener = new HttpListener())
@@ -71,19 +65,25 @@ namespace PrineNex.Tests.SharePoint
                         }
                         context.Response.OutputStream.Write(body, 0, body.Length);
                         context.Response.Close();
-                        handled.Set();
                     }
                 });
 
                 File.WriteAllText(source, "signed contract");
                 Guid account = Guid.NewGuid();
-                Guid document = Guid.NewGuid();
                 Guid contact = Guid.NewGuid();
-                FileService.Upload(host + "docs", account, document, "contract.txt", source, contact, "Ann");
-                Assert.True(handled.WaitOne(5000));
+                Guid[] ids = { Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid() };
+                // Calls in a row: each hands its connection back, or the third waits (two per host)
+                // until it times out.
+                Task calls = Task.Run(() =>
+                {
+                    foreach (Guid id in ids)
+                        FileService.Upload(host + "docs", account, id, "contract.txt", source, contact, "Ann");
+                    foreach (Guid id in ids)
+                        FileService.Download(host + "docs", account, id, "contract.txt", target);
+                });
+                Assert.True(calls.Wait(10000));
+                Guid document = ids[2];
                 Assert.Equal(contact.ToString(), contacts["/docs/" + account + "/" + document + "contract.txt"]);
-
-                FileService.Download(host + "docs", account, document, "contract.txt", target);
                 Assert.Equal("signed contract", File.ReadAllText(target));
 
                 FileService.Delete(host + "docs", account, document, "contract.txt");
