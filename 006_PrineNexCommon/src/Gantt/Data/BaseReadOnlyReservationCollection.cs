@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.Text;
 
@@ -7,7 +8,7 @@ namespace PrineNex.Common.Gantt.Data
 	/// The reservations of one activity (or of one resource). Read-only for users: the model
 	/// keeps it up to date as reservations are added to or removed from the model.
 	/// </summary>
-	public class BaseReadOnlyReservationCollection : BaseReadOnlyItemCollection<IReservation>
+	public class BaseReadOnlyReservationCollection : BaseReadOnlyItemCollection<IReservation>, IFormattable
 	{
 		private readonly bool _ofActivity;
 
@@ -50,6 +51,13 @@ namespace PrineNex.Common.Gantt.Data
 					text.Append(" [").Append((reservation.Units * 100f).ToString("0.##", CultureInfo.CurrentCulture)).Append("%]");
 			}
 			return text.ToString();
+		}
+
+		// A table column formats an IFormattable value instead of using the collection converter
+		// of an ICollection property ("(Collection)"), so its cell shows the bar label's text.
+		string IFormattable.ToString(string format, IFormatProvider formatProvider)
+		{
+			return ToString();
 		}
 	}
 }
