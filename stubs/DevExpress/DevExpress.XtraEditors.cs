@@ -924,8 +924,14 @@ namespace DevExpress.XtraEditors
         /// <summary>Shows the current value again, after a change was refused.</summary>
         protected virtual void OnEditValueCancelled() { }
 
+        /// <summary>
+        /// Asks before a change of a created editor; a value set while the editor is still being
+        /// built (no window yet, e.g. in its owner's constructor) is taken without asking.
+        /// </summary>
         protected virtual void OnEditValueChanging(ChangingEventArgs e)
         {
+            if (!IsHandleCreated)
+                return;
             Properties.RaiseEditValueChanging(this, e);
             if (EditValueChanging != null)
                 EditValueChanging(this, e);

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraBars.Docking;
 using DevExpress.XtraBars.Docking2010.Views.Widget;
+using DevExpress.XtraEditors;
 using PrineNex.Common.Data.BusinessObjects;
 using PrineNex.Common.Data.BusinessObjects.MetaData;
 using PrineNex.Common.Windows.Controls.Kanban;
@@ -89,7 +91,9 @@ namespace PrineNex.Tests.WindowsGrid
                     chart.DocumentLayout.ContentHeight = 90;
                     chart.DataBind(stages);
                     form.Show();
-                    Application.DoEvents();
+                    // The search box's placeholder filters nothing: the cards stay after its delay.
+                    Action settle = () => { for (var wait = Stopwatch.StartNew(); wait.ElapsedMilliseconds < 700;) Application.DoEvents(); };
+                    settle();
 
                     Assert.Equal(new[] { "a", "b", "c" }, chart.StackGroups.SelectMany(g => g.Items).Cast<IQKanbanDocument>().Select(d => ((GridTask)d.BusinessObject).Name));
                     var cards = chart.Documents.Cast<IQKanbanDocument>().ToList();
@@ -97,6 +101,7 @@ namespace PrineNex.Tests.WindowsGrid
                         card.Control.DrawToBitmap(new Bitmap(10, 10), new Rectangle(0, 0, 10, 10));
                     Assert.Equal(new[] { "a", "b", "c" }, cards.Select(d => d.Caption));
                     Assert.All(cards, d => Assert.Equal(30, d.Height));
+                    Assert.All(cards, d => Assert.True(d.IsVisible));
 
                     var b = cards[1];
                     var done = chart.StackGroups[1];
@@ -133,6 +138,12 @@ namespace PrineNex.Tests.WindowsGrid
                     TestForms.Mouse(cards[0].Container, "OnMouseDown", 5, 5);
                     TestForms.Mouse(cards[0].Container, "OnMouseUp", target.X - cards[0].Container.Left, target.Y - cards[0].Container.Top);
                     Assert.Equal(new[] { "a" }, stages[0].Tasks.Select(t => t.Name));
+
+                    // Typing into the search box filters the cards: b is the one planning task.
+                    chart.FilterPanel.Visible = true;
+                    ((TextEdit)chart.FilterPanel.Controls[0].Controls[0]).MaskBox.Text = "Plan";
+                    settle();
+                    Assert.Equal(new[] { "b" }, cards.Where(d => d.IsVisible).Select(d => d.Caption));
                 }
             });
         }
