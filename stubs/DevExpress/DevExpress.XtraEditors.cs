@@ -2347,10 +2347,31 @@ namespace DevExpress.XtraEditors
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
+            if (PaintsChildBackground(e))
+                return;
             DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo vi = ViewInfo;
             vi.CalcViewInfo(e.Graphics);
             using (DevExpress.Utils.Drawing.GraphicsCache cache = new DevExpress.Utils.Drawing.GraphicsCache(e))
                 ClassInfo.Painter.Draw(new DevExpress.XtraEditors.Drawing.ControlGraphicsInfoArgs(vi, cache, ClientRectangle));
+        }
+
+        /// <summary>
+        /// Mono paints a transparent child's background by calling this OnPaint with the child's
+        /// area, the graphics moved by the child's location. Drawing the labels there would lay
+        /// out label controls again (the product's painter moves them and brings them to the
+        /// front), which repaints the children, which paint this again, without end.
+        /// </summary>
+        private bool PaintsChildBackground(PaintEventArgs e)
+        {
+            using (System.Drawing.Drawing2D.Matrix transform = e.Graphics.Transform)
+            {
+                foreach (Control child in Controls)
+                {
+                    if (child.Bounds.Contains(e.ClipRectangle) && transform.OffsetX == -child.Left && transform.OffsetY == -child.Top)
+                        return true;
+                }
+            }
+            return false;
         }
 
         protected internal override void OnPropertiesChanged()

@@ -1,8 +1,13 @@
 using System;
 using System.Drawing;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using PrineNex.Common.Windows.Controls;
 using PrineNex.Common.Windows.Controls.DateTimeRangeClient;
+using PrineNex.Common.Windows.Views;
 using Xunit;
 
 namespace PrineNex.Tests.WindowsGrid
@@ -84,6 +89,38 @@ namespace PrineNex.Tests.WindowsGrid
                     Assert.False(button.Enabled);
                 }
             });
+        }
+
+        // Job 8: the snapshot bar on a view paints its snapshot labels and returns, also away from
+        // its designer size (a paint that never returns fails after the wait).
+        [Fact]
+        public void SnapshotBarPaintsItsLabels()
+        {
+            Task painting = Task.Run(() => GridWorld.OnSta(() =>
+            {
+                Thread.CurrentThread.IsBackground = true;
+                using (var view = new SnapshotView { StartPosition = FormStartPosition.Manual })
+                {
+                    var bar = new IQSnapshotTrackBar { LabelMember = "Name", Size = new Size(380, 80) };
+                    view.Controls.Add(bar);
+                    view.Show();
+                    bar.DataBind(GridWorld.Tasks("Week 10", "Week 11"));
+                    using (var bitmap = new Bitmap(380, 80))
+                    {
+                        for (int i = 0; i < 5; i++)
+                        {
+                            Application.DoEvents();
+                            bar.DrawToBitmap(bitmap, new Rectangle(0, 0, 380, 80));
+                        }
+                    }
+                    Assert.Equal(new[] { "Week 10", "Week 11" }, Find<IQTrackBar>(bar).Labels.Take(2).Select(l => l.Text));
+                }
+            }));
+            Assert.True(painting.Wait(TimeSpan.FromSeconds(30)));
+        }
+
+        private class SnapshotView : IQView
+        {
         }
 
         private static T Find<T>(System.Windows.Forms.Control parent) where T : System.Windows.Forms.Control
