@@ -1987,6 +1987,17 @@ namespace DevExpress.XtraEditors
         }
         public bool AllowFormSkin { get; set; } = true;
         public string HtmlText { get { return Text; } set { Text = value; } }
+
+        /// <summary>An auto-sized form keeps its minimum size, as on Windows (Mono's Form drops it).</summary>
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+        {
+            if (AutoSize)
+            {
+                width = Math.Max(width, MinimumSize.Width);
+                height = Math.Max(height, MinimumSize.Height);
+            }
+            base.SetBoundsCore(x, y, width, height, specified);
+        }
     }
 
     public class XtraUserControl : UserControl

@@ -102,6 +102,8 @@ namespace PrineNex.Tests.Windows
                 Assert.Equal("Main Street 1\r\n12345 Springfield\r\n\r\nUtopia", Find(dialog, "txtAddress").Text);
                 Assert.Equal("555-1", Find(dialog, "txtPhone").Text);
                 Assert.Equal("Met at the fair", dialog.TxtNotes.Text);
+                // The dialog sizes to its content, but not below its minimum size.
+                Assert.True(dialog.Width >= 525 && dialog.Height >= 441, dialog.Size.ToString());
             }
         }
 
