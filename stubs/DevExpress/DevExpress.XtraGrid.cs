@@ -161,11 +161,20 @@ namespace DevExpress.XtraGrid
         {
         }
 
-        /// <summary>Reads the rows of the data source again.</summary>
+        /// <summary>Reads the rows of the data source again, keeping the focused row and the selection.</summary>
         public void RefreshDataSource()
         {
+            ColumnView view = _mainView as ColumnView;
+            int focused = view != null ? view.FocusedRowHandle : 0;
+            int[] selected = view != null ? view.GetSelectedRows() : new int[0];
             if (_mainView != null)
                 _mainView.OnDataSourceChanged();
+            if (view != null)
+            {
+                view.FocusedRowHandle = focused;
+                foreach (int rowHandle in selected)
+                    view.SelectRow(rowHandle);
+            }
             Invalidate();
         }
 

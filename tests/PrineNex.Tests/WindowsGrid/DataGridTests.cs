@@ -60,6 +60,29 @@ namespace PrineNex.Tests.WindowsGrid
             });
         }
 
+        // Binding the same list again keeps the focused and selected row.
+        [Fact]
+        public void RebindingTheSameListKeepsTheSelection()
+        {
+            GridWorld.OnSta(() =>
+            {
+                var tasks = GridWorld.Tasks("b", "a", "c");
+                using (var grid = NewGrid())
+                {
+                    grid.DataBind(tasks, DefaultLayout());
+                    grid.GridView.ClearSelection();
+                    grid.GridView.SelectRow(2);
+                    grid.GridView.FocusedRowHandle = 2;
+                    Assert.Equal("c", grid.GetSelectedBusinessObject<GridTask>().Name);
+
+                    grid.DataBind(tasks, DefaultLayout());
+
+                    Assert.Equal(new[] { 2 }, grid.GridView.GetSelectedRows());
+                    Assert.Equal("c", ((GridTask)grid.GridView.GetFocusedRow()).Name);
+                }
+            });
+        }
+
         // A layout stored by the former grid (GridEXLayoutFile) is converted: groups and sort keys
         // name the columns by their position among the keyed columns.
         [Fact]
