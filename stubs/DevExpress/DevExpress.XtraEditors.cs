@@ -924,8 +924,14 @@ namespace DevExpress.XtraEditors
         /// <summary>Shows the current value again, after a change was refused.</summary>
         protected virtual void OnEditValueCancelled() { }
 
+        /// <summary>
+        /// Asks before a change of a created editor; a value set while the editor is still being
+        /// built (no window yet, e.g. in its owner's constructor) is taken without asking.
+        /// </summary>
         protected virtual void OnEditValueChanging(ChangingEventArgs e)
         {
+            if (!IsHandleCreated)
+                return;
             Properties.RaiseEditValueChanging(this, e);
             if (EditValueChanging != null)
                 EditValueChanging(this, e);
@@ -1981,6 +1987,17 @@ namespace DevExpress.XtraEditors
         }
         public bool AllowFormSkin { get; set; } = true;
         public string HtmlText { get { return Text; } set { Text = value; } }
+
+        /// <summary>An auto-sized form keeps its minimum size, as on Windows (Mono's Form drops it).</summary>
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+        {
+            if (AutoSize)
+            {
+                width = Math.Max(width, MinimumSize.Width);
+                height = Math.Max(height, MinimumSize.Height);
+            }
+            base.SetBoundsCore(x, y, width, height, specified);
+        }
     }
 
     public class XtraUserControl : UserControl
@@ -2341,10 +2358,31 @@ namespace DevExpress.XtraEditors
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
+            if (PaintsChildBackground(e))
+                return;
             DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo vi = ViewInfo;
             vi.CalcViewInfo(e.Graphics);
             using (DevExpress.Utils.Drawing.GraphicsCache cache = new DevExpress.Utils.Drawing.GraphicsCache(e))
                 ClassInfo.Painter.Draw(new DevExpress.XtraEditors.Drawing.ControlGraphicsInfoArgs(vi, cache, ClientRectangle));
+        }
+
+        /// <summary>
+        /// Mono paints a transparent child's background by calling this OnPaint with the child's
+        /// area, the graphics moved by the child's location. Drawing the labels there would lay
+        /// out label controls again (the product's painter moves them and brings them to the
+        /// front), which repaints the children, which paint this again, without end.
+        /// </summary>
+        private bool PaintsChildBackground(PaintEventArgs e)
+        {
+            using (System.Drawing.Drawing2D.Matrix transform = e.Graphics.Transform)
+            {
+                foreach (Control child in Controls)
+                {
+                    if (child.Bounds.Contains(e.ClipRectangle) && transform.OffsetX == -child.Left && transform.OffsetY == -child.Top)
+                        return true;
+                }
+            }
+            return false;
         }
 
         protected internal override void OnPropertiesChanged()
