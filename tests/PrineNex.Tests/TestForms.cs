@@ -1,12 +1,16 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
-using System.Drawing.Printing;
+using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace PrineNex.Tests
 {
-    /// <summary>Shows controls in a form, replays mouse input and prints documents onto bitmaps.</summary>
+    /// <summary>Shows controls in a form, replays mouse input and prints documents to the PDF printer.</summary>
     internal static class TestForms
     {
         public static Form Show(Control control, int width, int height)
@@ -26,31 +30,64 @@ namespace PrineNex.Tests
             method.Invoke(control, new object[] { new MouseEventArgs(button, clicks, x, y, 0) });
         }
 
-        /// <summary>
-        /// No printer is installed here, so the pages (at most maxPages) are printed onto bitmaps of the
-        /// paper's size, with margins of 50, through the document's own print events, as a print
-        /// controller would.
-        /// </summary>
-        public static Bitmap[] PrintToBitmaps(PrintDocument document, int width, int height, int maxPages)
+        /// <summary>What the X server shows of a control, once its window has painted.</summary>
+        public static Bitmap Screenshot(Control control)
         {
-            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
-            MethodInfo page = typeof(PrintDocument).GetMethod("OnPrintPage", flags);
-            typeof(PrintDocument).GetMethod("OnBeginPrint", flags).Invoke(document, new object[] { new PrintEventArgs() });
-            List<Bitmap> pages = new List<Bitmap>();
-            bool more = true;
-            while (more && pages.Count < maxPages)
+            for (int i = 0; i < 20; i++)
             {
-                Bitmap bitmap = new Bitmap(width, height);
-                using (Graphics g = Graphics.FromImage(bitmap))
-                {
-                    g.Clear(Color.White);
-                    PrintPageEventArgs e = new PrintPageEventArgs(g, new Rectangle(50, 50, width - 100, height - 100), new Rectangle(0, 0, width, height), new PageSettings());
-                    page.Invoke(document, new object[] { e });
-                    more = e.HasMorePages;
-                }
-                pages.Add(bitmap);
+                Application.DoEvents();
+                Thread.Sleep(20);
             }
-            return pages.ToArray();
+            Rectangle area = control.RectangleToScreen(control.ClientRectangle);
+            Bitmap image = new Bitmap(area.Width, area.Height);
+            using (Graphics g = Graphics.FromImage(image))
+                g.CopyFromScreen(area.Location, Point.Empty, area.Size);
+            return image;
+        }
+
+        /// <summary>Confirms the next modal dialog that opens (its accept button), as a user would.</summary>
+        public static void AcceptNextDialog()
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.AcceptButton != null);
+                if (dialog == null)
+                    return;
+                timer.Dispose();
+                dialog.AcceptButton.PerformClick();
+            };
+            timer.Start();
+        }
+
+        /// <summary>
+        /// Runs a print (a document's Print() or the product's own print command) on the default
+        /// printer, CUPS' PDF queue writing into ~/PDF/, and returns the pages of the PDF it leaves
+        /// there, rasterised by Ghostscript at 100 dpi: one pixel is one printing unit (1/100 inch).
+        /// </summary>
+        public static Bitmap[] PrintToPdf(Action print)
+        {
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
+            Directory.CreateDirectory(folder);
+            Dictionary<string, DateTime> before = Directory.GetFiles(folder, "*.pdf").ToDictionary(f => f, File.GetLastWriteTimeUtc);
+            print();
+            string pdf = null;
+            for (int i = 0; i < 300 && pdf == null; i++)
+            {
+                Thread.Sleep(100);
+                // cups-pdf writes the file once the job has passed the queue; it is whole when it ends with %%EOF.
+                pdf = Directory.GetFiles(folder, "*.pdf").FirstOrDefault(f => (!before.ContainsKey(f) || before[f] != File.GetLastWriteTimeUtc(f))
+                    && File.ReadAllText(f).TrimEnd().EndsWith("%%EOF"));
+            }
+            if (pdf == null)
+                throw new TimeoutException("no PDF in " + folder);
+            string pngs = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(pdf));
+            if (Directory.Exists(pngs))
+                Directory.Delete(pngs, true);
+            Directory.CreateDirectory(pngs);
+            using (Process gs = Process.Start(new ProcessStartInfo("gs", "-q -dNOPAUSE -dBATCH -dSAFER -sDEVICE=png16m -r100 -sOutputFile=\"" + pngs + "/%03d.png\" \"" + pdf + "\"") { UseShellExecute = false }))
+                gs.WaitForExit();
+            return Directory.GetFiles(pngs, "*.png").OrderBy(f => f).Select(f => new Bitmap(f)).ToArray();
         }
     }
 }

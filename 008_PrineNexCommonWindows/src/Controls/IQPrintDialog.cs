@@ -74,6 +74,9 @@ namespace PrineNex.Common.Windows.Controls
             {
                 if (dialog.ShowDialog(this) == DialogResult.OK)
                 {
+                    // Mono's preview control leaves its preview controller on the document, which
+                    // would print into the preview again; the printer's controller prints.
+                    _document.PrintController = new StandardPrintController();
                     _document.Print();
                 }
             }

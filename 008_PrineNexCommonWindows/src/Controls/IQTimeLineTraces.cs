@@ -566,7 +566,7 @@ namespace PrineNex.Common.Windows.Controls
         {
             var StoreFont = gw.Font;
             gw.Font = FontEntry;
-            var pageArea = pea.PageSettings.PrintableArea;
+            var pageArea = PrintableArea(pea);
 
 
             Padding footerPadding = new Padding(5);
@@ -1851,7 +1851,7 @@ namespace PrineNex.Common.Windows.Controls
         void doc_PrintPage(object sender, PrintPageEventArgs e)
         {
             gw = new GraphicsWrapper(e.Graphics, false);
-            RectangleF area = e.PageSettings.PrintableArea;
+            RectangleF area = PrintableArea(e);
             cX = MarginMain.Left;
             cY = MarginMain.Top;
             // The print width uses the left margin on both sides. The right margin of MarginMain
@@ -1879,6 +1879,14 @@ namespace PrineNex.Common.Windows.Controls
             this.CurrentPrintPage++;
         }
         public int CurrentPrintPage { get; set; }
+
+        // Mono leaves PageSettings.PrintableArea empty, which laid the page out at zero width; the
+        // page's bounds stand in for it then.
+        static RectangleF PrintableArea(PrintPageEventArgs e)
+        {
+            RectangleF area = e.PageSettings.PrintableArea;
+            return area.IsEmpty ? e.PageBounds : area;
+        }
         #endregion
 
         /// <summary>

@@ -2,9 +2,11 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Linq;
 using PrineNex.Common.Gantt.Data;
 using PrineNex.Common.Gantt.Windows.Forms;
 using PrineNex.Common.Gantt.Windows.Forms.Printing;
+using PrineNex.Common.Windows.Forms;
 using PrineNex.Common.Windows.Forms.Printing;
 using Xunit;
 
@@ -13,7 +15,7 @@ namespace PrineNex.Tests.Gantt
     [Collection("Gantt WinForms")]
     public class PrintingTests
     {
-        // Job 9: a Gantt chart printed on pages, with a header counting them.
+        // Job 9: a Gantt chart printed on the printer on as many pages as it counts, with a header.
         [Fact]
         public void ChartIsPrintedOnPagesWithHeader()
         {
@@ -31,7 +33,7 @@ namespace PrineNex.Tests.Gantt
             {
                 GanttPrintDocument document = new GanttPrintDocument(chart);
                 document.Header = new Header("Plan", "", HeaderFooter.PagesPattern);
-                Bitmap[] pages = TestForms.PrintToBitmaps(document, 850, 1100, 20);
+                Bitmap[] pages = TestForms.PrintToPdf(document.Print);
 
                 // 80 rows do not fit on one page.
                 Assert.True(pages.Length > 1);
@@ -41,6 +43,33 @@ namespace PrineNex.Tests.Gantt
                     for (int x = 300; x < 800 && !bar; x += 2)
                         bar = pages[0].GetPixel(x, y).ToArgb() == Color.LightSkyBlue.ToArgb();
                 Assert.True(bar);
+            }
+        }
+
+        // Job 4: the tree table prints its rows into the bounds a page gives it.
+        [Fact]
+        public void TreeTablePrintsItsGridOnThePage()
+        {
+            DefaultTreeModel tree = new DefaultTreeModel();
+            for (int i = 0; i < 30; i++)
+                tree.Add(null, new TreeTableTests.Part { Name = "Part " + i, Weight = i });
+            TreeTable table = new TreeTable();
+            table.Columns.Add(new TableColumn("Part", "Name") { Width = 120 });
+            table.Columns.Add(new TableColumn("Weight", "Weight") { Width = 60 });
+            table.TreeModel = tree;
+            using (TestForms.Show(table, 300, 200))
+            using (PrintDocument document = new PrintDocument())
+            {
+                // As a print document does: the page's origin moved to the margin, the grid's bounds from there.
+                document.PrintPage += (s, e) =>
+                {
+                    e.Graphics.TranslateTransform(e.MarginBounds.X, e.MarginBounds.Y);
+                    table.PrintGrid(e, new RectangleF(0, 0, e.MarginBounds.Width, e.MarginBounds.Height));
+                };
+                Bitmap page = TestForms.PrintToPdf(document.Print).Single();
+                // Each row's line, across the first column inside the margin.
+                int lines = Enumerable.Range(101, 1000).Count(y => page.GetPixel(160, y).ToArgb() != Color.White.ToArgb() && page.GetPixel(160, y - 1).ToArgb() == Color.White.ToArgb());
+                Assert.Equal(30, lines);
             }
         }
     }

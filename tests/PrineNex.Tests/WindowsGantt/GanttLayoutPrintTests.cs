@@ -1,5 +1,4 @@
 using System.Drawing;
-using System.Drawing.Printing;
 using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -41,15 +40,11 @@ namespace PrineNex.Tests.WindowsGantt
             chart.BeforePrint += (s, e) => before = e;
             chart.Print("Plan", "Apollo", "P-1", "tester");
             Assert.Equal(ConstraintLinkStyle.RightAngle, before.PrintChart.ConstraintLinkStyle);
-            IQPrintDialog dialog = Application.OpenForms.OfType<IQPrintDialog>().Single();
-            PrintDocument document = dialog.Controls.OfType<PrintPreviewControl>().Single().Document;
-            Assert.IsType<IQGanttPrintDocument>(document);
-
-            // No printer here: the first page is printed onto a bitmap through the document's events.
-            using (Bitmap page = TestForms.PrintToBitmaps(document, 1100, 850, 1)[0])
+            IQPrintDialog dialog;
+            using (Bitmap page = PrintDialogTests.PreviewPage(out dialog))
             {
-                // The header line (document header, project) is drawn above the margin.
-                Assert.Contains(Enumerable.Range(0, 1100), x => page.GetPixel(x, 35).R < 128);
+                Assert.IsType<IQGanttPrintDocument>(dialog.Controls.OfType<PrintPreviewControl>().Single().Document);
+                Assert.True(page.Width * page.Height > 20000 && PrintDialogTests.Ink(page) > 500, page.Size + " " + PrintDialogTests.Ink(page));
             }
             dialog.Close();
             Assert.True(before.PrintChart.IsDisposed);

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using System.Drawing.Printing;
 using System.Linq;
 using System.Windows.Forms;
 using PrineNex.Common.Gantt.Data;
@@ -37,17 +36,11 @@ namespace PrineNex.Tests.WindowsGantt
                 Assert.Equal(1, chart.DateIndicators.Count);
 
                 chart.Print("tester", GanttSample.Start, GanttSample.Start.AddDays(7));
-                IQPrintDialog dialog = Application.OpenForms.OfType<IQPrintDialog>().Single();
-                PrintDocument document = dialog.Controls.OfType<PrintPreviewControl>().Single().Document;
-                // No printer here: the page is printed onto a bitmap through the document's events.
-                using (Bitmap page = TestForms.PrintToBitmaps(document, 1100, 850, 1)[0])
+                IQPrintDialog dialog;
+                using (Bitmap page = PrintDialogTests.PreviewPage(out dialog))
                 {
-                    int drawn = 0;
-                    for (int y = 70; y < 400; y += 3)
-                        for (int x = 60; x < 1040; x += 3)
-                            if (page.GetPixel(x, y).ToArgb() != Color.White.ToArgb())
-                                drawn++;
-                    Assert.True(drawn > 1000, drawn.ToString());
+                    // The load curve, in blue, on the previewed page.
+                    Assert.Contains(Enumerable.Range(0, page.Width * page.Height), i => { Color c = page.GetPixel(i % page.Width, i / page.Width); return c.B > 200 && c.R < 100; });
                 }
                 dialog.Close();
             }
