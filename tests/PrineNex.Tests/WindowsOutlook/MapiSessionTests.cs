@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using PrineNex.Common.Windows.Outlook;
@@ -65,6 +67,32 @@ namespace PrineNex.Tests.WindowsOutlook
                 }
             });
             File.Delete(msgFile);
+        }
+
+        [Fact]
+        public void ContactWithPictureIsReadWithItsImage()
+        {
+            var world = OutlookWorld.Create();
+            var ines = world.ContactsList.AddressEntries.Add("SMTP", "Ines Installer", "ines@partner.test");
+            ines.Contact = new RDOContactItem { FullName = "Ines Installer" };
+            ines.Contact.Save();
+            var jpeg = Path.Combine(Path.GetTempPath(), "mapisession-" + Guid.NewGuid() + ".jpg");
+            using (var bitmap = new Bitmap(8, 6))
+            {
+                bitmap.Save(jpeg, ImageFormat.Jpeg);
+            }
+            ines.Contact.Attachments.Add(jpeg, null, null, "ContactPicture.jpg");
+            File.Delete(jpeg);
+
+            OutlookWorld.OnSta(() =>
+            {
+                var contact = MapiSession.GetOutlookContact(ines.EntryID);
+                Assert.Equal("Ines Installer", contact.Name);
+                using (var image = Image.FromStream(new MemoryStream(contact.Image)))
+                {
+                    Assert.Equal(new Size(8, 6), image.Size);
+                }
+            });
         }
     }
 }

@@ -882,7 +882,7 @@ namespace PrineNex.Common.Windows.Outlook.Mapi
         {
             // The temp file name is built from the contact EntryID. An existing file with that
             // name makes this return null instead of overwriting or reading it.
-            string filePath = Path.GetTempPath() + "\\Contact_"+contact.EntryID+".jpg";
+            string filePath = Path.Combine(Path.GetTempPath(), "Contact_" + contact.EntryID + ".jpg");
 
             if (!File.Exists(filePath))
             {
