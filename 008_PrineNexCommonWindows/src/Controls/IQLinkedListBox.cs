@@ -174,12 +174,32 @@ namespace PrineNex.Common.Windows.Controls
         }
 
         /// <summary>
+        /// The size the links take at the proposed width (up to MaximumSize.Height when set); a
+        /// parent that lays the box out reads its height here.
+        /// </summary>
+        public override Size GetPreferredSize(Size proposedSize)
+        {
+            Size size = _contentPanel.GetPreferredSize(proposedSize);
+            return new Size(Math.Max(size.Width, MinimumSize.Width), MaximumSize.Height == 0 ? size.Height : Math.Min(size.Height, MaximumSize.Height));
+        }
+
+        /// <summary>
         /// With AutoSize set, the height follows the links (up to MaximumSize.Height when set).
+        /// Docked to fill, the parent's layout gives the height, from the preferred size.
         /// </summary>
         protected virtual void CalculateAutoSize()
         {
             if (_doingDragDropOperation || !AutoSize)
             {
+                return;
+            }
+
+            if (Dock == DockStyle.Fill)
+            {
+                if (Parent != null)
+                {
+                    Parent.PerformLayout(this, "Bounds");
+                }
                 return;
             }
 

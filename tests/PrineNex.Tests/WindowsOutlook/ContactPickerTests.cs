@@ -106,5 +106,35 @@ namespace PrineNex.Tests.WindowsOutlook
                 }
             });
         }
+
+        [Fact]
+        public void PickerInAFormGrowsWithItsLinksAndTheMessageLoopSettles()
+        {
+            OutlookWorld.Create();
+            OutlookWorld.OnSta(() =>
+            {
+                using (var form = new Form { Width = 300, Height = 300 })
+                {
+                    var picker = new IQContactPicker { AllowMultiContacts = true, Dock = DockStyle.Top };
+                    form.Controls.Add(picker);
+                    form.Show();
+                    Application.DoEvents();
+                    picker.Contacts.Add(new OutlookContact { Name = "Paula Polier", DisplayName = "Paula Polier" });
+                    Application.DoEvents();
+                    int oneLine = picker.Height;
+
+                    foreach (var name in new[] { "Bob Builder", "Wendy Works", "Cid Carpenter", "Dora Driver", "Eve External", "Ines Installer", "Mo Mason" })
+                    {
+                        picker.Contacts.Add(new OutlookContact { Name = name, DisplayName = name });
+                    }
+                    Application.DoEvents();
+
+                    Assert.True(picker.Height > oneLine, picker.Height + " > " + oneLine);
+                    var links = (IQContactLinkedListBox)typeof(IQContactPicker).GetField("lcbContacts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(picker);
+                    Assert.Equal(8, links.Labels.Count);
+                    Assert.All(links.Labels.Cast<Control>(), l => Assert.True(links.ContentPanel.ClientRectangle.Contains(l.Bounds), l.Text + " " + l.Bounds + " in " + links.ContentPanel.ClientRectangle));
+                }
+            }, TimeSpan.FromSeconds(30));
+        }
     }
 }

@@ -65,8 +65,9 @@ namespace PrineNex.Tests.WindowsOutlook
 
         /// <summary>
         /// Runs the body on a new STA thread with the invoker registered there, and rethrows what it threw.
+        /// With a time limit, a body still running past it (a message loop that never settles) is aborted and fails.
         /// </summary>
-        public static void OnSta(Action body)
+        public static void OnSta(Action body, TimeSpan? limit = null)
         {
             Exception failure = null;
             var invoker = IQAppDomain._invoker;
@@ -90,6 +91,12 @@ namespace PrineNex.Tests.WindowsOutlook
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
+            if (limit.HasValue && !thread.Join(limit.Value))
+            {
+                thread.Abort();
+                thread.Join();
+                throw new TimeoutException("the STA thread did not finish within " + limit.Value);
+            }
             thread.Join();
             if (failure != null)
             {
