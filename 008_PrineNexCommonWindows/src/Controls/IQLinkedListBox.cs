@@ -203,8 +203,7 @@ namespace PrineNex.Common.Windows.Controls
                 return;
             }
 
-            int newHeight = _contentPanel.GetPreferredSize(new Size(Width, 0)).Height;
-            Height = MaximumSize.Height == 0 ? newHeight : Math.Min(newHeight, MaximumSize.Height);
+            Height = GetPreferredSize(new Size(Width, 0)).Height;
         }
 
         /// <summary>

@@ -91,13 +91,12 @@ namespace PrineNex.Tests.WindowsOutlook
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            if (limit.HasValue && !thread.Join(limit.Value))
+            if (!thread.Join(limit ?? Timeout.InfiniteTimeSpan))
             {
                 thread.Abort();
                 thread.Join();
                 throw new TimeoutException("the STA thread did not finish within " + limit.Value);
             }
-            thread.Join();
             if (failure != null)
             {
                 ExceptionDispatchInfo.Capture(failure).Throw();
