@@ -48,16 +48,37 @@ namespace PrineNex.Tests
         /// <summary>Confirms the next modal dialog that opens (its accept button), as a user would.</summary>
         public static void AcceptNextDialog()
         {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            WhenOpens<Form>(f => f.Modal && f.AcceptButton != null, dialog => dialog.AcceptButton.PerformClick());
+        }
+
+        /// <summary>
+        /// Works the first open form of type T that matches once the message loop shows it (a dialog
+        /// that the code under test opens next), polling from a timer that ends there.
+        /// </summary>
+        public static void WhenOpens<T>(Func<T, bool> match, Action<T> work) where T : Form
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.AcceptButton != null);
-                if (dialog == null)
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(match);
+                if (form == null)
                     return;
                 timer.Dispose();
-                dialog.AcceptButton.PerformClick();
+                work(form);
             };
             timer.Start();
+        }
+
+        /// <summary>The controls of type T below the parent, each before its own children.</summary>
+        public static IEnumerable<T> FindAll<T>(Control parent) where T : Control
+        {
+            foreach (Control child in parent.Controls)
+            {
+                if (child is T)
+                    yield return (T)child;
+                foreach (T grandChild in FindAll<T>(child))
+                    yield return grandChild;
+            }
         }
 
         /// <summary>

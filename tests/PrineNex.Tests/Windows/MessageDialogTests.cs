@@ -63,21 +63,14 @@ namespace PrineNex.Tests.Windows
                 new MessageBoxButton { Text = "Delete", DialogResult = DialogResult.Yes, OnClick = () => deleted = true }
             };
             string shownText = null;
-            Timer timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
+            TestForms.WhenOpens<IQMessageDialog>(f => true, dialog =>
             {
-                IQMessageDialog dialog = Application.OpenForms.OfType<IQMessageDialog>().FirstOrDefault();
-                if (dialog == null)
-                    return;
-                timer.Stop();
-                shownText = string.Join("|", FindAll<IQLabel>(dialog).Select(l => l.Text));
-                FindAll<IQFlatButton>(dialog).Single(b => b.Text == "Delete").PerformClick();
-            };
-            timer.Start();
+                shownText = string.Join("|", TestForms.FindAll<IQLabel>(dialog).Select(l => l.Text));
+                TestForms.FindAll<IQFlatButton>(dialog).Single(b => b.Text == "Delete").PerformClick();
+            });
 
             DialogResult result = IQMessageDialog.Show("Delete", "Delete the project?", buttons);
 
-            timer.Dispose();
             Assert.Equal(DialogResult.Yes, result);
             Assert.True(deleted);
             Assert.Equal("Delete the project?", shownText);
@@ -110,17 +103,6 @@ namespace PrineNex.Tests.Windows
         private static Control Find(Control parent, string name)
         {
             return parent.Controls.Find(name, true).Single();
-        }
-
-        private static IEnumerable<T> FindAll<T>(Control parent) where T : Control
-        {
-            foreach (Control child in parent.Controls)
-            {
-                if (child is T)
-                    yield return (T)child;
-                foreach (T grandChild in FindAll<T>(child))
-                    yield return grandChild;
-            }
         }
     }
 }

@@ -9,11 +9,6 @@ namespace PrineNex.Tests.WindowsGrid
     [Collection("WindowsGrid WinForms")]
     public class GridExportTests
     {
-        private static T[] FindAll<T>(Control parent) where T : Control
-        {
-            return parent.Controls.Cast<Control>().SelectMany(c => FindAll<T>(c).Concat(c is T ? new[] { (T)c } : new T[0])).ToArray();
-        }
-
         // Job 1: Export asks for a file in the save dialog, offering the export formats, and writes
         // the grid's rows in the format of the file's extension.
         [Fact]
@@ -23,19 +18,6 @@ namespace PrineNex.Tests.WindowsGrid
             GridWorld.OnSta(() =>
             {
                 string[] types = null;
-                var timer = new Timer { Interval = 200 };
-                timer.Tick += (s, e) =>
-                {
-                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => FindAll<Button>(f).Any(b => b.Text.Replace("&", "") == "Save"));
-                    if (dialog == null)
-                        return;
-                    timer.Stop();
-                    ComboBox[] combos = FindAll<ComboBox>(dialog);
-                    ComboBox typeBox = combos.Single(c => c.Items.Cast<object>().Any(i => i.ToString().EndsWith("(*.csv)")));
-                    types = typeBox.Items.Cast<object>().Select(i => i.ToString()).ToArray();
-                    combos.Single(c => c.DropDownStyle != ComboBoxStyle.DropDownList).Text = path;
-                    FindAll<Button>(dialog).Single(b => b.Text.Replace("&", "") == "Save").PerformClick();
-                };
                 using (var grid = new IQDataGridView())
                 using (TestForms.Show(grid, 400, 200))
                 {
@@ -46,10 +28,16 @@ namespace PrineNex.Tests.WindowsGrid
                     layout.AddDefaultColumn("Name");
                     layout.AddDefaultColumn("Effort");
                     grid.DataBind(GridWorld.Tasks("design", "build"), layout);
-                    timer.Start();
+                    TestForms.WhenOpens<Form>(f => TestForms.FindAll<Button>(f).Any(b => b.Text.Replace("&", "") == "Save"), dialog =>
+                    {
+                        ComboBox[] combos = TestForms.FindAll<ComboBox>(dialog).ToArray();
+                        ComboBox typeBox = combos.Single(c => c.Items.Cast<object>().Any(i => i.ToString().EndsWith("(*.csv)")));
+                        types = typeBox.Items.Cast<object>().Select(i => i.ToString()).ToArray();
+                        combos.Single(c => c.DropDownStyle != ComboBoxStyle.DropDownList).Text = path;
+                        TestForms.FindAll<Button>(dialog).Single(b => b.Text.Replace("&", "") == "Save").PerformClick();
+                    });
                     grid.Export();
                 }
-                timer.Dispose();
                 Assert.Contains("CSV (*.csv)", types);
                 Assert.Equal("Excel workbook (*.xlsx)", types[0]);
             });

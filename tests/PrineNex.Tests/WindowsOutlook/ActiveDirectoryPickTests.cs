@@ -20,24 +20,15 @@ namespace PrineNex.Tests.WindowsOutlook
             string picked = null;
             OutlookWorld.OnSta(() =>
             {
-                var timer = new Timer { Interval = 50 };
-                timer.Tick += (s, e) =>
+                TestForms.WhenOpens<IQActiveDirectoryPicker.PickerForm>(f => true, picker =>
                 {
-                    var picker = Application.OpenForms.OfType<IQActiveDirectoryPicker.PickerForm>().FirstOrDefault();
-                    if (picker == null)
-                    {
-                        return;
-                    }
-                    timer.Stop();
                     // No directory server runs here: the user is listed as the search lists a found one.
                     picker.Results.Items.Add("CN=Ann Admin,CN=Users,DC=example,DC=test");
                     picker.Results.SelectedIndex = 0;
                     picked = picker.Picked.Single();
                     picker.DialogResult = DialogResult.OK;
-                };
-                timer.Start();
+                });
                 users = ActiveDirectoryDialog.ShowDialog();
-                timer.Dispose();
             });
             Assert.Equal("CN=Ann Admin,CN=Users,DC=example,DC=test", picked);
             Assert.Empty(users);

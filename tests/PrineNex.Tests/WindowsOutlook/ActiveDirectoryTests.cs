@@ -51,23 +51,14 @@ namespace PrineNex.Tests.WindowsOutlook
             string searchMessage = null;
             OutlookWorld.OnSta(() =>
             {
-                var timer = new Timer { Interval = 50 };
-                timer.Tick += (s, e) =>
+                TestForms.WhenOpens<IQActiveDirectoryPicker.PickerForm>(f => true, picker =>
                 {
-                    var picker = Application.OpenForms.OfType<IQActiveDirectoryPicker.PickerForm>().FirstOrDefault();
-                    if (picker == null)
-                    {
-                        return;
-                    }
-                    timer.Stop();
                     picker.NameBox.Text = "Ann";
                     picker.RunSearch();
                     searchMessage = picker.Message.Text;
                     picker.DialogResult = DialogResult.OK;
-                };
-                timer.Start();
+                });
                 users = ActiveDirectoryDialog.ShowDialog();
-                timer.Dispose();
             });
             // The picker searched the machine's directory, found none, and nothing was picked.
             Assert.NotEmpty(searchMessage);

@@ -19,15 +19,8 @@ namespace PrineNex.Tests.WindowsOutlook
         /// </summary>
         private static void WhenAddressBookOpens(string addressBook, params string[] names)
         {
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
+            TestForms.WhenOpens<AddressBookDialog>(f => true, dialog =>
             {
-                var dialog = Application.OpenForms.OfType<AddressBookDialog>().FirstOrDefault();
-                if (dialog == null)
-                {
-                    return;
-                }
-                timer.Dispose();
                 dialog.AddressBooks.SelectedItem = dialog.AddressBooks.Items.Cast<IQAddressList>().Single(l => l.Name == addressBook);
                 foreach (var name in names)
                 {
@@ -35,8 +28,7 @@ namespace PrineNex.Tests.WindowsOutlook
                 }
                 dialog.AddSelectedEntries();
                 dialog.DialogResult = DialogResult.OK;
-            };
-            timer.Start();
+            });
         }
 
         [Fact]
