@@ -60,7 +60,7 @@ namespace PrineNex.Tests
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault(match);
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && match(f));
                 if (form == null)
                     return;
                 timer.Dispose();

@@ -73,12 +73,8 @@ namespace PrineNex.Tests.ILOGViews
         /// <summary>Types into the editor's text box, leaving the value to the validation.</summary>
         static void Type(Control editor, string text)
         {
-            foreach (Control child in editor.Controls)
-            {
-                if (child is TextBox)
-                    child.Text = text;
-                Type(child, text);
-            }
+            foreach (TextBox box in TestForms.FindAll<TextBox>(editor))
+                box.Text = text;
         }
     }
 }

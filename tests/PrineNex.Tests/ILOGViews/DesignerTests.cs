@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Serialization;
@@ -53,18 +54,18 @@ namespace PrineNex.Tests.ILOGViews
             DesignerActionItemCollection items = actions.GetSortedActionItems();
             Assert.Equal(2, items.Count);
 
-            Answer(form => form.Text.EndsWith("Collection Editor"), form => { Click(form, "Add"); Click(form, "OK"); });
+            TestForms.WhenOpens<Form>(form => form.Text.EndsWith("Collection Editor"), form => { Click(form, "Add"); Click(form, "OK"); });
             Invoke(actions, items[0]);
             Assert.IsType<TableColumn>(Assert.Single(table.Columns));
 
-            Answer(form => form is TreeTableAutoFormatDialog, form => Choose(form, "Colorful"));
+            TestForms.WhenOpens<Form>(form => form is TreeTableAutoFormatDialog, form => Choose(form, "Colorful"));
             Invoke(actions, items[1]);
             Assert.Equal(Color.LightYellow, table.BackColor);
             Assert.Equal(Color.Gold, table.HeaderForeColor);
             Assert.Equal(GridLineStyle.Dot, table.GridLineStyle);
             Assert.Equal(1, designer.Refreshes);
 
-            Answer(form => form is TreeTableAutoFormatDialog, form => Choose(form, "Default"));
+            TestForms.WhenOpens<Form>(form => form is TreeTableAutoFormatDialog, form => Choose(form, "Default"));
             Invoke(actions, items[1]);
             Assert.Equal(SystemColors.Window, table.BackColor);
             Assert.Equal(GridLineStyle.Solid, table.GridLineStyle);
@@ -108,27 +109,6 @@ namespace PrineNex.Tests.ILOGViews
             }
         }
 
-        /// <summary>
-        /// Answers the next modal dialog that <paramref name="match"/> picks, from a timer of this thread.
-        /// </summary>
-        static void Answer(Predicate<Form> match, Action<Form> answer)
-        {
-            Timer timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                foreach (Form form in Application.OpenForms)
-                {
-                    if (form.Visible && match(form))
-                    {
-                        timer.Dispose();
-                        answer(form);
-                        return;
-                    }
-                }
-            };
-            timer.Start();
-        }
-
         static void Choose(Form dialog, string scheme)
         {
             ListBox schemes = (ListBox)dialog.Controls.Find("schemes", true)[0];
@@ -138,37 +118,10 @@ namespace PrineNex.Tests.ILOGViews
 
         static void Click(Control parent, string text)
         {
-            foreach (Control child in parent.Controls)
-            {
-                if (child is Button && child.Text.Replace("&", "") == text)
-                {
-                    ((Button)child).PerformClick();
-                    return;
-                }
-                if (child.HasChildren)
-                {
-                    Button found = Find(child, text);
-                    if (found != null)
-                    {
-                        found.PerformClick();
-                        return;
-                    }
-                }
-            }
-            throw new InvalidOperationException("No button " + text + " on " + parent.Text);
-        }
-
-        static Button Find(Control parent, string text)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                if (child is Button && child.Text.Replace("&", "") == text)
-                    return (Button)child;
-                Button found = Find(child, text);
-                if (found != null)
-                    return found;
-            }
-            return null;
+            Button button = TestForms.FindAll<Button>(parent).FirstOrDefault(b => b.Text.Replace("&", "") == text);
+            if (button == null)
+                throw new InvalidOperationException("No button " + text + " on " + parent.Text);
+            button.PerformClick();
         }
     }
 }

@@ -119,20 +119,9 @@ namespace PrineNex.Tests.Windows
             while (control == null && DateTime.Now < end)
             {
                 Application.DoEvents();
-                control = Find<T>(panel);
+                control = TestForms.FindAll<T>(panel).FirstOrDefault();
             }
             return control;
-        }
-
-        private static T Find<T>(Control parent) where T : Control
-        {
-            foreach (Control child in parent.Controls)
-            {
-                T found = child as T ?? Find<T>(child);
-                if (found != null)
-                    return found;
-            }
-            return null;
         }
 
         /// <summary>Pixels of about the colour (text is drawn smoothed, so its edges are blended).</summary>
