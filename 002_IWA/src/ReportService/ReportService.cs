@@ -48,6 +48,10 @@ namespace IWA.ReportService
                 EventLogger.WriteEntry(margs.Exception);
                 margs.SetObserved();
             };
+            if (cancelToken.IsCancellationRequested)
+            {
+                cancelToken = new CancellationTokenSource();
+            }
             StartServiceTask(cancelToken);
         }
 
