@@ -34,7 +34,11 @@ namespace IWA.WindowsServices
         {
             using (var serviceController = new ServiceController(serviceInstaller1.ServiceName))
             {
-                serviceController.Stop();
+                if (serviceController.Status != ServiceControllerStatus.Stopped &&
+                    serviceController.Status != ServiceControllerStatus.StopPending)
+                {
+                    serviceController.Stop();
+                }
             }
         }
 
