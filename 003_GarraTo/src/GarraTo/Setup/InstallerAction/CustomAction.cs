@@ -200,7 +200,7 @@ namespace GarraTo.Setup.InstallerAction
                     FileName = ngen,
                     Arguments = arguments,
                     UseShellExecute = false,
-                    RedirectStandardOutput = true,
+                    RedirectStandardOutput = waitForExit,
                     CreateNoWindow = true,
                     WindowStyle = ProcessWindowStyle.Hidden,
                     WorkingDirectory = installDir,
@@ -209,16 +209,16 @@ namespace GarraTo.Setup.InstallerAction
             };
             cmd.Start();
 
-            // Output is read only after the process exits; a large output could fill the
-            // redirected pipe before exit.
+            // Output is read until the stream ends before waiting for exit, so the redirected
+            // pipe is drained while the process runs.
             if (waitForExit)
             {
-                cmd.WaitForExit();
-
                 while (!cmd.StandardOutput.EndOfStream)
                 {
                     session.Log("output: " + cmd.StandardOutput.ReadLine());
                 }
+
+                cmd.WaitForExit();
             }
         }
 
