@@ -45,7 +45,7 @@ namespace GarraTo.Setup.InstallerAction
             var key = new CX509PrivateKey
             {
                 ProviderName = "Microsoft Strong Cryptographic Provider",
-                Length = 1024,
+                Length = 2048,
                 KeySpec = X509KeySpec.XCN_AT_KEYEXCHANGE,
                 KeyUsage = X509PrivateKeyUsageFlags.XCN_NCRYPT_ALLOW_DECRYPT_FLAG | X509PrivateKeyUsageFlags.XCN_NCRYPT_ALLOW_KEY_AGREEMENT_FLAG,
                 MachineContext = true,
