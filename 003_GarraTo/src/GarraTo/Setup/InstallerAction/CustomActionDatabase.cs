@@ -165,6 +165,7 @@ namespace GarraTo.Setup.InstallerAction
                         }
 
                         session.Log("ActionError: ReflectionTypeLoadException: " + exceptionMessages);
+                        return ActionResult.Failure;
                     }
 
                     catch (Exception exp)
@@ -203,6 +204,7 @@ namespace GarraTo.Setup.InstallerAction
                 }
                 
                 session.Log("ActionError: TypeInitializationException: " + exceptionMessages);                
+                return ActionResult.Failure;
             }
             catch (Exception exp)
             {
