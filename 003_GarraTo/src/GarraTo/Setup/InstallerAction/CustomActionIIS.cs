@@ -175,8 +175,8 @@ namespace GarraTo.Setup.InstallerAction
             Site site = null;
             string fullBinding = string.Format(bindingPattern, port);
 
-            // If the server has no sites at all, nothing is created and null is returned.
-            if (serverManager.Sites != null && serverManager.Sites.Count > 0 )
+            // The site is looked up by name and created when missing, even on a server with no sites.
+            if (serverManager.Sites != null)
             {
                 site = serverManager.Sites.FirstOrDefault(s => s.Name == siteName);
                 if (site == null)
@@ -240,6 +240,11 @@ namespace GarraTo.Setup.InstallerAction
                 {
 
                     var site = serverManager.Sites.Where(x => x.Name == sitename).SingleOrDefault();
+                    if (site == null)
+                    {
+                        session.Log(string.Format("Could not find a site with Name:{0}.", sitename));
+                        return result;
+                    }
                     store.Open(OpenFlags.ReadWrite | OpenFlags.OpenExistingOnly);
                     var cer = store.Certificates.OfType<X509Certificate2>().Where(x => x.Subject.Contains(certSubject)).FirstOrDefault();
 
@@ -247,10 +252,13 @@ namespace GarraTo.Setup.InstallerAction
                     {
                         session.Log(string.Format("Certificate - Friendly Name: {0}. Thumbprint {1}", cer.FriendlyName, cer.Thumbprint));
 
-                        // On a site AddIisWebSite just created, the first binding is the https one
-                        // without a certificate. It is swapped for one that carries the
-                        // certificate hash.
-                        site.Bindings.RemoveAt(0);
+                        // The https binding with this binding string, if present, is swapped for
+                        // one that carries the certificate hash.
+                        var existingBinding = site.Bindings.FirstOrDefault(b => b.BindingInformation == port && b.Protocol == protocol);
+                        if (existingBinding != null)
+                        {
+                            site.Bindings.Remove(existingBinding);
+                        }
 
                         // The hash and store name together tell http.sys where to find the
                         // certificate.
