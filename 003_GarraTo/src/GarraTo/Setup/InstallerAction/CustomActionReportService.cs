@@ -45,6 +45,11 @@ namespace GarraTo.Setup.InstallerAction
                 var proc = Process.Start(startInfo);
                 // Blocks the install sequence until InstallUtil has finished registering.
                 proc.WaitForExit();
+                if (proc.ExitCode != 0)
+                {
+                    session.Log("ActionError: InstallUtil exit code " + proc.ExitCode);
+                    return ActionResult.Failure;
+                }
             }
             catch (Exception ex)
             {
