@@ -598,8 +598,8 @@ namespace PrineNex.Common.Data.BusinessObjects
                 if (fInfo.Name == "_lockedBySid")
                     continue;
 
-                FieldInfo fromInfo = boTypeMaster.GetField(fInfo.Name);
-                FieldInfo toInfo = boType.GetField(fInfo.Name);
+                FieldInfo fromInfo = boTypeMaster.GetField(fInfo.Name, BusinessObjectBindingFlags.InstanceFields);
+                FieldInfo toInfo = boType.GetField(fInfo.Name, BusinessObjectBindingFlags.InstanceFields);
 
                 object value = fromInfo.GetValue(this);
                 toInfo.SetValue(bo, value);
