@@ -846,9 +846,9 @@ namespace PrineNex.Common.Data.BusinessObjects
             var param = Expression.Parameter(typeof(T), "obj");
             var member = Expression.MakeMemberAccess(param, property);
             // A non-null value is typed as the property type, so it must already be of that type,
-            // for example an int for an int property. A null value becomes an untyped constant.
-            var constant = propertyValue != null ? Expression.Constant(propertyValue, property.PropertyType)
-                                            : Expression.Constant(propertyValue);
+            // for example an int for an int property. A null value becomes a null constant of the
+            // property type.
+            var constant = Expression.Constant(propertyValue, property.PropertyType);
 
             return Expression.Lambda<Func<T, bool>>(
                 Expression.NotEqual(member, constant), param);
@@ -870,8 +870,7 @@ namespace PrineNex.Common.Data.BusinessObjects
             var param = Expression.Parameter(typeof(T), "obj");
             var member = Expression.MakeMemberAccess(param, property);
 
-            var constant = propertyValue != null ? Expression.Constant(propertyValue, property.PropertyType)
-                                            : Expression.Constant(propertyValue);
+            var constant = Expression.Constant(propertyValue, property.PropertyType);
 
             return Expression.Lambda<Func<T, bool>>(
                 Expression.Equal(member, constant), param);
