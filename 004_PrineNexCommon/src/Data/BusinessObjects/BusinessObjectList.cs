@@ -93,11 +93,13 @@ namespace PrineNex.Common.Data.BusinessObjects
                     // a matching field throws before any database access.
                     FieldInfo fi = GetFieldInfo(property);
 
+                    IQueryable<T> queryable = EntityList as IQueryable<T>;
+                    if (queryable == null)
+                        return this;
+
                     // The data model of the first item is used for the whole list, so all items
                     // are expected to share it.
                     DbSet<TTarget> dbSet = bo.DataModel.GetQueryable<TTarget>();
-
-                    IQueryable<T> queryable = EntityList as IQueryable<T>;
 
                     Expression<Func<TTarget, TKey>> firstKeySelector = primaryKey;
                     Expression<Func<T, TKey>> secondKeySelector = foreignKey;
@@ -187,8 +189,10 @@ namespace PrineNex.Common.Data.BusinessObjects
         /// </summary>
         public BusinessObjectList<T> FindAll(Predicate<T> match)
         {
-            // Wrapping the result keeps EntityList from the list that FindAll returns.
-            return new BusinessObjectList<T>(base.FindAll(match));
+            // The result keeps this list's EntityList rather than the list that FindAll returns.
+            BusinessObjectList<T> result = new BusinessObjectList<T>(base.FindAll(match));
+            result.EntityList = this.EntityList;
+            return result;
         }
 
         #endregion
