@@ -73,6 +73,7 @@ namespace PrineNex.Common.Data.BusinessObjects
         {
             BusinessObject businessObject = component as BusinessObject;
             if (businessObject != null
+                && businessObject.CustomExpands != null
                 && this.CustomExpandDefault != null)
             {
                 ICustomExpand businessObjectExpand = businessObject.CustomExpands.Cast<ICustomExpand>()
