@@ -376,9 +376,12 @@ namespace PrineNex.Common.Data.BusinessObjects.MetaData
 			// Seeds the shared cache with the attribute passed in, so later lookups for this type
 			// see the same instance instead of reading it again by reflection; an existing entry
 			// is kept.
-			if (!_tableInfoCache.ContainsKey(tableInfo.Type))
+			lock (TableInfoCache)
 			{
-				_tableInfoCache.Add(tableInfo.Type, tableInfo);
+				if (!_tableInfoCache.ContainsKey(tableInfo.Type))
+				{
+					_tableInfoCache.Add(tableInfo.Type, tableInfo);
+				}
 			}
 			_tableInfo = tableInfo;
 		}
