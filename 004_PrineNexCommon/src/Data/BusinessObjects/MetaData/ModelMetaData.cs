@@ -103,15 +103,15 @@ namespace PrineNex.Common.Data.BusinessObjects.MetaData
 				{
 					// Types are sorted by name so tables and views come out in a stable order.
 					List<Type> types = new List<Type>(Type.Assembly.GetTypes().OrderBy(t => t.Name));
-					_tableAndViews = new List<BusinessObjectMetaData>();
+					List<BusinessObjectMetaData> tableAndViews = new List<BusinessObjectMetaData>();
 
-					lock (_tableAndViews)
+					lock (tableAndViews)
 					{
 						foreach (Type datalayerType in types)
 						{
 							// Guards against adding the same type twice; the attribute lookups
 							// below ignore inherited attributes.
-							if (!_tableAndViews.Any(t => t.Type == datalayerType))
+							if (!tableAndViews.Any(t => t.Type == datalayerType))
 							{
 								object attr = Attribute.GetCustomAttribute(datalayerType, typeof(ExcludeTableNameAttribute), false);
 
@@ -126,11 +126,12 @@ namespace PrineNex.Common.Data.BusinessObjects.MetaData
 								if (attr != null)
 								{
 									BusinessObjectMetaData bomd = new BusinessObjectMetaData((TableInfoAttribute)attr);
-									_tableAndViews.Add(bomd);
+									tableAndViews.Add(bomd);
 								}
 							}
 						}
 					}
+					_tableAndViews = tableAndViews;
 				}
 				return _tableAndViews;
 			}
@@ -141,11 +142,11 @@ namespace PrineNex.Common.Data.BusinessObjects.MetaData
 		public static ModelMetaData GetMetaData(Type type)
 		{
 			ModelMetaData modelMetaData = null;
-			// Double-checked: the second lookup under the lock stops two threads from both adding
+			// Lookup and add both run under the lock, which stops two threads from both adding
 			// the same type, which Add would reject with an exception.
-			if (!_cache.TryGetValue(type, out modelMetaData))
+			lock (_cache)
 			{
-				lock (_cache)
+				if (!_cache.TryGetValue(type, out modelMetaData))
 				{
 					if (!_cache.TryGetValue(type, out modelMetaData))
 					{
