@@ -58,7 +58,7 @@ namespace PrineNex.Common.Data.BusinessObjects.MetaData
 				{
 					_createStatement = _createStatementPattern;
 					_createStatement = _createStatement.ToSQLQuery();
-					_createStatement = _createStatement.Replace("\r\n", string.Empty);
+					_createStatement = _createStatement.Replace("\r\n", " ");
 
 					while (_createStatement.Contains("  "))
 					{
