@@ -279,7 +279,7 @@ namespace PrineNex.Common.Data
             {
                 if (propertyType != null)
                 {
-                    propertyValue = Convert.ChangeType(propertyValue, propertyType);
+                    propertyValue = Convert.ChangeType(propertyValue, Nullable.GetUnderlyingType(propertyType) ?? propertyType);
                     return propertyValue;
                 }
             }
@@ -387,15 +387,16 @@ namespace PrineNex.Common.Data
                             break;
                         case ExpressionOperation.EarlierThisMonth:
                             startDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
-                            // DayOfWeek counts Sunday as 0, so 1 - DayOfWeek moves to Monday. On a
+                            // DayOfWeek counts Sunday as 0, so going back (DayOfWeek + 6) % 7 days
+                            // moves to Monday. On a
                             // Wednesday (3) that is -2 days. This end is the Monday one week
                             // before the current week's Monday.
-                            endDate = DateTime.Now.Date.AddDays(1 - (int)DateTime.Now.DayOfWeek).AddDays(-7);
+                            endDate = DateTime.Now.Date.AddDays(-(((int)DateTime.Now.DayOfWeek + 6) % 7)).AddDays(-7);
                             break;
                         case ExpressionOperation.EarlierThisWeek:
                             // Example: Wednesday the 10th gives start Monday the 8th and end
                             // Tuesday the 9th 00:00, because the end is exclusive.
-                            startDate = DateTime.Now.Date.AddDays(1 - (int)DateTime.Now.DayOfWeek);
+                            startDate = DateTime.Now.Date.AddDays(-(((int)DateTime.Now.DayOfWeek + 6) % 7));
                             endDate = DateTime.Now.Date.AddDays(-1);
                             break;
                         case ExpressionOperation.EarlierThisYear:
@@ -407,19 +408,19 @@ namespace PrineNex.Common.Data
                         case ExpressionOperation.LastWeek:
                             // The Monday seven days before this week's Monday, up to this week's
                             // Monday exclusive.
-                            startDate = DateTime.Now.Date.AddDays(1 - (int)DateTime.Now.DayOfWeek).AddDays(-7);
-                            endDate = DateTime.Now.Date.AddDays(1 - (int)DateTime.Now.DayOfWeek);
+                            startDate = DateTime.Now.Date.AddDays(-(((int)DateTime.Now.DayOfWeek + 6) % 7)).AddDays(-7);
+                            endDate = DateTime.Now.Date.AddDays(-(((int)DateTime.Now.DayOfWeek + 6) % 7));
                             break;
                         case ExpressionOperation.LaterThisMonth:
                             // Example: Wednesday the 10th gives start Monday the 8th + 14 = the
                             // 22nd, through the end of the month.
-                            startDate = DateTime.Now.Date.AddDays(1 - (int)DateTime.Now.DayOfWeek).AddDays(14);
+                            startDate = DateTime.Now.Date.AddDays(-(((int)DateTime.Now.DayOfWeek + 6) % 7)).AddDays(14);
                             endDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddMonths(1);
                             break;
                         case ExpressionOperation.LaterThisWeek:
                             // Starts the day after tomorrow and ends at the next week's Monday.
                             startDate = DateTime.Now.Date.AddDays(2);
-                            endDate = DateTime.Now.Date.AddDays(1 - (int)DateTime.Now.DayOfWeek).AddDays(7);
+                            endDate = DateTime.Now.Date.AddDays(-(((int)DateTime.Now.DayOfWeek + 6) % 7)).AddDays(7);
                             break;
                         case ExpressionOperation.LaterThisYear:
                             // From the first of next month up to 1 January of next year.
@@ -427,22 +428,22 @@ namespace PrineNex.Common.Data
                             endDate = new DateTime(DateTime.Now.Year + 1, 1, 1);
                             break;
                         case ExpressionOperation.NextWeek:
-                            startDate = DateTime.Now.Date.AddDays(1 - (int)DateTime.Now.DayOfWeek).AddDays(7);
+                            startDate = DateTime.Now.Date.AddDays(-(((int)DateTime.Now.DayOfWeek + 6) % 7)).AddDays(7);
                             endDate = startDate.AddDays(7);
                             break;
                         case ExpressionOperation.ThisWeek:
                             // Example: Wednesday the 10th gives [Monday the 8th, Monday the 15th).
-                            startDate = DateTime.Now.Date.AddDays(1 - (int)DateTime.Now.DayOfWeek);
+                            startDate = DateTime.Now.Date.AddDays(-(((int)DateTime.Now.DayOfWeek + 6) % 7));
                             endDate = startDate.AddDays(7);
                             break;
                         default:
                             return null;
                     }
 
-                    // Untyped DateTime constants. Against a DateTime? member the comparison
-                    // builders throw, since operand types must match.
-                    var startDateEx = Expression.Constant(startDate);
-                    var endDateEx = Expression.Constant(endDate);
+                    // Typed as the property, DateTime or DateTime?, since the comparison
+                    // operand types must match.
+                    var startDateEx = Expression.Constant(startDate, propertyInfo.PropertyType);
+                    var endDateEx = Expression.Constant(endDate, propertyInfo.PropertyType);
 
                     var largerExpression = Expression.GreaterThanOrEqual(memberExpression, startDateEx);
                     var lesserExpression = Expression.LessThan(memberExpression, endDateEx);
