@@ -561,24 +561,24 @@ namespace PrineNex.Common.Data.SQL
 			String[] pairs = connectionString.Split(';');
 			foreach (var pair in pairs)
 			{
-				// Matching is case-sensitive and allows no spaces around '='. A pair that matches
+				// Matching ignores case and allows no spaces around '='. A pair that matches
 				// no known key overwrites the extra parameters, so only the last unknown pair
 				// survives, and this can include an empty trailing pair.
-				if (pair.StartsWith("Data Source="))
+				if (pair.StartsWith("Data Source=", StringComparison.OrdinalIgnoreCase))
 				{
-					_server = pair.Replace("Data Source=", string.Empty);
+					_server = pair.Substring("Data Source=".Length);
 				}
-				else if (pair.StartsWith("SID="))
+				else if (pair.StartsWith("SID=", StringComparison.OrdinalIgnoreCase))
 				{
-                    _database = pair.Replace("SID=", string.Empty);
+                    _database = pair.Substring("SID=".Length);
 				}
-				else if (pair.StartsWith("User Id="))
+				else if (pair.StartsWith("User Id=", StringComparison.OrdinalIgnoreCase))
 				{
-					_user = pair.Replace("User Id=", string.Empty);
+					_user = pair.Substring("User Id=".Length);
 				}
-				else if (pair.StartsWith("Password="))
+				else if (pair.StartsWith("Password=", StringComparison.OrdinalIgnoreCase))
 				{
-					_password = pair.Replace("Password=", string.Empty);
+					_password = pair.Substring("Password=".Length);
 				}
 				else
 				{
