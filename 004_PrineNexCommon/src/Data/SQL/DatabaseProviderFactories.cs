@@ -43,11 +43,13 @@ namespace PrineNex.Common.Data.SQL
                     invariantName.ReadOnly = true;
                     DataColumn assemblyQualifiedName = new DataColumn(DatabaseProviderFactories.AssemblyQualifiedName, typeof(string));
                     assemblyQualifiedName.ReadOnly = true;
+                    DataColumn configurationAssembly = new DataColumn(DatabaseProviderFactories.ConfigurationAssemblyName, typeof(string));
+                    configurationAssembly.ReadOnly = true;
                     // create datatable
                     _providerTable = new DataTable("DbProviderFactories");
                     // set informations
                     _providerTable.Locale = CultureInfo.InvariantCulture;
-                    _providerTable.Columns.AddRange(new DataColumn[] { name, description, invariantName, assemblyQualifiedName});
+                    _providerTable.Columns.AddRange(new DataColumn[] { name, description, invariantName, assemblyQualifiedName, configurationAssembly});
                     // Invariant names are the key, so a duplicate entry in the resource makes
                     // Rows.Add throw.
                     _providerTable.PrimaryKey = new DataColumn[]{invariantName};
@@ -147,9 +149,9 @@ namespace PrineNex.Common.Data.SQL
                 throw new ArgumentNullException("providerInvariantName");
             }
 
-            // Reads InvariantName, not ConfigurationAssembly, and passes it to Type.GetType. Find
+            // Reads ConfigurationAssembly and passes it to Type.GetType. Find
             // returns null for an unknown name.
-            String providerTypeString = ProviderTable.Rows.Find(providerInvariantName)[DatabaseProviderFactories.InvariantName] as String;
+            String providerTypeString = ProviderTable.Rows.Find(providerInvariantName)[DatabaseProviderFactories.ConfigurationAssemblyName] as String;
             if (!String.IsNullOrEmpty(providerTypeString))
             {
                 Type providerType = Type.GetType(providerTypeString);
