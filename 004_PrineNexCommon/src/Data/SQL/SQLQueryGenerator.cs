@@ -347,6 +347,7 @@ namespace PrineNex.Common.Data.SQL
             switch (_dbType)
             {
                 case DBMSType.MYSQL: return "SIGNED INTEGER";
+                case DBMSType.ORACLE_CLIENT:
                 case DBMSType.ORACLE_DIRECT: return "NUMBER(1)";
                 default: return "bit";
             }
