@@ -70,7 +70,7 @@ namespace PrineNex.Common.Debug
             {
                 var scan = System.Diagnostics.Process.GetProcessesByName("devenv").FirstOrDefault();
                 var version = System.Diagnostics.FileVersionInfo.GetVersionInfo(scan.Modules[0].FileName).FileVersion.Split('.');
-                return version[0] + "." + version[1];
+                return version[0] + ".0";
             } 
         }
 
