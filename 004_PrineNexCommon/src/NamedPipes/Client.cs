@@ -139,17 +139,20 @@ namespace PrineNex.Common.NamedPipes
 
         private void AsyncSend(IAsyncResult iar)
         {
+            NamedPipeClientStream pipeClient = (NamedPipeClientStream)iar.AsyncState;
             try
             {
-                NamedPipeClientStream pipeClient = (NamedPipeClientStream)iar.AsyncState;
                 pipeClient.EndWrite(iar);
                 pipeClient.Flush();
-                pipeClient.Close();
-                pipeClient.Dispose();
             }
             catch
             {
-                throw;
+                // Errors cannot be propagated from the callback thread.
+            }
+            finally
+            {
+                pipeClient.Close();
+                pipeClient.Dispose();
             }
         }
         #endregion
