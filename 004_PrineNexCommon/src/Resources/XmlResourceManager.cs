@@ -174,7 +174,7 @@ namespace PrineNex.Common.Resources
 		{
 			// Returns null when neither the culture's language nor the fallback language has the
 			// key.
-			var value = Dictionaries.GetEntry(name, culture.TwoLetterISOLanguageName);
+			var value = Dictionaries.GetEntry(name, (culture ?? CultureInfo.CurrentUICulture).TwoLetterISOLanguageName);
 			// if there is no value for the culture, fetch english value
 			if (value == null)
 			{
