@@ -156,7 +156,7 @@ namespace PrineNex.Common.Security
         SearchResult GetSearchResult()
         {
             SearchResult result = null;
-            if (!string.IsNullOrEmpty(UserPrincipalName))
+            if (!string.IsNullOrEmpty(UserPrincipalName) || !string.IsNullOrEmpty(X400Address))
             {
                 if (!string.IsNullOrEmpty(ExchangeServerAlias))
                 {
@@ -216,11 +216,11 @@ namespace PrineNex.Common.Security
                 string filter = string.Empty;
                 if (!string.IsNullOrEmpty(X400Address))
                 {
-                    filter = string.Format("(&x400Address={0})", EscapeLdapFilterValue(X400Address));
+                    filter = string.Format("(&(x400Address={0}))", EscapeLdapFilterValue(X400Address));
                 }
                 else if (!string.IsNullOrEmpty(UserPrincipalName))
                 {
-                    filter = string.Format("(&mail={0})", EscapeLdapFilterValue(UserPrincipalName));
+                    filter = string.Format("(&(mail={0}))", EscapeLdapFilterValue(UserPrincipalName));
                 }
 
                 DirectorySearcher ds = new DirectorySearcher(directoryEntry, filter);
