@@ -23,6 +23,7 @@ namespace PrineNex.Common.Security
     {
         public const string Setting_ImpersonationLogonType = "ImpersonationLogonType";
         public const string Setting_ImpersonationLogonProvider = "ImpersonationLogonProvider";
+        private const int ERROR_LOGON_FAILURE = 1326;
         
         [NonSerialized]
         private WindowsIdentity _innerWindowsIdentity;
@@ -149,6 +150,8 @@ namespace PrineNex.Common.Security
                     var i = CreateWindowsIdentity(userName, password, domain, (LogonType)logonType, LogonProvider.LOGON32_PROVIDER_DEFAULT);
                     if (i != null)
                         return i;
+                    if (Marshal.GetLastWin32Error() == ERROR_LOGON_FAILURE)
+                        break;
                 }
 
                 return null;
