@@ -37,8 +37,13 @@ namespace PrineNex.Common.SharePoint
             string requestBody = string.Format("method=url+to+web+url&url={0}&flags=0", url.AbsolutePath);
             string response = SendRequest(url.GetLeftPart(UriPartial.Authority) + "/_vti_bin/shtml.dll/_vti_rpc", requestBody);
 
-            // Both values may come back null when SendRequest swallowed an error, and a null
-            // response makes GetReturnValue throw here.
+            // Both values may come back null when a key is missing; a null response means
+            // SendRequest swallowed an error and is reported here.
+            if (response == null)
+            {
+                throw new Exception("No reply from server for " + uri);
+            }
+
             webUrl = GetReturnValue(ref response, "webUrl");
             fileUrl = GetReturnValue(ref response, "fileUrl");
         }
@@ -135,6 +140,11 @@ namespace PrineNex.Common.SharePoint
                 return "";
             }
 
+            if (response == null)
+            {
+                throw new Exception("Could not upload file " + fileName + "\r\n" + uri);
+            }
+
             // All three markers must be present; document_name must precede the meta_info line or
             // the Substring length goes negative.
             if (response.Contains("document_name=") & response.Contains("\n<li>meta_info") & response.Contains("successfully put document"))
@@ -168,7 +178,7 @@ namespace PrineNex.Common.SharePoint
             string webUrl, fileUrl;
             UrlToWebUrl(uri, out webUrl, out fileUrl);
 
-            string checkInDocument = string.Format("method=checkin+document:6.0.2.5523&service_name=&document_name={0}&comment=&keep_checked_out=false", fileUrl);
+            string checkInDocument = string.Format("method=checkin+document:6.0.2.5523&service_name=&document_name={0}&comment=&keep_checked_out=false", HttpUtility.UrlEncode(fileUrl));
             SendRequest(url.GetLeftPart(UriPartial.Authority) + webUrl + "/_vti_bin/_vti_aut/author.dll", checkInDocument);
         }
 
@@ -274,9 +284,9 @@ namespace PrineNex.Common.SharePoint
 
             // The move is posted to the root author.dll, not under either web URL.
             string result = SendRequest(new Uri(oldUrl).GetLeftPart(UriPartial.Authority) + "/_vti_bin/_vti_aut/author.dll", move);
-            // Success is judged by the literal status text appearing in the reply body, not by the
-            // HTTP status code.
-            return result != null && result.Contains("HTTP/1.1 200 OK");
+            // A non-success HTTP status yields a null reply; a reply carrying an error message
+            // also counts as failure.
+            return result != null && !result.Contains("msg=");
         }
 
         #endregion
