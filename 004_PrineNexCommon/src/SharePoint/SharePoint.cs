@@ -238,9 +238,12 @@ namespace PrineNex.Common.SharePoint
             // under a separate "Alerts" element after it.
             StringValueOfObject(doc.DocumentElement, alertInfo);
             XmlElement alerts = AddChildElement(doc.DocumentElement, AlertsNodeName);
-            foreach (Alert alert in alertInfo.Alerts)
+            if (alertInfo.Alerts != null)
             {
-                StringValueOfObject(alerts, alert);
+                foreach (Alert alert in alertInfo.Alerts)
+                {
+                    StringValueOfObject(alerts, alert);
+                }
             }
             alertsService.Dispose();
             return doc;
@@ -784,10 +787,13 @@ namespace PrineNex.Common.SharePoint
             {
                 rolesOfUsers.InnerXml = rolesOfUsers.InnerXml + singleMember;
             }
-            foreach (string singleMember in pGroups)
+            if (pGroups != null)
             {
-                // Each group string is parsed as XML markup and appended to "GroupsPerSite".
-                groupsPerSite.InnerXml = groupsPerSite.InnerXml + singleMember;
+                foreach (string singleMember in pGroups)
+                {
+                    // Each group string is parsed as XML markup and appended to "GroupsPerSite".
+                    groupsPerSite.InnerXml = groupsPerSite.InnerXml + singleMember;
+                }
             }
             siteData.Dispose();
             return doc;
@@ -1278,9 +1284,9 @@ namespace PrineNex.Common.SharePoint
             fileStream.Read(attachment, 0, attachment.Length);
             fileStream.Close();
 
-            // The same FileName string serves as both the local path that was read and the
-            // attachment name sent to the server. Any directory part in it is sent too.
-            string returnValue = listsService.AddAttachment(ListName, ListItemID, FileName, attachment);
+            // FileName is the local path that was read. Only its file name part is sent to the
+            // server as the attachment name.
+            string returnValue = listsService.AddAttachment(ListName, ListItemID, Path.GetFileName(FileName), attachment);
             listsService.Dispose();
             return returnValue;
         }
