@@ -435,7 +435,12 @@ namespace PrineNex.Common.SharePoint
 
 
             //clean the supplied strings
-            Filename = WashFilenameToUpload(Filename);
+            // The number added by a previous try keeps its parentheses.
+            string retryMarker = " (" + DocumentUploadTryNumber.ToString() + ")";
+            int retryMarkerIndex = DocumentUploadTryNumber > 0 ? Filename.LastIndexOf(retryMarker) : -1;
+            Filename = retryMarkerIndex >= 0
+                ? WashFilenameToUpload(Filename.Substring(0, retryMarkerIndex)) + retryMarker + WashFilenameToUpload(Filename.Substring(retryMarkerIndex + retryMarker.Length))
+                : WashFilenameToUpload(Filename);
 
             var publisher = new FPSEPublish();
 
