@@ -45,10 +45,11 @@ namespace PrineNex.Common.Threading
 			_timer.Stop();
 			if (_currentAction != null)
 			{
-				_currentAction.Invoke();
-				// Cleared after running, so a later tick or a manual Execute does nothing until a
+				var action = _currentAction;
+				// Cleared before running, so a later tick or a manual Execute does nothing until a
 				// new action is queued.
 				_currentAction = null;
+				action.Invoke();
 			}
 		}
 	}
