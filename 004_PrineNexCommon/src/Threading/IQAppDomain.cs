@@ -112,12 +112,48 @@ namespace PrineNex.Common.Threading
     public class IQAsyncResult
     {
         public delegate void CompletedHanlder(IAsyncResult result);
-        public event CompletedHanlder Completed;
+        private readonly object _sync = new object();
+        private CompletedHanlder _completed;
+        private IAsyncResult _result;
+        private bool _isCompleted;
+
+        public event CompletedHanlder Completed
+        {
+            add
+            {
+                bool runNow;
+                IAsyncResult result;
+                lock (_sync)
+                {
+                    runNow = _isCompleted;
+                    result = _result;
+                    if (!runNow)
+                        _completed += value;
+                }
+                if (runNow && value != null)
+                    value(result);
+            }
+            remove
+            {
+                lock (_sync)
+                {
+                    _completed -= value;
+                }
+            }
+        }
 
         internal void OnCompleted(IAsyncResult result)
         {
-            if (Completed != null)
-                Completed(result);
+            CompletedHanlder handler;
+            lock (_sync)
+            {
+                _result = result;
+                _isCompleted = true;
+                handler = _completed;
+                _completed = null;
+            }
+            if (handler != null)
+                handler(result);
         }
     }
 
