@@ -276,10 +276,9 @@ namespace PrineNex.Common.Utils
 
         public static Image DeserializeImage(byte[] obj)
         {
-            using (MemoryStream stream = new MemoryStream(obj))
-            {
-                return Image.FromStream(stream);
-            }
+            // The stream must stay open for the lifetime of the image.
+            MemoryStream stream = new MemoryStream(obj);
+            return Image.FromStream(stream);
         }
         #endregion
 
