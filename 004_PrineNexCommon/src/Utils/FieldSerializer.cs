@@ -13,7 +13,27 @@ namespace PrineNex.Common.Utils
     {
         public static T Deserialize<T>(byte[] data)
         {
-            return (T) Deserialize(data, typeof (T));
+            var type = typeof (T);
+            return (T) Deserialize(data, type, IsArray(type) ? CountEntries(data) : 0);
+        }
+
+        private static int CountEntries(byte[] data)
+        {
+            var count = 0;
+            using (var r = new BinaryReader(new MemoryStream(data)))
+            {
+                while (r.BaseStream.Position != r.BaseStream.Length)
+                {
+                    r.ReadString();
+                    var t = GetTypeFromString(r.ReadString());
+                    if (t != null && IsArray(t))
+                        r.ReadInt32();
+                    var len = r.ReadInt32();
+                    r.BaseStream.Position += len;
+                    count++;
+                }
+            }
+            return count;
         }
 
         private static object Deserialize(byte[] data, Type type, int size = 0,
@@ -44,12 +64,14 @@ namespace PrineNex.Common.Utils
                         }
                     }
                 }
+                var assigned = new HashSet<FieldInfo>();
                 while (ms.BaseStream.Position != ms.BaseStream.Length)
                 {
                     var info = ReadFromStream(ms, type, objDict);
-                    var field = fields.Where(k => k.Name == info.Item1).FirstOrDefault();
+                    var field = fields.Where(k => k.Name == info.Item1 && !assigned.Contains(k)).FirstOrDefault();
                     if (field == null)
                         throw new Exception("cant find field with name " + info.Item1);
+                    assigned.Add(field);
                     if (info.Item2 != null && !objDict.ContainsKey(info.Item2.GetHashCode()))
                         objDict.Add(info.Item2.GetHashCode(), info.Item2);
                     try
@@ -290,9 +312,9 @@ namespace PrineNex.Common.Utils
             if (type == typeof (DateTime))
                 return DateTime.Parse(val, null, System.Globalization.DateTimeStyles.RoundtripKind);
             if (type == typeof (float))
-                return Convert.ToSingle(val);
+                return Convert.ToSingle(val, System.Globalization.CultureInfo.InvariantCulture);
             if (type == typeof (double))
-                return Convert.ToDouble(val);
+                return Convert.ToDouble(val, System.Globalization.CultureInfo.InvariantCulture);
             if (type == typeof (uint))
                 return Convert.ToUInt32(val);
             if (type == typeof (ulong))
@@ -316,6 +338,8 @@ namespace PrineNex.Common.Utils
                 var dtStr = ((DateTime) val).ToString("O");
                 return System.Text.Encoding.UTF8.GetBytes(dtStr);
             }
+            if (valType == typeof (double) || valType == typeof (float))
+                return System.Text.Encoding.UTF8.GetBytes(((IFormattable) val).ToString("R", System.Globalization.CultureInfo.InvariantCulture));
             return System.Text.Encoding.UTF8.GetBytes(val.ToString());
         }
     }
