@@ -57,6 +57,9 @@ namespace PrineNex.Common.Utils
 
         [DllImport("SHELL32.dll")]
         public static extern IntPtr ExtractAssociatedIcon(int hInstance, string FileName, int iconIndex);
+
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
         #endregion
         
         /// <summary>
@@ -252,7 +255,7 @@ namespace PrineNex.Common.Utils
         {
             if (_mimeCache == null)
             {
-                _mimeCache = new Dictionary<string, string>();
+                _mimeCache = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                 string mimeTypes =
                     BinaryUtils.GetEmbeddedResourceString(typeof (FileUtils),
                         "PrineNex.Common.Utils.mimetypes.txt");
@@ -329,11 +332,18 @@ namespace PrineNex.Common.Utils
 
             if (iconPtr == IntPtr.Zero) return null;
 
-            using (Bitmap bmp = Bitmap.FromHicon(iconPtr))
+            try
             {
-                // Every icon is scaled to 16x16. The temporary bitmap is disposed and only the
-                // resized copy is returned.
-                return ImageUtils.ResizeImage(bmp, new Size(16, 16), true);
+                using (Bitmap bmp = Bitmap.FromHicon(iconPtr))
+                {
+                    // Every icon is scaled to 16x16. The temporary bitmap is disposed and only the
+                    // resized copy is returned.
+                    return ImageUtils.ResizeImage(bmp, new Size(16, 16), true);
+                }
+            }
+            finally
+            {
+                DestroyIcon(iconPtr);
             }
         }
 
@@ -944,7 +954,7 @@ namespace PrineNex.Common.Utils
         {
             Uri fullUri = new Uri(fullPath, UriKind.Absolute);
             Uri baseUri = new Uri(relPath, UriKind.Absolute);
-            string relativePath = baseUri.MakeRelativeUri(fullUri).ToString();
+            string relativePath = Uri.UnescapeDataString(baseUri.MakeRelativeUri(fullUri).ToString());
             // Any separator other than '/' yields the platform separator, whatever character was
             // passed.
             if (pathSeperator != '/')
@@ -1018,9 +1028,8 @@ namespace PrineNex.Common.Utils
         {
             if(file != null && file.ContentLength > 0)
             {
-                // OpenWrite does not truncate, so an existing longer file keeps its old trailing
-                // bytes.
-                using (var stream = File.OpenWrite(filePath))
+                // File.Create truncates an existing file, so no old trailing bytes remain.
+                using (var stream = File.Create(filePath))
                 {
                     file.InputStream.CopyTo(stream);
                 }
