@@ -78,7 +78,7 @@ namespace PrineNex.Common.Utils
             {
                 if (_serializationModel == null)
                 {
-                    string cacheKey = InnerType.Name;
+                    System.Type cacheKey = InnerType;
 
                     if (SerializationModelCache.ContainsKey(cacheKey))
                     {
