@@ -48,22 +48,22 @@ namespace PrineNex.Common.Utils
 		}
 
 		/// <summary>
-		/// Equality compares only the amount, so 5 "$" equals 5 "€". GetHashCode stays
-		/// reference-based, so equal instances can hash differently in a dictionary.
+		/// Equality compares the amount and the symbol. GetHashCode uses both, so equal
+		/// instances hash alike in a dictionary.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
 			var currency = obj as IQCurrency;
 			if (currency != null)
 			{
-				return Value.Equals(currency.Value);
+				return Value.Equals(currency.Value) && string.Equals(Symbol, currency.Symbol);
 			}
 			return false;
 		}
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return Value.GetHashCode() ^ (Symbol != null ? Symbol.GetHashCode() : 0);
 		}
 
 		public override string ToString()
