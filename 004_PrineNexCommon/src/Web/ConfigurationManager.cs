@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
+using System.Threading;
 using System.Web;
 using System.Xml;
 
@@ -19,7 +20,7 @@ namespace PrineNex.Common.Web
             {
                 if (_appSettings == null)
                 {
-                    _appSettings = new NameValueCollection();
+                    var settings = new NameValueCollection();
 
                     var path = AppConfig.ApplicationPath + @"\configuration\settings.xml";
                     if (File.Exists(path))
@@ -35,9 +36,10 @@ namespace PrineNex.Common.Web
                             // commas.
                             var key = setting.Attributes.GetNamedItem("name").InnerText;
                             var value = setting.Attributes.GetNamedItem("value").InnerText;
-                            _appSettings.Add(key, value);
+                            settings.Add(key, value);
                         }
                     }
+                    Interlocked.CompareExchange(ref _appSettings, settings, null);
                 }
                 return _appSettings;
             }
