@@ -123,9 +123,9 @@ namespace PrineNex.Common.Web
             var stream = Download(serviceUri, accountId, documentId, fileName);
             if (stream.CanRead)
             {
-                // OpenOrCreate does not truncate the file, so an existing file at this path keeps
-                // any bytes beyond the new length.
-                var fs = File.Open(pathToSave, FileMode.OpenOrCreate);
+                // Create truncates the file, so an existing file at this path is replaced
+                // entirely.
+                var fs = File.Open(pathToSave, FileMode.Create);
                 int i;
                 byte[] buffer = new byte[8192];
                 while ((i = stream.Read(buffer, 0, buffer.Length)) != 0)
