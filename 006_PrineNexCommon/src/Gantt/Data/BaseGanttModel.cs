@@ -866,6 +866,11 @@ namespace PrineNex.Common.Gantt.Data {
 
 		//   Called when some activities will be added to the model.
 		private void OnAddingActivities(ICollection<IActivity> activities) {
+			OnAddingActivities(activities, new Hashtable());
+		}
+
+		//   Called when some activities will be added to the model, tracking the IDs of the current batch.
+		private void OnAddingActivities(ICollection<IActivity> activities, Hashtable batchIDs) {
 			// Compute full activity message from list size.
 			string fullMessage = activities.Count > 1 ? "Cannot add activities : " : "Cannot add activity : ";
 			foreach (IActivity activity in activities) {
@@ -875,18 +880,23 @@ namespace PrineNex.Common.Gantt.Data {
 				}
 				// Auto-generate ID if none was set.
 				if (activity.ID == null || activity.ID.Length == 0) {
-					activity.ID = GetNextAvailableActivityID();
+					string newId;
+					do {
+						newId = GetNextAvailableActivityID();
+					} while (batchIDs.ContainsKey(newId));
+					activity.ID = newId;
 				}
 				else {
 					// Check that no activity already exists with this ID
-					if (_activityIDs.ContainsKey(activity.ID)) {
+					if (_activityIDs.ContainsKey(activity.ID) || batchIDs.ContainsKey(activity.ID)) {
 						throw new InvalidOperationException(fullMessage + "An activity with the same ID has already been added to the model (ID = " + activity.ID + " )");
 					}
 				}							
 				// Children are validated and given IDs recursively. A failure deep in the tree
 				// aborts the whole add, though IDs already generated for earlier items stay set.
+				batchIDs[activity.ID] = activity;
 				if (activity.ChildActivities.Count != 0) {
-					OnAddingActivities(activity.ChildActivities);
+					OnAddingActivities(activity.ChildActivities, batchIDs);
 				}
 			}
 		}
@@ -894,8 +904,8 @@ namespace PrineNex.Common.Gantt.Data {
 		//   Called back when some activities have effectively been added to the model.
 		private void OnActivitiesAdded(ICollection<IActivity> activities) {
 			foreach (BaseActivity activity in activities) {
-				// Hashtable.Add throws on a duplicate key. Two items in the same batch with the
-				// same explicit ID pass the check in OnAddingActivities but fail here.
+				// Hashtable.Add throws on a duplicate key. Duplicates, including ones within the
+				// same batch, are rejected earlier in OnAddingActivities.
 				_activityIDs.Add(activity.ID, activity);
 				activity.SetInModel(true);
 				OnActivityAdded(activity);
@@ -1103,12 +1113,12 @@ namespace PrineNex.Common.Gantt.Data {
 					throw new InvalidOperationException(fullMessage + "The activity for the reservation is not part of the model !");
 				}
 				IResource resource = reservation.Resource;
-				if (!resource.IsInModel) {
+				if (resource != null && !resource.IsInModel) {
 					throw new InvalidOperationException(fullMessage + "The resource for the reservation is not part of the model !");
 				}
 				// An activity may hold only one reservation per resource, compared by resource ID.
 				foreach (IReservation other in activity.Reservations) {
-					if (other.Resource.ID == resource.ID) {
+					if (resource != null && other.Resource != null && other.Resource.ID == resource.ID) {
 						throw new InvalidOperationException(fullMessage + "The same reservation already exists in the model !");
 					}
 				}
