@@ -344,6 +344,8 @@ namespace PrineNex.Common.Gantt.Data
             // Added row removes it from Rows, which would break the enumeration.
             foreach (DataRow row in table.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 // The table maps each model object to its existing row, so a matching row is
                 // refilled in place instead of being duplicated.
                 IActivity activity = this.FindActivity(row);
@@ -389,6 +391,8 @@ namespace PrineNex.Common.Gantt.Data
             // changed while it is being enumerated.
             foreach (DataRow row in table.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 IResource resource = this.FindResource(row);
                 if (resource != null)
                     htable[resource] = row;
@@ -425,6 +429,8 @@ namespace PrineNex.Common.Gantt.Data
             // are deleted after the loop.
             foreach (DataRow row in table.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 IConstraint constraint = this.FindConstraint(row);
                 if (constraint != null)
                     htable[constraint] = row;
@@ -461,6 +467,8 @@ namespace PrineNex.Common.Gantt.Data
             // are deleted after the loop.
             foreach (DataRow row in table.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 IReservation reservation = this.FindReservation(row);
                 if (reservation != null)
                     htable[reservation] = row;
