@@ -149,6 +149,38 @@ namespace PrineNex.Common.Gantt.Data
         CollectionChanged(this, e);
     }
 
+    protected override void OnRemove(int index, object value)
+    {
+      CheckRemove((WorkCalendar)value);
+    }
+
+    protected override void OnClear()
+    {
+      WorkCalendar[] cals = new WorkCalendar[Count];
+      InnerList.CopyTo(cals);
+      CheckRemove(cals);
+    }
+
+    protected override void OnInsertComplete(int index, object value)
+    {
+      OnCollectionChanged(EventArgs.Empty);
+    }
+
+    protected override void OnRemoveComplete(int index, object value)
+    {
+      OnCollectionChanged(EventArgs.Empty);
+    }
+
+    protected override void OnSetComplete(int index, object oldValue, object newValue)
+    {
+      OnCollectionChanged(EventArgs.Empty);
+    }
+
+    protected override void OnClearComplete()
+    {
+      OnCollectionChanged(EventArgs.Empty);
+    }
+
     public int Add(WorkCalendar value)
     {
       CheckBase(value);
@@ -211,12 +243,14 @@ namespace PrineNex.Common.Gantt.Data
       InnerList.CopyTo(index, cals, 0, count);
       CheckRemove(cals);
       InnerList.RemoveRange(index, count);
+      OnCollectionChanged(EventArgs.Empty);
     }
 
     public void InsertRange(int index, WorkCalendar[] value)
     {
       CheckBase(value);
       InnerList.InsertRange(index, value);
+      OnCollectionChanged(EventArgs.Empty);
     }
   }
 }
