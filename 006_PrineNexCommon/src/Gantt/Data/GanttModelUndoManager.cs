@@ -122,6 +122,12 @@ namespace PrineNex.Common.Gantt.Data
         {
             if (_stopRecording)
             {
+                // A drag's macro still ends on its closing event.
+                if (_macroCommand != null && ShouldStopMacro(command))
+                {
+                    EndMacro();
+                    _macroCommand = null;
+                }
                 return;
             }
             if (MustIgnoreCommand(command))
@@ -149,9 +155,14 @@ namespace PrineNex.Common.Gantt.Data
                     // commands may no longer match the model.
                     if (!IsUndoable(command))
                     {
+                        int inMacro = _inMacro;
+                        object macroCommand = _macroCommand;
                         Reset();
-                        if (_inMacro > 0)
+                        if (inMacro > 0)
                         {
+                            _inMacro = inMacro;
+                            _macroCommand = macroCommand;
+                            _undo.AddLast(_BeginMacro);
                             _stopRecording = true;
                         }
                         break;
