@@ -754,8 +754,13 @@ namespace PrineNex.Common.Gantt.Data
 			{
 				object o1 = _pd.GetValue(x);
 				object o2 = _pd.GetValue(y);
-				// A null value or values of different runtime types end in InvalidCastException
-				// rather than a fixed order.
+				// A null value sorts before any other value in ascending order; values of
+				// different runtime types end in InvalidCastException rather than a fixed order.
+				if (o1 == null || o2 == null)
+				{
+					int n = (o1 == null ? 0 : 1) - (o2 == null ? 0 : 1);
+					return _ascending ? n : -n;
+				}
 				if (o1 is IComparable && o2.GetType() == o1.GetType())
 				{
 					int i = ((IComparable) o1).CompareTo(o2);
