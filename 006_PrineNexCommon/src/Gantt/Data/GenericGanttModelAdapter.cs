@@ -642,6 +642,9 @@ namespace PrineNex.Common.Gantt.Data {
 			// Rows are only collected during enumeration and deleted afterwards, because deleting
 			// an Added row removes it from the Rows collection being enumerated.
 			foreach (DataRow row in table.Rows) {
+				if (row.RowState == DataRowState.Deleted) {
+					continue;
+				}
 				// A row whose ID matches no activity in the model, including an empty or null ID,
 				// is marked for deletion.
 				IActivity activity = FindActivity(row);
@@ -692,6 +695,9 @@ namespace PrineNex.Common.Gantt.Data {
 			Dictionary<IResource,DataRow> htable = new Dictionary<IResource,DataRow>();
 			List<DataRow> toDelete = new List<DataRow>();
 			foreach (DataRow row in table.Rows) {
+				if (row.RowState == DataRowState.Deleted) {
+					continue;
+				}
 				IResource resource = FindResource (row);
 				if (resource != null) {
 					htable[resource] = row;
@@ -828,11 +834,14 @@ namespace PrineNex.Common.Gantt.Data {
 
 		private void UpdateActivities(DataTable table) {
 			// The model's activity list is rebuilt entirely from the table. Activities that have
-			// no row are lost, and every row, in any row state, produces a new activity.
+			// no row are lost, and every row that is not deleted produces a new activity.
 			_model.Activities.Clear ();
 			ArrayList rows = new ArrayList();
 			Dictionary<string,IActivity> htable = new Dictionary<string,IActivity>();
 			foreach (DataRow row in table.Rows) {
+				if (row.RowState == DataRowState.Deleted) {
+					continue;
+				}
 				IActivity activity = _model.NewActivity ();
 				UpdateActivity (activity, row);
 				rows.Add (new DictionaryEntry(row, activity));
@@ -909,6 +918,9 @@ namespace PrineNex.Common.Gantt.Data {
 			_model.Constraints.Clear ();
 			List<IConstraint> constraints = new List<IConstraint>();
 			foreach(DataRow row in table.Rows) {
+				if (row.RowState == DataRowState.Deleted) {
+					continue;
+				}
 				IActivity from = FindFromActivity(row);
 				IActivity to = FindToActivity(row);
 				// Rows whose from or to activity cannot be resolved are skipped silently. New
