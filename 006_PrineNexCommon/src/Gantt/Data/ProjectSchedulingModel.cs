@@ -300,14 +300,17 @@ namespace PrineNex.Common.Gantt.Data
 				if(value == null)
 					throw new ArgumentException("Project calendar cannot be null");
 				// Validation order matters: membership in BaseCalendars is checked before any
-				// clone is made, so the clone of a predefined calendar never needs to be in the
+				// clone is made, and the clone of a predefined calendar is then added to the
 				// list.
 				if(!_calendars.Contains(value))
 					throw new ArgumentException("Calendar must be in the list of base calendars of the model");
 				if(!value.IsBaseCalendar)
 					throw new ArgumentException("Project calendar must be a base calendar");
 				if (value.IsPredefinedCalendar)
+				{
 					value = (WorkCalendar)value.Clone();
+					_calendars.Add(value);
+				}
 				// Reference comparison, so assigning the current calendar raises no event and does
 				// not reschedule.
 				if((object)_calendar != (object)value)
