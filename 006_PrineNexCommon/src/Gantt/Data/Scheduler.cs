@@ -767,7 +767,7 @@ namespace PrineNex.Common.Gantt.Data
                         freeSlack = TimeUtil.Min(freeSlack, Calendar.WorkBetween(constraint.AddLag(a.EarlyFinish), successor.LeveledEarlyStart));
                         break;
                     case ConstraintType.StartToStart:
-                        freeSlack = TimeUtil.Min(freeSlack, Calendar.WorkBetween(constraint.AddLag(a.EarlyStart), successor.LeveledEarlyStart));
+                        freeSlack = TimeUtil.Min(freeSlack, Calendar.WorkBetween(constraint.AddLag(a.LeveledEarlyStart), successor.LeveledEarlyStart));
                         break;
                     case ConstraintType.EndToEnd:
                         freeSlack = TimeUtil.Min(freeSlack, Calendar.WorkBetween(constraint.AddLag(a.EarlyFinish), successor.EarlyFinish));
