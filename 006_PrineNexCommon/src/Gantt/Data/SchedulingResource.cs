@@ -69,9 +69,12 @@ namespace PrineNex.Common.Gantt.Data
 					if(!evt.Cancel)
 					{
 						// The first base-calendar choice creates the resource's own derived
-						// calendar named after it; it is not subscribed to Changed here.
+						// calendar named after it and listens to its Changed event.
 						if(_calendar == null)
+						{
 							_calendar = new WorkCalendar(Name, value);
+							_calendar.Changed += new EventHandler(this.CalendarChanged);
+						}
 						else
 							_calendar.BaseCalendar = value;
 						OnResourceChanged(evt);
