@@ -208,9 +208,10 @@ namespace PrineNex.Common.Gantt
             {
                 // Deletes that involve none of this resource's reservations leave the bounds
                 // alone.
-                if (GanttModelUtil.GetReservations(e.Reservations, Resource).Length != 0)
+                IReservation[] reservations = GanttModelUtil.GetReservations(e.Reservations, Resource);
+                if (reservations.Length != 0)
                 {
-                    DateTimeInterval interval = GanttModelUtil.MergeReservationIntervals(e.Reservations);
+                    DateTimeInterval interval = GanttModelUtil.MergeReservationIntervals(reservations);
                     if (RealBounds.Start == interval.Start || RealBounds.End == interval.End)
                         ComputeTimeInterval();
                 }
