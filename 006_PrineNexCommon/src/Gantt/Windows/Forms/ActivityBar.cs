@@ -336,7 +336,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 			{
 				cell.Width = clip.Right + cell.Height - cell.X;
 			}
-			if(cell.Width == 0 || cell.Height == 0)
+			if(cell.Width <= 0 || cell.Height == 0)
 			{
 				return;
 			}
