@@ -503,10 +503,10 @@ namespace PrineNex.Common.Gantt.Windows.Forms {
 
         private void ActivitiesChanged(object sender, ActivitiesChangeEventArgs e) {
             _tooltipObject = null;
-            // If the dragged activity was removed from the model, the gesture is ended with
+            // If the dragged activity was removed from the model, the gesture is ended without
             // validation so that no field points to a deleted activity.
             if (_interactionActivity != null && !_interactionActivity.IsInModel)
-                StopInteraction();
+                StopInteraction(false);
             
             switch (e.Action) {
                 case ActivitiesAction.Delete:
@@ -1388,6 +1388,11 @@ namespace PrineNex.Common.Gantt.Windows.Forms {
                                 }
 
                                 OnBeginInteraction(EventArgs.Empty);
+                            } else {
+                                SetFlag(FlagInteractionStart, true);
+                                StopInteraction(false);
+                                _interactionActivity = null;
+                                _interactionActivityBarStyleInfo.Reset();
                             }
                         }
                         else {
