@@ -118,8 +118,13 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 		/// <param name="collection">An array of <see cref="CalendarViewBarStyle"/> objects.</param>
 		public void Set(CalendarViewBarStyle[] collection)
 		{
-			// Clearing the inner list skips OnClear, so styles hooked earlier are not unhooked and
-			// stay subscribed.
+			// Clearing the inner list skips OnClear, so styles hooked earlier are unhooked here
+			// first.
+			if(this.ListenToStylesModifications)
+			{
+				foreach(CalendarViewBarStyle s in base.InnerList)
+					this.UnRegisterEvent(s);
+			}
 			base.InnerList.Clear();
 			this.AddRange(collection);
 		}
@@ -130,6 +135,11 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 		/// <param name="collection">An <see cref="CalendarViewBarStyleCollection"/> object.</param>
 		public void Set(CalendarViewBarStyleCollection collection)
 		{
+			if(this.ListenToStylesModifications)
+			{
+				foreach(CalendarViewBarStyle s in base.InnerList)
+					this.UnRegisterEvent(s);
+			}
 			base.InnerList.Clear();
 			this.AddRange(collection);
 		}
@@ -280,14 +290,13 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 		protected override void OnInsertComplete(int index, object value)
 		{
 			base.OnInsertComplete (index, value);
-			// CollectionChanged for a single insert is raised only while listening, unlike remove,
-			// set and clear, which always raise it.
+			// CollectionChanged for a single insert is always raised, like remove, set and clear.
 			if(this.ListenToStylesModifications)
 			{
 				CalendarViewBarStyle s = (CalendarViewBarStyle)value;
 				this.RegisterEvent(s);
-				this.OnCollectionChanged(EventArgs.Empty);
 			}
+			this.OnCollectionChanged(EventArgs.Empty);
 			
 		}
 
