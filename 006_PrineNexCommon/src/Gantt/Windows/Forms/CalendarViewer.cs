@@ -218,7 +218,9 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 
         private void HandleVerticalScrollBarScroll(object sender, ScrollEventArgs e)
         {
+            this._vScrollBar.Value = e.NewValue;
             DoVerticalScroll(e.Type);
+            e.NewValue = this._vScrollBar.Value;
         }
 
         private void DoVerticalScroll(ScrollEventType type)
