@@ -255,6 +255,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
             Initialize(sheet, constraint, points, arrow);
 
             _point = point;
+            _hitTest = false;
         }
 
         /// <summary>
