@@ -381,6 +381,10 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 		
 		private void UpdateTooltipBounds(int y)
 		{
+			if ( _sheet == null )
+			{
+				return;
+			}
 			UpdateTooltipBounds( new Point( _initialPoint.X, y ) );
 		}
 
