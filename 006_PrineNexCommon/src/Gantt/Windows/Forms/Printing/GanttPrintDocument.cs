@@ -71,7 +71,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms.Printing
                 // With a repeated table every page has the same layout, so bounds are fixed once.
                 // Otherwise they are only fixed when the first page is printed, because later
                 // pages without the table would compute a zero table width.
-                _initialized = RepeatTable || PageIndex == 1;
+                _initialized = RepeatTable || PageIndex == 0;
                 // Saved so horizontal offsets on later pages can subtract the table width that
                 // only the first column of pages shows.
                 _ganttTableAreaWidth = _ganttTableAreaBounds.Width;
@@ -369,9 +369,8 @@ namespace PrineNex.Common.Gantt.Windows.Forms.Printing
         #region Should print GanttTable signs
         bool IsFirstColumn()
         {
-            // True only for PageIndex 0, since the float division is zero only when the index is
-            // zero.
-            return ((float)this.PageIndex / (IsOverThenDownOrder ? PagesPerBand : _vPages)) == 0;
+            // True for every page whose horizontal page index is zero.
+            return (IsOverThenDownOrder ? PageIndex % PagesPerBand : PageIndex / _vPages) == 0;
         }
         bool MustPrintGanttTable()
         {
