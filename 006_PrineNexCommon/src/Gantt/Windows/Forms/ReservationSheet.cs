@@ -728,6 +728,8 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 					SetFlag( FlagInteractionStart, false );
 					TimeLine.Adjusting = _oldTimeLineAdjusting;
 					InvalidateActivityGhost();
+					_movedReservation = null;
+					_movedReservationBarStyleInfo.Reset();
 				}
 				else if( GetFlag( FlagMovingActivity ) == true )
 				{
