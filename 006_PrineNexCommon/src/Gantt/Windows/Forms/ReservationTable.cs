@@ -304,9 +304,9 @@ namespace PrineNex.Common.Gantt.Windows.Forms
                             _list.AddRange(e.Reservations);
                         }
                         // Only the cached list is extended here, since a null list will be rebuilt
-                        // with the new items anyway. The insertion index is the model count after
-                        // the add, so it points past the end rather than at the first new row.
-                        tce = new TreeModelChangeEventArgs(TreeModelAction.Add, null, _ganttModel.Reservations.Count, e.Reservations);
+                        // with the new items anyway. The insertion index is the model count before
+                        // the add, so it points at the first new row.
+                        tce = new TreeModelChangeEventArgs(TreeModelAction.Add, null, _ganttModel.Reservations.Count - e.Reservations.Length, e.Reservations);
                         break;
                     case ReservationsAction.Delete:
                         // A single delete can be reported precisely by its old position; several
