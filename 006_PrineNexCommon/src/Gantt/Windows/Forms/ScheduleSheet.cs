@@ -2041,6 +2041,8 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 					SetFlag(FlagInteractionStart, false);
 					TimeLine.Adjusting = _oldTimeLineAdjusting;
 					InvalidateActivityGhost();
+					_movedReservation = null;
+					_movedReservationBarStyleInfo.Reset();
 					return;
 				}
 
