@@ -426,7 +426,8 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 			// Contains is checked first because the base Remove returns nothing; removing an
 			// absent grid returns false.
 			bool contained = Contains(item);
-			Remove(item);
+			if (contained)
+				Remove(item);
 			return contained;
 		}
 		IEnumerator<TimeGrid> IEnumerable<TimeGrid>.GetEnumerator()
