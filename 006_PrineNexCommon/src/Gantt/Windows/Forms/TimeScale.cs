@@ -213,11 +213,11 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 						value = time.Year - ReferenceDate.Year;
 						break;
 					case 'H':
-						value = (time.Year - ReferenceDate.Year) * 2 + (time.Month - ReferenceDate.Month) / 6;
+						value = ((time.Year - ReferenceDate.Year) * 12 + time.Month - ReferenceDate.Month) / 6;
 						break;
 					case 'Q':
 					case 'q':
-						value = (time.Year - ReferenceDate.Year) * 4 + (time.Month - ReferenceDate.Month) / 3;
+						value = ((time.Year - ReferenceDate.Year) * 12 + time.Month - ReferenceDate.Month) / 3;
 						break;
 					case 'M':
 						{
