@@ -146,6 +146,11 @@ namespace PrineNex.Common.Gantt.Windows.Forms
         public TimeScaleRow(TimeScaleRow source)
         {
             this._textColor = source._textColor;
+            this._backColor = source._backColor;
+            this._tickColor = source._tickColor;
+            this._paintTicks = source._paintTicks;
+            this._subTicksFrequency = source._subTicksFrequency;
+            this._textOnTicks = source._textOnTicks;
             this._font = source._font;
             this._alignment = source._alignment;
             this._leftopen = source._leftopen;
@@ -182,9 +187,9 @@ namespace PrineNex.Common.Gantt.Windows.Forms
             }
             set
             {
-                // The guard tests the stored value, not the incoming one, so a zero or negative
-                // value passes and is stored; PaintMinorTicks divides by this field.
-                if (this._subTicksFrequency <= 0)
+                // The guard rejects a zero or negative value; PaintMinorTicks divides by this
+                // field.
+                if (value <= 0)
                     throw new ArgumentOutOfRangeException("SubTicksFrequency", "Cannot be negative of null !");
 
                 if (_subTicksFrequency != value)
@@ -762,7 +767,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
         {
             // An empty format gives empty labels and skips string.Format, where "{0:}" would
             // format with the default pattern.
-            if (_displayFormat.Length == 0)
+            if (string.IsNullOrEmpty(_displayFormat))
                 return string.Empty;
 
             string format = ComputeDisplayFormat(time);
