@@ -58,9 +58,9 @@ namespace PrineNex.Common.Gantt.Windows.Forms{
 		/// </summary>
 		/// <param name="collection">Array of <see cref="TimeScaleRow">TimeScaleRows</see> to be inserted in this collection.</param>
 		public void Set(TimeScaleRow[] collection){
-			// Clears InnerList directly so that OnClear and OnClearComplete do not run: rows
-			// already in the list keep their time scale, and the only change notification is the
-			// one from AddRange.
+			// Detaches the current rows and clears InnerList directly so that OnClearComplete does
+			// not run: the only change notification is the one from AddRange.
+			OnClear();
 			InnerList.Clear();
 			AddRange(collection);
 		}
@@ -87,14 +87,21 @@ namespace PrineNex.Common.Gantt.Windows.Forms{
 			// Length is read.
 			if(value.Length > 0){
 				int index = 0;
-				foreach(TimeScaleRow item in value){
-					// Every row is validated and attached to the owner before any of them is
-					// added, so one that is already in a time scale throws first and nothing is
-					// added to the list.
-					OnValidate(item);
-					// The index passed here counts from zero within the array and is not the
-					// position in the list; OnInsert does not use it.
-					OnInsert(index++,item);
+				try{
+					foreach(TimeScaleRow item in value){
+						// Every row is validated and attached to the owner before any of them is
+						// added, so one that is already in a time scale throws first, the rows
+						// attached so far are detached again and nothing is added to the list.
+						OnValidate(item);
+						// The index passed here counts from zero within the array and is not the
+						// position in the list; OnInsert does not use it.
+						OnInsert(index,item);
+						index++;
+					}
+				}catch{
+					for(int i = 0; i < index; i++)
+						value[i].SetTimeScale(null);
+					throw;
 				}
 				// The rows are added as one batch so that the owner receives a single change
 				// notification rather than one per row.
@@ -275,6 +282,8 @@ namespace PrineNex.Common.Gantt.Windows.Forms{
 			// Contains is checked first because the untyped Remove gives no result; removing a row
 			// that is not in the list throws.
 			bool contains = Contains(item);
+			if(!contains)
+				return false;
 			Remove(item);
 			return contains;
 		}
