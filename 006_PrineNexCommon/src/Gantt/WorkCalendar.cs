@@ -110,9 +110,9 @@ namespace PrineNex.Common.Gantt
             AssertNotReadOnly();
             for (int i = 0; i < 7; i++)
             {
-                WorkingDay wd = cal._workingDays[i];
-                // A null entry is kept as null, so an inherited weekday stays inherited in the
-                // copy.
+                WorkingDay wd = IsBaseCalendar ? cal.GetWorkingDay((DayOfWeek)i) : cal._workingDays[i];
+                // On a derived calendar a null entry is kept as null, so an inherited weekday
+                // stays inherited in the copy.
                 _workingDays[i] = wd == null ? null : (WorkingDay)wd.Clone();
             }
             Periods.Clear();
@@ -120,7 +120,7 @@ namespace PrineNex.Common.Gantt
             {
                 Periods.Add(p.Clone() as Period);
             }
-            if (cal.BaseCalendar != BaseCalendar)
+            if (cal.BaseCalendar != BaseCalendar && !IsBaseCalendar)
             {
                 InheritBasePeriods();
             }
