@@ -19,21 +19,23 @@ namespace PrineNex.Common.Internal.Expressions
         public object Eval(IEvaluationContext context, out IEvaluationNode resultNode)
         {
             object obj2 = this.condition.Eval(context, out resultNode);
+            bool flag;
             try
             {
                 // A null condition, or one Convert.ToBoolean reads as false, selects the false
                 // branch. Non-boolean text throws FormatException, which also falls to the false
                 // branch.
-                if ((obj2 != null) && Convert.ToBoolean(obj2))
-                {
-                    return this.ifTrue.Eval(context, out resultNode);
-                }
-                return this.ifFalse.Eval(context, out resultNode);
+                flag = (obj2 != null) && Convert.ToBoolean(obj2);
             }
             catch (FormatException)
             {
-                return this.ifFalse.Eval(context, out resultNode);
+                flag = false;
             }
+            if (flag)
+            {
+                return this.ifTrue.Eval(context, out resultNode);
+            }
+            return this.ifFalse.Eval(context, out resultNode);
         }
 
         public void SetCondition(IEvaluationNode n)
