@@ -487,6 +487,8 @@ namespace PrineNex.Common.Internal.Expressions
                     IEvaluationNode ifTrue = Parse(st);
                     if (st.ttype != ':') throw new FormatException("Error: operator ? expects a :");
                     IEvaluationNode ifFalse = Parse(st);
+                    // The delimiter that ended the false branch also ends the enclosing scope.
+                    if (st.ttype != StreamTokenizer.TT_EOF) st.PushBack();
                     ConditionNode condition = new ConditionNode();
                     condition.SetTrue(ifTrue);
                     condition.SetFalse(ifFalse);
@@ -607,6 +609,20 @@ namespace PrineNex.Common.Internal.Expressions
             }
         }
 
+        /// <summary>
+        /// Parses one function argument. Returns null when the argument is empty.
+        /// </summary>
+        private IEvaluationNode ParseArgument(StreamTokenizer st)
+        {
+            int t = st.NextToken();
+            if (t == ')' || t == ',')
+            {
+                return null;
+            }
+            st.PushBack();
+            return Parse(st);
+        }
+
         private IEvaluationNode ParseTerm(StreamTokenizer st)
         {
             string sValue = st.sval;
@@ -650,7 +666,7 @@ namespace PrineNex.Common.Internal.Expressions
                 // We are in the case of a function or an aggregate function
                 List<IEvaluationNode> arguments = new List<IEvaluationNode>();
 
-                IEvaluationNode arg = Parse(st);
+                IEvaluationNode arg = ParseArgument(st);
                 // Empty arguments are dropped, so "f()" has no arguments and "f(a,,b)" has two.
                 if (arg != null)
                 {
@@ -663,7 +679,7 @@ namespace PrineNex.Common.Internal.Expressions
 
                 while (st.ttype == ',')
                 {
-                    arg = Parse(st);
+                    arg = ParseArgument(st);
                     if (arg != null)
                     {
                         arguments.Add(arg);
