@@ -749,17 +749,16 @@ namespace PrineNex.Common.Internal.Expressions
             }
 
             /// <summary>
-            /// Takes two arguments and returns the hypotenuse. For example, (3, 4) gives 5.
+            /// Takes one argument and returns its square root. For example, 25 gives 5.
             /// </summary>
             public override double EvalDouble(object[] args)
             {
-                if ((args == null) || (args.Length != 2))
+                if ((args == null) || (args.Length != 1))
                 {
-                    throw new FormatException("Error: function " + this.GetName() + " expects two and only two arguments.");
+                    throw new FormatException("Error: function " + this.GetName() + " expects one and only one argument.");
                 }
                 double d = Convert.ToDouble((args[0] == null) ? ((object) 0) : args[0], CultureInfo.InvariantCulture);
-                double d2 = Convert.ToDouble((args[1] == null) ? ((object) 0) : args[1], CultureInfo.InvariantCulture);
-                return Math.Sqrt((d * d) + (d2 * d2));
+                return Math.Sqrt(d);
             }
         }
 
