@@ -53,17 +53,17 @@ namespace PrineNex.Common.Internal.Expressions
 
         public override string ToString()
         {
-            // Throws for name-only nodes, whose _function is null.
-            return (this._function.GetName() + "(" + this._args.ToString() + ")");
+            // Name-only nodes print their unbound name.
+            return (((this._function != null) ? this._function.GetName() : this._name) + "(" + string.Join(", ", this._args) + ")");
         }
 
         public bool IsConstant
         {
             get
             {
-                // Names are registered in uppercase, so this lowercase comparison does not match
+                // Names are registered in uppercase, so the comparison ignores case to match
                 // the "RANDOM" function.
-                if ((this._function != null) && (this._function.GetName() == "random"))
+                if ((this._function != null) && string.Equals(this._function.GetName(), "random", StringComparison.OrdinalIgnoreCase))
                 {
                     return false;
                 }
