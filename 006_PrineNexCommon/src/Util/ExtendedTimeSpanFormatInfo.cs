@@ -367,6 +367,11 @@ namespace PrineNex.Common.Util
 			// if no TimeSpan argument, let's return whatever we were passed:
 			if ((arg is TimeSpan) == false)
 			{
+				IFormattable formattable = arg as IFormattable;
+				if (formattable != null)
+				{
+					return formattable.ToString(format, this.CultureInfo);
+				}
 				return string.Format("{0}", arg);
 			}
 
