@@ -126,8 +126,8 @@ namespace PrineNex.Common.Util
         }
 
         /// <summary>
-        /// Always writes days with the singular word for 0 or 1. The hh:mm:ss part, using the
-        /// culture's time separator, is added only when it is not zero. Milliseconds are never
+        /// Always writes days with the singular word for 0 or 1. The hh:mm:ss part, using
+        /// colons as separators, is added only when it is not zero. Milliseconds are never
         /// shown.
         /// </summary>
         public static string PrettyTimeSpan(TimeSpan ts, CultureInfo info)
@@ -162,7 +162,7 @@ namespace PrineNex.Common.Util
             if (ts.Hours != 0 || ts.Minutes != 0 || seconds != 0)
             {
                 s.Append(" ");
-                string timespan = info.DateTimeFormat.TimeSeparator;
+                string timespan = ":";
                 s.AppendFormat("{0:00}", ts.Hours);
                 s.Append(timespan);
                 s.AppendFormat("{0:00}", ts.Minutes);
