@@ -42,12 +42,12 @@ namespace PrineNex.Common.Windows.Forms
 		}
 
 		/// <summary>
-		/// Returning false tells callers that the change was not approved by any change service,
-		/// because none is available here.
+		/// Returning true tells callers that the change may proceed, because no change service
+		/// is available here to veto it.
 		/// </summary>
 		public bool OnComponentChanging()
 		{
-			return false;
+			return true;
 		}
 
 		public object Instance
