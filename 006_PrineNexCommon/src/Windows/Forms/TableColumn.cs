@@ -261,13 +261,14 @@ public class TableColumn : Component
         {
             return _formatInfo;
         }
-        // The table is notified on every assignment, even an equal one. The text cache is not
-        // cleared, so with caching on, old texts can remain until some other reset.
+        // The table is notified on every assignment, even an equal one. The text cache is
+        // cleared when the format info changes.
         set
         {
             if (_formatInfo == null || !_formatInfo.Equals(value))
             {
                 _formatInfo = value;
+                _textValueCache.Clear();
             }
             if (_table != null)
             {
@@ -1611,8 +1612,9 @@ public class TableColumn : Component
                 else
                 {
                     // The value is always argument zero, so a Format of "N2" becomes "{0:N2}". An
-                    // empty Format gives "{0}", which still goes through the format provider.
-                    string fmt = _format.Length > 0 ? "{0:" + _format + "}" : "{0}";
+                    // empty Format gives "{0}", which still goes through the format provider. A
+                    // Format that already contains placeholders is used as it is.
+                    string fmt = _format.IndexOf('{') >= 0 ? _format : (_format.Length > 0 ? "{0:" + _format + "}" : "{0}");
                     return string.Format(GetFormatProvider(), fmt, value);
                 }
             }
