@@ -88,8 +88,8 @@ namespace PrineNex.Common.Windows.Forms
 				// columns, Move(0, 3) inserts at index 2, the last position.
 				InnerList.Insert(Math.Min(newIndex, InnerList.Count), val);
 
-				// The args constructor takes (index, oldIndex), but oldIndex is passed first here,
-				// so Index holds the source position and OldIndex holds the target.
+				// The args constructor takes (index, oldIndex), so Index holds the target position
+				// and OldIndex holds the source.
 				OnMoveComplete(oldIndex, newIndex);
 			}
 		}
@@ -512,7 +512,7 @@ namespace PrineNex.Common.Windows.Forms
 		protected virtual void OnMove(int oldIndex, int newIndex)
 		{
 			TableColumnsChangeEventArgs args = 
-				new TableColumnsChangeEventArgs(oldIndex, newIndex);
+				new TableColumnsChangeEventArgs(newIndex, oldIndex);
 			OnCollectionChanging(args);
 		}
 
@@ -524,7 +524,7 @@ namespace PrineNex.Common.Windows.Forms
 		protected virtual void OnMoveComplete(int oldIndex, int newIndex)
 		{
 			TableColumnsChangeEventArgs args = 
-				new TableColumnsChangeEventArgs(oldIndex, newIndex);
+				new TableColumnsChangeEventArgs(newIndex, oldIndex);
 			OnCollectionChanged(args);
 		}
 
@@ -560,7 +560,8 @@ namespace PrineNex.Common.Windows.Forms
     bool ICollection<TableColumn>.Remove( TableColumn item )
     {
       bool wasContained = Contains( item );
-      Remove( item );
+      if( wasContained )
+        Remove( item );
       return wasContained;
     }
 
