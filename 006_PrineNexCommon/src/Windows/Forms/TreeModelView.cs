@@ -722,7 +722,8 @@ namespace PrineNex.Common.Windows.Forms
 			}
 
 			Node n = _tree.GetNode(o);
-			_tree.RemoveNode(n);
+			if (n != null)
+				_tree.RemoveNode(n);
 		}
 
 		/// <summary>
@@ -792,8 +793,12 @@ namespace PrineNex.Common.Windows.Forms
 		{
 			// Once built, the mapped tree stays in charge; later queries and events go through it
 			// until ResetView clears this flag.
+			IndicesComparer comparer = StoreIndices(null);
 			_needsMapping = true;
-			RefreshNodes();
+			ClearNode(null);
+			PopulateNode(null);
+			SortRows(null, new NodeComparer(comparer), -1, false);
+			comparer.Clean();
 		}
 
 		/// <summary>
@@ -1138,7 +1143,8 @@ namespace PrineNex.Common.Windows.Forms
 					if (e.Node == null || FilterRow(e.Node))
 					{
 						subnodes = p.SubnodeValues;
-						p.RemoveChildren();
+						foreach(Node n in children)
+							_tree.RemoveNode(n);
 
 						OnTreeModelChanged(new TreeModelChangeEventArgs(TreeModelAction.Delete, e.Node, 0, subnodes));
 					}
@@ -1203,6 +1209,8 @@ namespace PrineNex.Common.Windows.Forms
 						Node p = GetFirstFilteredParent(e.OldParent);
 						Node np = _tree.GetNodeInParentHierarchy(p, oldp);
 						int index = p.Subnodes.IndexOf(np);
+
+						_tree.RemoveNode(np);
 
 						OnTreeModelChanged(new TreeModelChangeEventArgs(TreeModelAction.Delete, p.Value, index, new object[] { np.Value }));
 
