@@ -1071,7 +1071,7 @@ namespace PrineNex.Common.Windows.Forms
 		private void PrintHeaderRect(Graphics g, Rectangle r, Brush foreColor)
 		{
 			g.FillRectangle(foreColor,r);
-			r.Height = 34;
+			r.Height -= 1;
 			using (Pen pen = new Pen(Color.Black))
 				g.DrawRectangle(pen,r);
 		}
