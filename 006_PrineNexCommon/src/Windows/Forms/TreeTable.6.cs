@@ -416,7 +416,7 @@ namespace PrineNex.Common.Windows.Forms
 				{
 					EditCell(CurrentRow, CurrentColumn, e);
 					
-					SendKeys.Send(e.KeyChar.ToString());
+					SendKeys.Send("+^%~(){}[]".IndexOf(e.KeyChar) >= 0 ? "{" + e.KeyChar + "}" : e.KeyChar.ToString());
 					e.Handled = true;
 				}
 			}
