@@ -304,12 +304,14 @@ namespace PrineNex.Common.Windows.Forms
 					{
 						// Only the cursor active just before entering a resize zone is saved;
 						// leaving the zone restores it and clears the saved value.
-						_restoreCursor = Cursor;
+						if (_restoreCursor == null)
+							_restoreCursor = Cursor;
 						Cursor = Cursors.SizeWE;
 					}
 					else if (CanResizeRows && info.Type == HitTestType.RowResize)
 					{
-						_restoreCursor = Cursor;
+						if (_restoreCursor == null)
+							_restoreCursor = Cursor;
 						Cursor = Cursors.SizeNS;
 					}
 					else 
@@ -548,7 +550,7 @@ namespace PrineNex.Common.Windows.Forms
 				SetFlag(FlagMovingColumn, false);
 				SetFlag(FlagResizingRow, false);
 				SetFlag(FlagResizingColumn, false);
-				SetFlag(FlagInMultipleSelection, false);
+				InMultipleSelection = false;
 				_allowEditOnButtonUp = false;
 				// OnMouseDown reads this after Focus(). If focusing or validating the editor
 				// cancelled the mode, the click is ignored.
