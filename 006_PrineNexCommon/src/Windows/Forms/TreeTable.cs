@@ -686,10 +686,10 @@ namespace PrineNex.Common.Windows.Forms
       if (AutoExpand)
       {
         // After switching to AutoExpand, a node stored as expanded in the old whitelist stays
-        // expanded. The new set is a blacklist, so the node is recorded only if it was stored.
-        // Example: stored=true gives an entry, so the node reads as collapsed. That matches its
-        // appearance under the old whitelist only after the inversion below is read the same way.
-        if (stored && !IsLeaf(node))
+        // expanded. The new set is a blacklist, so the node is recorded only if it was not stored.
+        // Example: stored=false gives an entry, so the node reads as collapsed, as it did under
+        // the old whitelist.
+        if (!stored && !IsLeaf(node))
         {
           expandedCollapsedRows.Add(node);
         }
