@@ -24,6 +24,7 @@ namespace PrineNex.Common.Windows.Controls.Calendar
         /// </summary>
         public CalendarStyleFormatCondition(StyleFormatCondition condition)
         {
+            this.Tag = IQCalendarConditionalFormattingControl.ConditionType.CALENDARCONDITION;
             this.Appearance.BackColor = ((condition.Appearance).BackColor);
             this.Appearance.Options.UseBackColor = (condition.Appearance).Options.UseBackColor;
             this.Column = condition.Column;
