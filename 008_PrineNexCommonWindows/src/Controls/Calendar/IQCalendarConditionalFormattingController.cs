@@ -429,8 +429,9 @@ namespace PrineNex.Common.Windows.Controls.Calendar
                 {
                     _Condition.Column = column;
                     // The operator is re-read from its dropdown so the condition stays consistent
-                    // when the column changes.
-                    _Condition.Condition = (FormatConditionEnum)_Control.cbSimpleCondition.SelectedValue;                    
+                    // when the column changes; an operator the dropdown does not list is kept.
+                    if (_singleValueCondition.Contains(_Condition.Condition) && _Control.cbSimpleCondition.SelectedValue is FormatConditionEnum)
+                        _Condition.Condition = (FormatConditionEnum)_Control.cbSimpleCondition.SelectedValue;                    
                 }
 
                 // Changing the column swaps the editor. Value1 keeps its old value until the new
