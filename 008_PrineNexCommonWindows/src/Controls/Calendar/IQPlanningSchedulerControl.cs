@@ -374,7 +374,7 @@ namespace PrineNex.Common.Windows.Controls.Calendar
                 case SchedulePlanningFilters.OnlyOnMonth:
                 case SchedulePlanningFilters.OnlyOnTime:
                 case SchedulePlanningFilters.None:
-                    filter = ActivityFilter.ToString();
+                    filter = String.Empty;
                     break;
                 default:
                     break;
