@@ -297,7 +297,10 @@ namespace PrineNex.Common.Windows.Controls.Dashboard
 
             // Without this the dashboard runs into a NullReferenceException on
             // SynchronizationContext.Current
-            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            if (SynchronizationContext.Current == null)
+            {
+                SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            }
         }
 
         #endregion Constructor
