@@ -273,7 +273,7 @@ namespace PrineNex.Common.Windows.Controls.Dashboard {
                         }
                     }
                     finally {
-                        if (oldData != null && dataSource.Data != oldData) {
+                        if (dataSource.Data != oldData) {
                             IQAppDomain.Invoke(() => { dataSource.Data = oldData; });
                         }
                     }
