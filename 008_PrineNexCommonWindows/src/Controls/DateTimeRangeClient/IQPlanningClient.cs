@@ -606,7 +606,7 @@ namespace PrineNex.Common.Windows.Controls.DateTimeRangeClient
                 gw.g.DrawLine(new Pen(gw.ForegroundColor),
                     b.Location,
                     new Point(b.Location.X, b.Location.Y + b.Height));
-                b = new Rectangle(tp, new Size(x2 - x2 / 2, rulerArea.Height));
+                b = new Rectangle(tp, new Size(x2 - x, rulerArea.Height));
                 gw.DrawText(ruler.ToStringFunc(drawFromDate), b, ContentAlignment.TopLeft);
                 currentDate = ruler.NextDateFunc(currentDate);
             }
@@ -681,7 +681,10 @@ namespace PrineNex.Common.Windows.Controls.DateTimeRangeClient
             int max = (int)(info.Range.Maximum * BarCount);
             // Prevents a selection of zero width by widening it to two days.
             if (max == min)
-                max = min + 2;
+            {
+                max = Math.Min(min + 2, BarCount);
+                min = Math.Max(max - 2, 0);
+            }
             info.Range.Minimum = (double)min / BarCount;
             info.Range.Maximum = (double)max / BarCount;
         }
