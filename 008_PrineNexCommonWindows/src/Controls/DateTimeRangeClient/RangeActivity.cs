@@ -30,9 +30,9 @@ namespace PrineNex.Common.Windows.Controls.DateTimeRangeClient
                 if (_textFormat == null)
                 {
                     _textFormat = new StringFormat();
-                    // Replaces the new instance with the shared GenericTypographic object, so the
-                    // trimming and alignment set below change that process-wide format.
-                    _textFormat = StringFormat.GenericTypographic;
+                    // Replaces the new instance with a copy of GenericTypographic, so the
+                    // trimming and alignment set below stay local to this format.
+                    _textFormat = (StringFormat)StringFormat.GenericTypographic.Clone();
                     _textFormat.Trimming = StringTrimming.EllipsisCharacter;
                 }
 
