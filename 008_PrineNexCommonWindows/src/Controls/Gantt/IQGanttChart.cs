@@ -1360,7 +1360,7 @@ namespace PrineNex.Common.Windows.Controls.Gantt
 
     /// <summary>
     /// Subscribes to the model and every activity on each model change. Handlers on an earlier
-    /// model are never removed here, and activities observed twice get activity_PlanningUpdate
+    /// model are removed first, but activities observed twice get activity_PlanningUpdate
     /// twice.
     /// </summary>
     private void AddGanttModelObserver(IGanttModel ganttModel)
@@ -1369,6 +1369,13 @@ namespace PrineNex.Common.Windows.Controls.Gantt
 
       if (gm == null)
         return;
+
+      if (this.ganttModel != null)
+      {
+        this.ganttModel.ActivitiesChanged -= this.model_ActivitiesChanged;
+        this.ganttModel.BeginScheduling -= this.model_BeginScheduling;
+        this.ganttModel.EndScheduling -= this.model_EndScheduling;
+      }
 
       this.ganttModel = gm;
 
@@ -2965,10 +2972,9 @@ namespace PrineNex.Common.Windows.Controls.Gantt
       IGanttActivity activity = null;
 
       Point clientPoint = this.PointToClient(screenPoint);
-      // This compares a client point with Bounds, which is in parent coordinates, so a chart that
-      // is not at (0, 0) can reject points inside it. Points right of the splitter hit-test the
-      // sheet; others use the table cells.
-      if (this.Bounds.Contains(clientPoint))
+      // The client point is checked against the client area. Points right of the splitter
+      // hit-test the sheet; others use the table cells.
+      if (this.ClientRectangle.Contains(clientPoint))
       {
         if (clientPoint.X > this.SplitterPosition)
         {
@@ -2994,9 +3000,8 @@ namespace PrineNex.Common.Windows.Controls.Gantt
     }
 
     /// <summary>
-    /// With throwEvents false, the handler is removed from base.SelectionChanged, while the
-    /// constructor attached it to GanttTable.SelectionChanged; the re-add in finally then attaches
-    /// it there.
+    /// With throwEvents false, the handler is removed from GanttTable.SelectionChanged while the
+    /// selection is cleared, and re-added in finally.
     /// </summary>
     public void ClearSelection(bool throwEvents)
     {
@@ -3004,7 +3009,7 @@ namespace PrineNex.Common.Windows.Controls.Gantt
       {
         if (!throwEvents)
         {
-          base.SelectionChanged -= GanttTable_SelectionChanged;
+          GanttTable.SelectionChanged -= GanttTable_SelectionChanged;
         }
 
         this.ClearSelection();
@@ -3013,7 +3018,7 @@ namespace PrineNex.Common.Windows.Controls.Gantt
       {
         if (!throwEvents)
         {
-          base.SelectionChanged += GanttTable_SelectionChanged;
+          GanttTable.SelectionChanged += GanttTable_SelectionChanged;
         }
       }
     }
