@@ -44,7 +44,7 @@ namespace PrineNex.Common.Windows.Controls.Gantt
         public void SelectDropArea(Point screenPoint)
         {
             Point p = GanttChart.PointToClient(screenPoint);
-            if (GanttChart.Bounds.Contains(p))
+            if (GanttChart.ClientRectangle.Contains(p))
             {
                 // Points right of the splitter are hit-tested against the sheet; all others go to
                 // the table.
@@ -126,7 +126,7 @@ namespace PrineNex.Common.Windows.Controls.Gantt
             int? position = null;
             IGanttActivity contextActivity = null;
             Point p = GanttChart.PointToClient(screenPoint);
-            if (GanttChart.Bounds.Contains(p))
+            if (GanttChart.ClientRectangle.Contains(p))
             {
                 if (p.X > GanttChart.SplitterPosition)
                 {
