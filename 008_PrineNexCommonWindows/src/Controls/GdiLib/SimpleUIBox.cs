@@ -388,14 +388,14 @@ namespace PrineNex.Common.Windows.Controls.GdiLib
                 return "Q " + quarter;
             };
 
-            // Moves by quarter: Q1 becomes 1 June, Q2 1 September, Q3 1 December, Q4 1 January of
+            // Moves by quarter: Q1 becomes 1 April, Q2 1 July, Q3 1 October, Q4 1 January of
             // the next year.
             rulerQuarter.NextDateFunc = (d) =>
             {
                 int quarter = ((d.Month - 1) / 3) + 1;
                 if (quarter < 4)
                 {
-                    return new DateTime(d.Year, (quarter + 1) * 3, 1);
+                    return new DateTime(d.Year, quarter * 3 + 1, 1);
                 }
                 else
                 {
