@@ -108,6 +108,9 @@ namespace PrineNex.Common.Windows.Controls.Grid
 						// the rebuild and guarantee it is unlocked even if a step throws.
 						BandedGridView.BeginUpdate();
 
+						BandedGridView.FormatConditions.Clear();
+						BandedGridView.Columns.Clear();
+
 						AssignColumns<T>(defaultLayout);
 						// Loading the saved layout after creating columns lets stored settings
 						// override the defaults set by AssignColumns.
