@@ -262,7 +262,7 @@ namespace PrineNex.Common.Windows.Controls.Grid
                 {
                     // Paired with BeginUpdate above; the finally block ends the update even if
                     // building columns throws.
-                    LayoutGridView.EndDataUpdate();
+                    LayoutGridView.EndUpdate();
                 }
             });
         }
