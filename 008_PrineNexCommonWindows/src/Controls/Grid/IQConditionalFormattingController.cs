@@ -464,11 +464,11 @@ namespace PrineNex.Common.Windows.Controls.Grid
             {
                 (control as IQDatePicker).EditValue = value;
             }
-            else if (value.GetType().IsValueType)
+            else if (value.GetType().IsValueType && control is IQNumericUpDown)
             {
                 (control as IQNumericUpDown).EditValue = Convert.ToDecimal(value);
             }
-            else
+            else if (control is DevExpress.XtraEditors.BaseEdit)
             {
                 (control as DevExpress.XtraEditors.BaseEdit).Text = value.ToString();
             }
