@@ -15,6 +15,15 @@ namespace PrineNex.Common.Windows.Controls.Grid
 	/// </summary>
 	public class IQDataGridViewLayoutStoreOptions
    {
+      /// <summary>
+      /// Creates options with layout loading and storing enabled
+      /// </summary>
+      public IQDataGridViewLayoutStoreOptions()
+      {
+         LoadGridLayoutFromRegistry = true;
+         StoreGridLayoutToRegistry = true;
+      }
+
       #region Properties
       /// <summary>
       /// Should the grid's layout be loaded from the registry
