@@ -1102,11 +1102,12 @@ namespace PrineNex.Common.Windows.Controls.Grid
             | System.Reflection.BindingFlags.Instance )
             .GetValue( GridView );
 
-            int height = gvi.CalcRealViewHeight( new Rectangle( 0, 0, ClientSize.Width, AutoSizeMaxHeight ) );
+            int maxHeight = ( AutoSizeMaxHeight < 0 ? int.MaxValue : AutoSizeMaxHeight );
+            int height = gvi.CalcRealViewHeight( new Rectangle( 0, 0, ClientSize.Width, maxHeight ) );
             height = si.HScrollVisible ? height + si.HScrollSize : height;
 
-            // With the default of -1, every height is at least the cap, so Height becomes -1.
-            Height = ( height >= AutoSizeMaxHeight ? AutoSizeMaxHeight : height );
+            // With the default of -1, the height is not capped.
+            Height = ( height >= maxHeight ? maxHeight : height );
         }
 
         /// <summary>
@@ -2512,19 +2513,22 @@ namespace PrineNex.Common.Windows.Controls.Grid
         }
 
         /// <summary>
-        /// Collects the group rows above each expanded row handle, with duplicates removed, so
+        /// Collects each expanded group row and the group rows above it, with duplicates removed, so
         /// SetViewState can expand them again.
         /// </summary>
         private int[] GetExpandedRows()
         {
             List<int> expandedrows = new List<int>();
 
-            for ( int i = 0; i < GridView.DataRowCount; i++ )
+            for ( int i = 0; i < GridView.RowCount; i++ )
             {
-                if ( GridView.GetRowExpanded( i ) )
-                {
-                    var parents = GetParentRows( i );
+                int handle = GridView.GetVisibleRowHandle( i );
 
+                if ( GridView.IsGroupRow( handle ) && GridView.GetRowExpanded( handle ) )
+                {
+                    var parents = GetParentRows( handle );
+
+                    expandedrows.Add( handle );
                     expandedrows.AddRange( parents );
                 }
             }
