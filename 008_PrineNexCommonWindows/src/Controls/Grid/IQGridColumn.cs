@@ -352,9 +352,11 @@ namespace PrineNex.Common.Windows.Controls.Grid
             // at 24x24; an image already at that size is used as is.
             int ImgWidth = (int)Math.Round(image.Width * ControlScaling.ScaleFactorWidth);
             int ImgHeight = (int)Math.Round(image.Height * ControlScaling.ScaleFactorHeight);
+            Image thumbnail = null;
             if (ImgWidth != image.Width || ImgHeight != image.Height)
             {
-              image = image.GetThumbnailImage(ImgWidth, ImgHeight, null, IntPtr.Zero);
+              thumbnail = image.GetThumbnailImage(ImgWidth, ImgHeight, null, IntPtr.Zero);
+              image = thumbnail;
             }
             int padding = (int)Math.Round(4f * ControlScaling.ScaleFactorWidth);
             // The text gets the cell width minus the icon and padding, e.g. a 100 px cell with a
@@ -368,6 +370,7 @@ namespace PrineNex.Common.Windows.Controls.Grid
             Rectangle imgageBound = new Rectangle(imageLeft, top, ImgWidth, ImgHeight);
 
             e.Cache.Graphics.DrawImage(image, imgageBound);
+            thumbnail?.Dispose();
 
             StringFormat textFromat = e.Appearance.TextOptions.GetStringFormat();
             textFromat.Trimming = StringTrimming.EllipsisCharacter;
