@@ -20,6 +20,7 @@ namespace PrineNex.Common.Windows.Controls
         /// </summary>
         private System.Timers.Timer internalTimer = new System.Timers.Timer();
         private List<AnimationTick> actionsQueue = new List<AnimationTick>();
+        private readonly object tickLock = new object();
 
         int maxSteps;
         int currentStep;
@@ -49,6 +50,8 @@ namespace PrineNex.Common.Windows.Controls
 
         void internalTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
+            lock (tickLock)
+            {
             // An empty queue stops the timer. Start must be called again after new animations are
             // queued.
             if (ActionQueue.Count == 0)
@@ -68,9 +71,11 @@ namespace PrineNex.Common.Windows.Controls
             {
                 ActionQueue.RemoveAt(0);
                 currentStep = 0;
+                return;
             }
 
             currentStep++;
+            }
         }
 
         public void StopAnimations()
