@@ -89,8 +89,15 @@ namespace PrineNex.Common.Windows.Controls
 					else
 					{
 						object value = property.GetValue(businessObject, null);
-						// The property value must be convertible to double.
-						Value = (double)Convert.ChangeType(value, typeof(double));
+						if (value == null)
+						{
+							IsNullValue = true;
+						}
+						else
+						{
+							// The property value must be convertible to double.
+							Value = (double)Convert.ChangeType(value, typeof(double));
+						}
 					}
 				}
 
