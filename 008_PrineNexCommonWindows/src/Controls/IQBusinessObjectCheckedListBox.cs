@@ -146,6 +146,7 @@ namespace PrineNex.Common.Windows.Controls
                 {
                     // The list is filled only when the item type and both member names are set;
                     // OrderByMember may be empty.
+                    Items.Clear();
                     var dataSource = businessObject.DataModel.GetTypeLoader().LoadAll(BusinessObject, OrderByMember, true);
                     foreach (var item in dataSource)
                     {
