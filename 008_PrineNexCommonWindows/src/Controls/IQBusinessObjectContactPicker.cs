@@ -192,10 +192,10 @@ namespace PrineNex.Common.Windows.Controls
 						object contact = contactMemberPI.GetValue(businessObject, null);
 						FirstContact = contact as IOutlookContact;
 					}
-					// ContactIdMember is read without a null or empty check; the merge test uses
-					// the id property, not the contact property.
-					contactMemberPI = businessObject.GetType().GetProperty(ContactIdMember);
-					if (businessObject.IsMerged && !businessObject.IsPropertyMerged(contactMemberPI))
+					// ContactIdMember is optional; when set, the merge test uses the id property,
+					// not the contact property.
+					contactMemberPI = String.IsNullOrEmpty(ContactIdMember) ? null : businessObject.GetType().GetProperty(ContactIdMember);
+					if (!String.IsNullOrEmpty(ContactIdMember) && businessObject.IsMerged && !businessObject.IsPropertyMerged(contactMemberPI))
 					{
 						Contacts.Clear();
 						Update();
