@@ -113,9 +113,9 @@ namespace PrineNex.Common.Windows.Controls
                         return;
                     }
 
-                    // Checks the generic type name to spot any Nullable<T> property, which gets
+                    // Checks the generic type name to spot a Nullable<Guid> property, which gets
                     // Guid.Empty before the selected value is written.
-                    if (businessObjectProperty.PropertyType.Name.Equals("Nullable`1"))
+                    if (businessObjectProperty.PropertyType.Name.Equals("Nullable`1") && Nullable.GetUnderlyingType(businessObjectProperty.PropertyType) == typeof(Guid))
                     {
                         businessObjectProperty.SetValue(businessObject, Guid.Empty, null);
                     }
@@ -140,7 +140,7 @@ namespace PrineNex.Common.Windows.Controls
                                 }
                                 else
                                 {
-                                    businessObjectProperty.SetValue(businessObject, Convert.ChangeType(stringValue, businessObjectProperty.PropertyType), null);
+                                    businessObjectProperty.SetValue(businessObject, Convert.ChangeType(stringValue, Nullable.GetUnderlyingType(businessObjectProperty.PropertyType) ?? businessObjectProperty.PropertyType), null);
                                 }
                             }
                         }
