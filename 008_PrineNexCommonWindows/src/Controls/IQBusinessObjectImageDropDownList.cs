@@ -125,7 +125,7 @@ namespace PrineNex.Common.Windows.Controls
 					{
 						SelectedIndex = -1; // let's not update with this object's property value
 					}
-					else if (selectionPI.CanWrite)
+					else if (selectionPI.CanRead)
 					{
 						object selection = selectionPI.GetValue(businessObject, null);
 						if(selection is int)
