@@ -176,14 +176,11 @@ namespace PrineNex.Common.Windows.Controls
                                                      }
                                                  }
                                              }
-                                             // Only string properties are shown; a value of
-                                             // another type yields null here and the current Text
-                                             // is kept.
-                                             string value = property.GetValue(businessObject, null) as string;
-                                             if (!String.IsNullOrEmpty(value))
-                                             {
-                                                 Text = value.Trim();
-                                             }
+                                             // The property value is shown as text; a null or
+                                             // empty value clears the control.
+                                             object rawValue = property.GetValue(businessObject, null);
+                                             string value = rawValue == null ? null : rawValue.ToString();
+                                             Text = String.IsNullOrEmpty(value) ? String.Empty : value.Trim();
                                          }
                                          if (businessObject.IsLocked)
                                          {
@@ -220,13 +217,25 @@ namespace PrineNex.Common.Windows.Controls
                     CurrentView.RemoveErrorProvider(this);
                 }
             }
+            else
+            {
+                // Clears the error of an earlier entry that did not convert, so it is tried again.
+                CurrentView.RemoveErrorProvider(this);
+            }
             // Write-back happens only while the control has no pending error, so an invalid entry
             // never reaches the object.
             if (String.IsNullOrEmpty(CurrentView.CurrentErrorProvider.GetError(this)))
             {
                 if (DataBind && DataSource != null)
                 {
-                    SetBusinessObjectData(DataSource);
+                    try
+                    {
+                        SetBusinessObjectData(DataSource);
+                    }
+                    catch (FormatException ex)
+                    {
+                        CurrentView.SetErrorProvider(this, ex.Message);
+                    }
                 }
             }
         }
