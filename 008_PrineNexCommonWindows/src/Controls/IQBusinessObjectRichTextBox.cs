@@ -191,9 +191,9 @@ namespace PrineNex.Common.Windows.Controls
                 // With no DataSource the change handler schedules nothing, so the values loaded
                 // below are not written back.
                 _dataSource = null;
-                if (!string.IsNullOrEmpty(TextMember))
+                if (!string.IsNullOrEmpty(TextMember) || !string.IsNullOrEmpty(TextMemberRtf))
                 {
-                    PropertyInfo info = businessObject.GetType().GetProperty(TextMember);
+                    PropertyInfo info = string.IsNullOrEmpty(TextMember) ? null : businessObject.GetType().GetProperty(TextMember);
                     PropertyInfo infoRtf = string.IsNullOrEmpty(TextMemberRtf) ? null : businessObject.GetType().GetProperty(TextMemberRtf);
 
                     string val = null;
