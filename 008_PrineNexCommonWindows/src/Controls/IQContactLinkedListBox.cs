@@ -91,6 +91,7 @@ namespace PrineNex.Common.Windows.Controls
         public IQContactLinkedListBox()
         {
             InitializeComponent();
+            this.AllowDelete = true;
             this.DisplayMember = "DisplayName";
             // Drop is enabled only if the control is unlocked at construction. DragEnter checks
             // IsLocked again at drag time.
@@ -661,6 +662,7 @@ namespace PrineNex.Common.Windows.Controls
                 foreach (var contact in contacts)
                 {
                     Contacts.Add(contact);
+                    recipientList.Add(contact);
                 }
 
                 return recipientList;
