@@ -196,8 +196,8 @@ namespace PrineNex.Common.Windows.Controls
                         writer.AddResource(textResourceName, items[i].Text);
                     }                    
 
-                    // Only drop-down and split buttons are walked into here, not ToolStripMenuItem
-                    // children.
+                    // Drop-down buttons, split buttons and ToolStripMenuItem children are walked into
+                    // here.
                     if (items[i] is ToolStripDropDownButton)
                     {
                         this.UpdateResourceDataItems((items[i] as ToolStripDropDownButton).DropDown.Items, resourceManager, resourcePraefixItem, writer);
@@ -205,6 +205,14 @@ namespace PrineNex.Common.Windows.Controls
                     else if (items[i] is ToolStripSplitButton)
                     {
                         this.UpdateResourceDataItems((items[i] as ToolStripSplitButton).DropDown.Items, resourceManager, resourcePraefixItem, writer);
+                    }
+                    else if (items[i] is ToolStripMenuItem)
+                    {
+                        ToolStripMenuItem toolStripMenuItem = items[i] as ToolStripMenuItem;
+                        if (toolStripMenuItem.DropDownItems.Count > 0)
+                        {
+                            this.UpdateResourceDataItems(toolStripMenuItem.DropDownItems, resourceManager, resourcePraefixItem, writer);
+                        }
                     }
                 }
             }
