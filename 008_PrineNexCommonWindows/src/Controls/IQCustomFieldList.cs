@@ -119,9 +119,9 @@ namespace PrineNex.Common.Windows.Controls
 
         protected void DataBind()
         {
-            // If every field in DataSource already has a control, the values are refreshed in
-            // place and the layout is not rebuilt. DataSource must not be null here, since both
-            // this call and the Count below read it.
+            // If every field in DataSource already has a control and every control still has a
+            // field, the values are refreshed in place and the layout is not rebuilt. DataSource
+            // must not be null here, since both this call and the Count below read it.
             if (UpdateControls())
                 return;
 
@@ -198,8 +198,8 @@ namespace PrineNex.Common.Windows.Controls
 
         /// <summary>
         /// Returns true only when every ICustomExpand in DataSource was matched to an existing
-        /// control by the primary key of its CustomExpandDefault. Controls whose field is gone are
-        /// left as they are. A DataSource with no ICustomExpand items also returns true.
+        /// control by the primary key of its CustomExpandDefault, every existing control still has
+        /// a field, and there is at least one such control.
         /// </summary>
         private bool UpdateControls()
         {
@@ -207,6 +207,7 @@ namespace PrineNex.Common.Windows.Controls
             var customFields = DataSource.OfType<ICustomExpand>();
 
             IEnumerable<Control> controls = GetAllCustomExpandControls(Controls);
+            var allMatched = true;
 
             foreach (var control in controls)
             {
@@ -214,6 +215,7 @@ namespace PrineNex.Common.Windows.Controls
                 if (oldCustomExpand != null)
                 {
                     var newCustomEntry = customFields.FirstOrDefault(ce => ((IBusinessObject)ce.CustomExpandDefault).PrimaryKeyValue == ((IBusinessObject)oldCustomExpand.CustomExpandDefault).PrimaryKeyValue);
+                    allMatched &= newCustomEntry != null;
                     if (newCustomEntry != null)
                     {
                         // remove selected ce from collection
@@ -223,7 +225,7 @@ namespace PrineNex.Common.Windows.Controls
                         // The control now refers to the new entry, so a later
                         // SetCustomExpandValues writes into the new object, not the old one.
                         control.Tag = newCustomEntry;
-                        control.BackColor = oldCustomExpand.IsSearchResult ? OutlookAppConfig.CurrentStyle.GetSearchHighligtColor() : Color.Transparent;
+                        control.BackColor = newCustomEntry.IsSearchResult ? OutlookAppConfig.CurrentStyle.GetSearchHighligtColor() : Color.Transparent;
 
                         // The first matching type wins. If one of these control types derives from
                         // another, the more derived check has to come before its base, or the base
@@ -267,7 +269,7 @@ namespace PrineNex.Common.Windows.Controls
                 }
             }
             // should there still be items to set, we cannot update them - so we have to recreate the control
-            return customFields.Count() == 0;
+            return allMatched && controls.Any() && customFields.Count() == 0;
         }
 
         /// <summary>
