@@ -135,11 +135,11 @@ namespace PrineNex.Common.Windows.Controls
 
         public int MapToIndex(DateTime date)
         {
-            // This matches date against minValue + i days, one day earlier than Data[i] holds, and
-            // compares the whole DateTime, so a minValue with a time part never matches.
+            // This matches the date's day against the day of each Data entry, so the index lines
+            // up with Data and any time part is ignored.
             for (int i = 0; i < this.Data.Length; i++)
             {
-                if (minValue.AddDays(i) == date.Date)
+                if (this.Data[i].Date == date.Date)
                     return i;
             }
             // -1 means the date's day is not found in the scanned days.
