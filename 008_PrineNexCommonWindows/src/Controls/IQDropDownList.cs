@@ -71,7 +71,10 @@ namespace PrineNex.Common.Windows.Controls
                 {
                     // The hint is shown straight away only while the box is empty, so existing
                     // text is not overwritten.
-                    HintMode = String.IsNullOrEmpty(Text);
+                    if (String.IsNullOrEmpty(Text) || HintMode)
+                    {
+                        HintMode = true;
+                    }
                     Enter += IQTextBox_Enter;
                     Leave += IQTextBox_Leave;
                 }
@@ -385,14 +388,14 @@ namespace PrineNex.Common.Windows.Controls
             // darker, for example R 200 becomes 180.
             if (Properties.Appearance.Options.UseBorderColor)
             {
-                var clipRectangle = new Rectangle(e.ClipRectangle.X, e.ClipRectangle.Y, e.ClipRectangle.Width - 1,
-                                                  e.ClipRectangle.Height - 1);
+                var clipRectangle = new Rectangle(ClientRectangle.X, ClientRectangle.Y, ClientRectangle.Width - 1,
+                                                  ClientRectangle.Height - 1);
                 // These pens are not disposed here.
                 var pen = new Pen(Properties.Appearance.BorderColor, 1f);
                 e.Graphics.DrawRectangle(pen, clipRectangle);
 
-                var innerClipRectangle = new Rectangle(e.ClipRectangle.X + 1, e.ClipRectangle.Y + 1,
-                                                       e.ClipRectangle.Width - 3, e.ClipRectangle.Height - 3);
+                var innerClipRectangle = new Rectangle(ClientRectangle.X + 1, ClientRectangle.Y + 1,
+                                                       ClientRectangle.Width - 3, ClientRectangle.Height - 3);
                 var innerPen =
                     new Pen(
                         Color.FromArgb((int)(Properties.Appearance.BorderColor.R * 0.9),
