@@ -170,7 +170,7 @@ namespace PrineNex.Common.Windows.Controls
                 {
                     // Falls back to the built-in info dialog when the address book cannot show the
                     // recipient's details.
-                    if(!MapiSession.OpenRecipientDetails(entry, CurrentView.Handle))
+                    if(!MapiSession.OpenRecipientDetails(entry, CurrentView != null ? CurrentView.Handle : Handle))
                     {
                         OpenContactInformation(entry);
                     }
@@ -247,10 +247,10 @@ namespace PrineNex.Common.Windows.Controls
                 OutlookContact c = item as OutlookContact;
                 if (c != null)
                 {
-                    // Unlike the check on Contacts, this comparison has no null guards on EntryId,
-                    // Name or Address.
-                    if (c.EntryId.Equals(contact.EntryId) ||
-                        c.Name.Equals(contact.Name) && c.Address.Equals(contact.Address))
+                    // Like the check on Contacts, this comparison guards EntryId, Name and
+                    // Address against null.
+                    if ((c.EntryId != null && c.EntryId.Equals(contact.EntryId)) ||
+                        (c.Name != null && c.Name.Equals(contact.Name) && c.Address != null && c.Address.Equals(contact.Address)))
                     {
                         contactExist = true;
                         break;
