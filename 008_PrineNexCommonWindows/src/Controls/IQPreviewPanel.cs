@@ -139,7 +139,7 @@ namespace PrineNex.Common.Windows.Controls
 
                 // The panel is cleared only after Open returns, so a failed open leaves the
                 // loading message in place until the error text replaces it.
-                this.Controls.Clear();
+                ClearControls();
                 this.Controls.Add(_previewHandlerHost);
             }
             finally
@@ -160,7 +160,7 @@ namespace PrineNex.Common.Windows.Controls
                 _textBox.ToolBarVisible = false;
                 _textBox.Lock();
 
-                this.Controls.Clear();
+                ClearControls();
                 this.Controls.Add(_textBox);
             }
             finally
@@ -210,7 +210,7 @@ namespace PrineNex.Common.Windows.Controls
                     border.BackColor = backColor;
                 }
 
-                this.Controls.Clear();
+                ClearControls();
                 this.Controls.Add(border);
             }
             finally
@@ -255,7 +255,7 @@ namespace PrineNex.Common.Windows.Controls
                     _textBox = null;
                 }
 
-                this.Controls.Clear();
+                ClearControls();
             }
             finally
             {
@@ -326,6 +326,15 @@ namespace PrineNex.Common.Windows.Controls
                     });
                 }
             }, TimeSpan.FromMilliseconds(300));
+        }
+
+        private void ClearControls()
+        {
+            Control[] removed = new Control[this.Controls.Count];
+            this.Controls.CopyTo(removed, 0);
+            this.Controls.Clear();
+            foreach (Control c in removed)
+                if (c is IQTableLayoutPanel) c.Dispose();
         }
 
         protected override void Dispose(bool disposing)
