@@ -194,8 +194,8 @@ namespace PrineNex.Common.Windows.Controls
             FontStyleButtonHover = FontStyle.Underline;
 
             DateFormatString = "dd.MM.yyy";
-            // "hh" is the 12-hour clock with no AM/PM marker in this format.
-            TimeFormatString = "hh:mm";
+            // "HH" is the 24-hour clock, so afternoon times differ from morning times.
+            TimeFormatString = "HH:mm";
 
             BrushFont = Brushes.Black;
             BrushBusinessObject = Brushes.BlueViolet;
