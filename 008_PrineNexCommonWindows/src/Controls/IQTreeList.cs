@@ -762,12 +762,12 @@ namespace PrineNex.Common.Windows.Controls
         public void DeleteTreeNode()
         {
             // Throws when nothing is selected.
-            Nodes.Remove(Selection[0]);
+            DeleteTreeNode(Selection[0]);
         }
 
         public void DeleteTreeNode(TreeListNode node)
         {
-            Nodes.Remove(node);
+            (node.ParentNode != null ? node.ParentNode.Nodes : Nodes).Remove(node);
         }
 
 
