@@ -10,7 +10,9 @@ namespace PrineNex.Common.Windows.Controls
         {
             // The caption uses only the week's start date. Weeks start on Monday, and week 1 is
             // the first week with at least four days in the year.
-            var week = CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(start, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
+            var day = CultureInfo.CurrentCulture.Calendar.GetDayOfWeek(start);
+            var probe = day >= DayOfWeek.Monday && day <= DayOfWeek.Wednesday ? start.AddDays(3) : start;
+            var week = CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(probe, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
             return "W" + week;
         }
     }
