@@ -884,7 +884,7 @@ namespace PrineNex.Common.Windows.Controls.Kanban
                 }
                 finally
                 {
-                    Host.PerformLayout();
+                    Host.ResumeLayout(true);
                 }
             }
         }
@@ -1067,6 +1067,7 @@ namespace PrineNex.Common.Windows.Controls.Kanban
             try
             {
                 txtSearchPattern.EditValueChanging -= txtSearchPattern_EditValueChanging;
+                _currentFilterPattern = null;
                 FilterText = null;
                 txtSearchPattern.Text = InitialFilterText;
                 txtSearchPattern.ForeColor = Color.Gray;
@@ -1197,8 +1198,7 @@ namespace PrineNex.Common.Windows.Controls.Kanban
                                             // Each visible button adds its image width plus a 5
                                             // pixel gap. Two 16 pixel buttons give a strip 42
                                             // pixels wide. If none are visible the width stays 0,
-                                            // and the strip bitmap created below would get a zero
-                                            // size.
+                                            // and no strip bitmap is created below.
                                             buttonWidth += button.Image.Width + 5;
                                             buttonHeight = Math.Max(buttonHeight, button.Image.Height);
                                         }
@@ -1211,7 +1211,7 @@ namespace PrineNex.Common.Windows.Controls.Kanban
                                                             captionFont,
                                                             new SolidBrush(Color.Black),
                                                             new PointF(captionX, (documentHeight - captionSize.Height) / 2));
-                                if (document.CustomHeaderButtons.Count > 0)
+                                if (buttonWidth > 0 && buttonHeight > 0)
                                 {
                                     Bitmap buttonPanelBitmap = new Bitmap(buttonWidth, buttonHeight);
                                     Graphics buttonPanelGraphics = Graphics.FromImage(buttonPanelBitmap);
