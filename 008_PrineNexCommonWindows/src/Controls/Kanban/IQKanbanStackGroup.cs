@@ -44,7 +44,7 @@ namespace PrineNex.Common.Windows.Controls.Kanban
 
         /// <summary>
         /// Setting this flag sets it on every column of the chart and marks each as layout-change
-        /// restricted. That restriction is never cleared here.
+        /// restricted. Clearing the flag lifts that restriction again.
         /// </summary>
         internal Boolean IsLoading
         {
@@ -55,7 +55,7 @@ namespace PrineNex.Common.Windows.Controls.Kanban
                 foreach (IQKanbanStackGroup stackGroup in this.KanbanChart.StackGroups)
                 {
                     stackGroup._isLoading =  value;
-                    stackGroup._isLayoutChangeRestricted = true;
+                    stackGroup._isLayoutChangeRestricted = value;
                 }
             }
         }
