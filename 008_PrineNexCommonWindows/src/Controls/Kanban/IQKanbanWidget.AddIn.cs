@@ -233,11 +233,18 @@ namespace PrineNex.Common.Windows.Controls.Kanban
 				this.Control.BackColor = OutlookAppConfig.CurrentStyle.GetSelectionColor();
 
 				//create new context so there is no delay when switching documents
+				var previousContext = SynchronizationContext.Current;
 				SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
-
-				if (setActive)
-						if (this.WidgetView != null)
-							this.WidgetView.ActivateDocument(this.Control);
+				try
+				{
+					if (setActive)
+							if (this.WidgetView != null)
+								this.WidgetView.ActivateDocument(this.Control);
+				}
+				finally
+				{
+					SynchronizationContext.SetSynchronizationContext(previousContext);
+				}
 			}
 			else
 			{
