@@ -120,7 +120,10 @@ namespace PrineNex.Common.Windows.Domain
             try
             {
                 // The first bind attempt uses the current user's credentials.
-                return new DirectoryEntry(adsObject);
+                var entry = new DirectoryEntry(adsObject as string);
+                // Reading Name forces the actual bind.
+                string sEntryName = entry.Name;
+                return entry;
             }
             catch (Exception)
             {
@@ -137,7 +140,10 @@ namespace PrineNex.Common.Windows.Domain
                         // is skipped.
                         if (_storedCredentials == null) return null;
                     }
-                    return new DirectoryEntry(adsObject as string, _storedCredentials.UserName, _storedCredentials.Password);
+                    var credentialEntry = new DirectoryEntry(adsObject as string, _storedCredentials.UserName, _storedCredentials.Password);
+                    // Reading Name forces the actual bind with the cached credentials.
+                    string sCredentialEntryName = credentialEntry.Name;
+                    return credentialEntry;
                 }
                 catch (Exception)
                 {
