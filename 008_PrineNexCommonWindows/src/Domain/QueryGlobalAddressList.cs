@@ -146,9 +146,10 @@ namespace PrineNex.Common.Windows.Domain
                     f += @"("+p.ToString()+"="+WashLDAPFilter(options.FilterText)+")";
                 }
                 f += @")";
-                // The existing filter is wrapped in extra parentheses; this works because the base
-                // filters are already parenthesised, which leaves a redundant but valid pair.
-                searcher.Filter = @"(&("+searcher.Filter+")" +f+ ")";
+                // The existing filter is wrapped in parentheses only when it does not already
+                // start with one, so the combined filter stays valid.
+                string existing = searcher.Filter.TrimStart().StartsWith("(") ? searcher.Filter : "(" + searcher.Filter + ")";
+                searcher.Filter = @"(&" + existing + f + ")";
             }
       
             // With no sort property the results are sorted by name, and a list view needs a sort
