@@ -84,7 +84,7 @@ namespace Interop.Redemption
             // A MapiSession is opened and disposed on every call, once per added recipient.
             using (MapiSession mapiSession = new MapiSession())
             {
-                return appItemRecipient.Address == mapiSession.GetCurrentSMTPAdress();
+                return appItemRecipient != null && appItemRecipient.Address == mapiSession.GetCurrentSMTPAdress();
             }
         }
 
@@ -99,7 +99,7 @@ namespace Interop.Redemption
 
             foreach (var recipient in recipients)
             {
-                if (item.AddRecipient(recipient, OlMailRecipientType.olTo))
+                if (item.AddRecipient(recipient, type))
                 {
                     result = true;
                 }
@@ -139,7 +139,7 @@ namespace Interop.Redemption
 
             using (MapiSession mapiSession = new MapiSession())
             {
-                return taskItemRecipient.Address == mapiSession.GetCurrentSMTPAdress();
+                return taskItemRecipient != null && taskItemRecipient.Address == mapiSession.GetCurrentSMTPAdress();
             }
         }
 
@@ -192,7 +192,7 @@ namespace Interop.Redemption
 
             using (MapiSession mapiSession = new MapiSession())
             {
-                return mailItemRecipient.Address == mapiSession.GetCurrentSMTPAdress();
+                return mailItemRecipient != null && mailItemRecipient.Address == mapiSession.GetCurrentSMTPAdress();
             }
         }
         #endregion
