@@ -71,6 +71,7 @@ namespace PrineNex.Common.Windows.Outlook.Exchange
                 if (_exchangeService == null)
                 {
                     _exchangeService = new ExchangeService(ExchangeVersion.Exchange2010_SP2);
+                    _exchangeService.UseDefaultCredentials = true;
 
                     //Setting Exchange Url
                     if (Url != null)
@@ -336,17 +337,27 @@ namespace PrineNex.Common.Windows.Outlook.Exchange
 
             // searchFilter is null when no filter text was given.
             FindItemsResults<Item> findResults = null;
-            if (searchFilter != null)
+            List<Item> foundItems = new List<Item>();
+            do
             {
-                findResults = contactFolder.FindItems(searchFilter, contactView);
+                if (searchFilter != null)
+                {
+                    findResults = contactFolder.FindItems(searchFilter, contactView);
+                }
+                else
+                {
+                    findResults = contactFolder.FindItems(contactView);
+                }
+                foundItems.AddRange(findResults);
+                if (findResults.NextPageOffset.HasValue)
+                {
+                    contactView.Offset = findResults.NextPageOffset.Value;
+                }
             }
-            else
-            {
-                findResults = contactFolder.FindItems(contactView);
-            }
+            while (!(opts != null && opts.UsePaging) && findResults.MoreAvailable && findResults.NextPageOffset.HasValue);
 
             // Convert result items to our interface suitable items
-            foreach (var outlookItem in findResults)
+            foreach (var outlookItem in foundItems)
             {
                 // Add condition "OutlookItemType.Contact" to ensure that we drop contact list items, etc.
                 if (outlookItem is Contact)
@@ -435,7 +446,7 @@ namespace PrineNex.Common.Windows.Outlook.Exchange
             // Days truncates, so 42 days and 23 hours counts as 42 and is sent as a single
             // request.
             TimeSpan span = new TimeSpan(endDateTime.Ticks - startDateTime.Ticks);
-            // For a 100-day range, requests start at day 0, 43 and 86, each window covering at
+            // For a 100-day range, requests start at day 0, 42 and 84, each window covering at
             // most 42 days.
             TimeWindow timeWindow = span.Days <= 42 ? new TimeWindow(startDateTime, endDateTime) : new TimeWindow(startDateTime, startDateTime.AddDays(42));
 
@@ -477,10 +488,10 @@ namespace PrineNex.Common.Windows.Outlook.Exchange
                         freeBusyEvents.Add(fbe);
                     }
                 }
-                // Recursion depth grows with the range length, one level per 43 days.
+                // Recursion depth grows with the range length, one level per 42 days.
                 if (span.Days > 42)
                 {
-                    var newStartDateTime = startDateTime.AddDays(43);
+                    var newStartDateTime = startDateTime.AddDays(42);
                     var newFreeBusyEvents = GetFreeBusy(contact, newStartDateTime, endDateTime);
                     if (newFreeBusyEvents.Count > 0)
                     {
