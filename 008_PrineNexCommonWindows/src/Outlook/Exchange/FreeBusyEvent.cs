@@ -26,7 +26,10 @@ namespace PrineNex.Common.Windows.Outlook.Exchange
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                return (StartDateTime.GetHashCode() * 397) ^ EndDateTime.GetHashCode();
+            }
         }
         /// <summary>
         /// Two events are equal when start and end match, and the status is ignored. A
