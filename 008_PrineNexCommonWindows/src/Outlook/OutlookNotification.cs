@@ -408,9 +408,9 @@ namespace PrineNex.Common.Windows.Outlook
 
 					// Set Categories
 					var categories = new System.Text.StringBuilder();
-					// Categories are joined with no separator, so "A" and "B" become "AB".
+					// Categories are joined with a comma, so "A" and "B" become "A, B".
 					foreach (string str in Categories)
-						categories.Append(str);
+						categories.Append(categories.Length > 0 ? ", " + str : str);
 					appointment.Categories = categories.ToString();
 
 					if (OutlookNotificationTypes.AppointmentRequest == NotificationType && !existingRecipients)
@@ -459,8 +459,8 @@ namespace PrineNex.Common.Windows.Outlook
 				{
 					System.Runtime.InteropServices.Marshal.ReleaseComObject(appointment);
 					// When an existing item was found, appointment and existingAppointment refer
-					// to the same object, so it is released twice here.
-					if(existingAppointment != null)
+					// to the same object, so it is released only once here.
+					if(existingAppointment != null && !ReferenceEquals(existingAppointment, appointment))
 					{
 						System.Runtime.InteropServices.Marshal.ReleaseComObject(existingAppointment);
 					}
@@ -498,7 +498,7 @@ namespace PrineNex.Common.Windows.Outlook
 					// Set categories.
 					var categories = new System.Text.StringBuilder();
 					foreach (string str in Categories)
-						categories.Append(str);
+						categories.Append(categories.Length > 0 ? ", " + str : str);
 					task.Categories = categories.ToString();
 
 					// Add recipients.
@@ -571,7 +571,7 @@ namespace PrineNex.Common.Windows.Outlook
 					// Set categories
 					var categories = new System.Text.StringBuilder();
 					foreach (string str in Categories)
-						categories.Append(str);
+						categories.Append(categories.Length > 0 ? ", " + str : str);
 					mail.Categories = categories.ToString();
 
 					// Send mail
@@ -603,7 +603,7 @@ namespace PrineNex.Common.Windows.Outlook
 				var imgUrl = matches[i].Groups[2].Value;
 				// Duplicate URLs are mapped once; a URL without "/" keeps its whole text as the
 				// file name.
-				if (!uris.ContainsKey(imgUrl))
+				if (imgUrl.Length > 0 && !uris.ContainsKey(imgUrl))
 					uris.Add(imgUrl, imgUrl.Substring(imgUrl.LastIndexOf("/") + 1));
 			}
 			
@@ -684,7 +684,7 @@ namespace PrineNex.Common.Windows.Outlook
 					// Set categories
 					var categories = new System.Text.StringBuilder();
 					foreach (string str in Categories)
-						categories.Append(str);
+						categories.Append(categories.Length > 0 ? ", " + str : str);
 					mail.Categories = categories.ToString();
 
 					mail.Display();
