@@ -181,8 +181,8 @@ namespace PrineNex.Common.Windows.Utils
 
                 case TimeUnit.Week:
                     timeScaleRow0.DisplayFormat = "ddd, dd. MMMM yyyy";
-                    timeScaleRow1.TimeUnit = TimeUnit.HalfMonth;
-                    timeScaleRow1.DisplayFormat = CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern;
+                    timeScaleRow1.TimeUnit = TimeUnit.Day;
+                    timeScaleRow1.DisplayFormat = "ddd, dd";
                     break;
                 case TimeUnit.HalfMonth:
                     // HalfMonth is used as a marker for spans under five days: the top row is
