@@ -250,10 +250,11 @@ namespace PrineNex.Common.Windows.Views
         {
             if (IsValid())
             {
-                // Unlike Buffer, Save does not copy view values into the record first; SaveChanges
+                // Like Buffer, Save copies view values into an editable record first; SaveChanges
                 // runs even when the record is not added.
                 if (CurrentBusinessObject != null && !CurrentBusinessObject.IsLocked)
                 {
+                    TransferViewDataToBusinessObject();
                     DataModel.Add(CurrentBusinessObject);
                 }
                 DataModel.SaveChanges();
