@@ -131,10 +131,11 @@ namespace PrineNex.Common.Windows.Views
 
         private void SetControlData(Control control)
         {
-            // Embedded business object user controls are skipped here because they fill themselves
-            // in their own load handling.
+            // Embedded business object user controls fill themselves from their own record, and
+            // their subtree is not walked again here.
             if (control is IQBusinessObjectUserControl)
             {
+                (control as IQBusinessObjectUserControl).TransferBusinessObjectDataOnView();
                 return;
             }
             IIQBusinessObjectControl businessObjectControl = control as IIQBusinessObjectControl;
