@@ -1522,7 +1522,7 @@ namespace ILOG.Views.Web.UI
                 {
                     // Rows are scanned from the first visible row and stop at the first row
                     // positioned below the cells rectangle.
-                    for (int i = FirstVisibleRow; i < RowCount; i++)
+                    for (int i = Math.Max(FirstVisibleRow, 0); i < RowCount; i++)
                     {
                         if (GetRowPosition(i) > rect.Bottom)
                         {
