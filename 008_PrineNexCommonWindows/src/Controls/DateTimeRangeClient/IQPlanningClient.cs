@@ -90,9 +90,9 @@ namespace PrineNex.Common.Windows.Controls.DateTimeRangeClient
 
         private void InitControl()
         {
-            // StringFormat.GenericTypographic hands out a new instance on each read, so changing
-            // alignment and trimming here does not affect other users of it.
-            this.defaultStringFormat = StringFormat.GenericTypographic;
+            // A copy of StringFormat.GenericTypographic, so changing alignment and trimming here
+            // does not affect other users of it.
+            this.defaultStringFormat = (StringFormat)StringFormat.GenericTypographic.Clone();
             this.defaultStringFormat.Alignment = StringAlignment.Center;
             this.defaultStringFormat.LineAlignment = StringAlignment.Center;
             this.defaultStringFormat.Trimming = StringTrimming.EllipsisCharacter;
