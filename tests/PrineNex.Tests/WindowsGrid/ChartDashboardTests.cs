@@ -122,5 +122,22 @@ namespace PrineNex.Tests.WindowsGrid
                 }
             });
         }
+
+        // Reading the filters of a source that has no data yet leaves it without data afterwards,
+        // so the viewer still asks for the real objects.
+        [Fact]
+        public void ConditionsOfUnboundSourceLeaveItUnbound()
+        {
+            GridWorld.OnSta(() =>
+            {
+                using (var viewer = new IQDashboardViewer())
+                {
+                    Assert.True(viewer.LoadLayout(Encoding.UTF8.GetBytes(TaskDashboard)));
+                    Assert.Single(viewer.GetConditions<GridTask>("Project"));
+
+                    Assert.Null(viewer.Dashboard.DataSources[0].Data);
+                }
+            });
+        }
     }
 }

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Text;
 using DevExpress.Data;
 using PrineNex.Common.Collections.Generics;
+using PrineNex.Common.Data.BusinessObjects;
 using PrineNex.Common.Windows.Controls.Grid;
 using Xunit;
 
@@ -137,6 +138,52 @@ namespace PrineNex.Tests.WindowsGrid
 
                     grid.GridView.Columns["Category"].UnGroup();
                     Assert.Same(tasks, grid.DataSource);
+                }
+            });
+        }
+
+        // Binding the tasks again keeps the group the user expanded open and the other one closed.
+        [Fact]
+        public void RebindingKeepsExpandedGroups()
+        {
+            GridWorld.OnSta(() =>
+            {
+                var tasks = GridWorld.Tasks("a", "b", "c");
+                using (var grid = NewGrid())
+                {
+                    grid.DataBind(tasks, DefaultLayout());
+                    grid.GridView.Columns["Category"].Group();
+                    var view = grid.GridView;
+                    view.CollapseAllGroups();
+                    int[] groups = Enumerable.Range(0, view.RowCount).Select(view.GetVisibleRowHandle).Where(view.IsGroupRow).ToArray();
+                    int plan = groups.Single(g => view.GetGroupRowDisplayText(g).StartsWith("Plan"));
+                    int build = groups.Single(g => view.GetGroupRowDisplayText(g).StartsWith("Build"));
+                    view.ExpandGroupRow(plan);
+
+                    var again = new BusinessObjectList<GridTask>();
+                    again.AddRange(tasks);
+                    grid.DataBind(again, DefaultLayout());
+
+                    Assert.True(view.GetRowExpanded(plan));
+                    Assert.False(view.GetRowExpanded(build));
+                }
+            });
+        }
+
+        // An auto-sized grid with the default cap (-1) takes the height of its rows and does not
+        // collapse.
+        [Fact]
+        public void AutoSizedGridWithoutCapShowsItsRows()
+        {
+            GridWorld.OnSta(() =>
+            {
+                using (var grid = NewGrid())
+                {
+                    grid.Size = new System.Drawing.Size(400, 20);
+                    grid.AutoSize = true;
+                    grid.DataBind(GridWorld.Tasks("a", "b", "c"), DefaultLayout());
+
+                    Assert.True(grid.Height > 60, "height " + grid.Height);
                 }
             });
         }
