@@ -68,5 +68,30 @@ namespace PrineNex.Tests.WindowsGantt
                 Assert.Null(model.FindConstraint(design.ID, build.ID));
             }
         }
+
+        // A chart away from its parent's origin finds the activity and the drop position under a
+        // point of its table.
+        [Fact]
+        public void ChartAwayFromOriginFindsActivityAndDropPosition()
+        {
+            PlanModel model = PlanModel.Project();
+            PlanActivity test = PlanModel.Find(model, "Test");
+            IQGanttChart chart = Chart(model);
+            using (Form form = TestForms.Show(chart, 900, 400))
+            {
+                chart.Dock = DockStyle.None;
+                chart.SetBounds(300, 60, 580, 300);
+                Application.DoEvents();
+
+                Rectangle cell = chart.GanttTable.GetCellBounds(2, 0);
+                Point inCell = chart.GanttTable.PointToScreen(new Point(cell.Left + 5, cell.Top + cell.Height / 2));
+                Assert.Same(test, chart.GetActivityAt(inCell));
+
+                Point onTopEdge = chart.GanttTable.PointToScreen(new Point(cell.Left + 5, cell.Top + 1));
+                Tuple<IGanttActivity, int?> drop = new IQGanttChartDropInfo(chart).GetDropArea(onTopEdge);
+                Assert.Same(test, drop.Item1);
+                Assert.Equal(2, drop.Item2);
+            }
+        }
     }
 }
