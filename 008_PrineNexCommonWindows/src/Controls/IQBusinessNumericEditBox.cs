@@ -58,7 +58,7 @@ namespace PrineNex.Common.Windows.Controls
 				PropertyInfo property = businessObject.GetType().GetProperty(ValueMember);
 				if (property.CanWrite)
 				{
-					Object propValue = Convert.ChangeType(Value, property.PropertyType);
+					Object propValue = Convert.ChangeType(Value, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType);
 					property.SetValue(businessObject, propValue, null);
 				}
 			}
