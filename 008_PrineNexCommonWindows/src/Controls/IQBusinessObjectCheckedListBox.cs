@@ -111,7 +111,7 @@ namespace PrineNex.Common.Windows.Controls
                         }
                         else
                         {
-                            businessObjectProperty.SetValue(businessObject, Convert.ChangeType(stringValue, businessObjectProperty.PropertyType), null);
+                            businessObjectProperty.SetValue(businessObject, Convert.ChangeType(stringValue, Nullable.GetUnderlyingType(businessObjectProperty.PropertyType) ?? businessObjectProperty.PropertyType), null);
                         }
                     }
                     else
