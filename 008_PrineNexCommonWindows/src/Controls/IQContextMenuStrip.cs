@@ -333,6 +333,14 @@ namespace PrineNex.Common.Windows.Controls
                     {
                         this.UdateImageDataItems((items[i] as ToolStripSplitButton).DropDown.Items, resourceManager, resourcePraefixItem, writer);
                     }
+                    else if (items[i] is ToolStripMenuItem)
+                    {
+                        ToolStripMenuItem toolStripMenuItem = items[i] as ToolStripMenuItem;
+                        if (toolStripMenuItem.DropDownItems.Count > 0)
+                        {
+                            this.UdateImageDataItems(toolStripMenuItem.DropDownItems, resourceManager, resourcePraefixItem, writer);
+                        }
+                    }
                 }
             }
         }
