@@ -141,6 +141,53 @@ namespace PrineNex.Tests.Windows
             }
         }
 
+        // Job 4: the memo bound to a number shows it; text that is no number is flagged and kept
+        // out of the object until it is corrected.
+        [Fact]
+        public void BusinessMemoEditShowsANumberAndFlagsTextThatIsNone()
+        {
+            using (EditorHost host = new EditorHost())
+            {
+                TestTask task = new TestTask { Effort = 5 };
+                IQBusinessObjectMemoEdit memo = new IQBusinessObjectMemoEdit { Name = "txtEffort", TextMember = "Effort", DataBind = true };
+                host.Controls.Add(memo);
+                host.Show();
+                Application.DoEvents();
+
+                memo.SetControlData(task);
+                Assert.Equal("5", memo.Text);
+
+                memo.Text = "five";
+                Assert.False(host.IsValid());
+                Assert.Equal(5, task.Effort);
+
+                memo.Text = "42";
+                Assert.True(host.IsValid());
+                Assert.Equal(42, task.Effort);
+            }
+        }
+
+        // Job 4: the number box loads an empty nullable number and writes a typed one back.
+        [Fact]
+        public void BusinessNumericEditBoxTakesAnEmptyNullableNumber()
+        {
+            using (EditorHost host = new EditorHost())
+            {
+                TestTask task = new TestTask();
+                IQBusinessNumericEditBox number = new IQBusinessNumericEditBox { Name = "numEffort", ValueMember = "Effort" };
+                host.Controls.Add(number);
+                host.Show();
+                Application.DoEvents();
+
+                number.SetControlData(task);
+                Assert.True(number.IsNullValue);
+
+                number.Value = 7;
+                number.SetBusinessObjectData(task);
+                Assert.Equal(7, task.Effort);
+            }
+        }
+
         // Job 4: the tab control asks for the content of an empty page and tells the page change;
         // the split container collapses and expands its side panel.
         [Fact]
