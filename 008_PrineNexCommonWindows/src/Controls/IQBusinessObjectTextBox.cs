@@ -182,9 +182,9 @@ namespace PrineNex.Common.Windows.Controls
                         }
                     }
 
-                    // Non-string property values give null here and show as empty text.
-                    var val = businessObjectProperty.GetValue(businessObject, null) as string;
-                    Text = val != null ? val.Trim() : string.Empty;
+                    // The property value is shown as text; null shows as empty text.
+                    var val = businessObjectProperty.GetValue(businessObject, null);
+                    Text = val != null ? val.ToString().Trim() : string.Empty;
                 }
 
                 if (businessObject.IsLocked)
