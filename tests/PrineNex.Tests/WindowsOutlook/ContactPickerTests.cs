@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using PrineNex.Common.Data.BusinessObjects;
 using PrineNex.Common.Windows.Controls;
 using PrineNex.Common.Windows.Outlook;
 using PrineNex.Common.Windows.Outlook.Mapi;
@@ -95,6 +96,35 @@ namespace PrineNex.Tests.WindowsOutlook
                     WhenAddressBookOpens("Project team", "Bob Builder");
                     Assert.Equal("Bob Builder", outlookList.ShowNewRecipientDialogSelector().Single().Name);
                     Assert.Equal("Bob Builder", outlookList.Contacts.Single().Name);
+                }
+            });
+        }
+
+        /// <summary>A record with an organizer contact and no contact id.</summary>
+        private class Meeting : BusinessObject
+        {
+            public OutlookContact Organizer { get; set; }
+            protected override void LockObject() { }
+            protected override void UnlockObject() { }
+        }
+
+        [Fact]
+        public void BusinessPickerLoadsTheContactOfARecordWithoutContactId()
+        {
+            OutlookWorld.Create();
+            OutlookWorld.OnSta(() =>
+            {
+                using (var view = new HostView())
+                {
+                    var picker = new IQBusinessObjectContactPicker { ContactMember = "Organizer", Dock = DockStyle.Top };
+                    view.Controls.Add(picker);
+                    view.Show();
+                    var meeting = new Meeting { Organizer = new OutlookContact { Name = "Bob Builder", DisplayName = "Bob Builder" } };
+
+                    picker.SetControlData(meeting);
+
+                    Assert.Equal("Bob Builder", picker.FirstContact.Name);
+                    Assert.Same(meeting, picker.DataSource);
                 }
             });
         }
