@@ -287,8 +287,11 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public class ContactsFolder : Folder
     {
+        private readonly ExchangeMailbox _mailbox;
+
         internal ContactsFolder(ExchangeMailbox mailbox, string id, string displayName)
         {
+            _mailbox = mailbox;
             Id = new FolderId(id);
             DisplayName = displayName;
         }
@@ -319,12 +322,20 @@ namespace Microsoft.Exchange.WebServices.Data
 
         public FindItemsResults<Item> FindItems(ItemView view)
         {
-            return new FindItemsResults<Item>(view.Page(Items).ToList());
+            return FindItems(Items, view);
         }
 
         public FindItemsResults<Item> FindItems(SearchFilter searchFilter, ItemView view)
         {
-            return new FindItemsResults<Item>(view.Page(Items.Where(searchFilter.Matches)).ToList());
+            return FindItems(Items.Where(searchFilter.Matches).ToList(), view);
+        }
+
+        /// <summary>One page of the matching items, at most the server's find count limit of them.</summary>
+        private FindItemsResults<Item> FindItems(List<Item> matching, ItemView view)
+        {
+            var page = view.Page(matching).Take(_mailbox.FindCountLimit).ToList();
+            var nextOffset = view.Offset + page.Count;
+            return new FindItemsResults<Item>(page, matching.Count, nextOffset < matching.Count ? nextOffset : (int?)null);
         }
     }
 
@@ -337,8 +348,19 @@ namespace Microsoft.Exchange.WebServices.Data
     public class FindItemsResults<TItem> : IEnumerable<TItem> where TItem : Item
     {
         private readonly List<TItem> _items;
-        internal FindItemsResults(List<TItem> items) { _items = items; }
-        public int TotalCount { get { return _items.Count; } }
+        internal FindItemsResults(List<TItem> items, int totalCount, int? nextPageOffset)
+        {
+            _items = items;
+            TotalCount = totalCount;
+            NextPageOffset = nextPageOffset;
+        }
+
+        /// <summary>All items that match in the folder, not only this page's.</summary>
+        public int TotalCount { get; private set; }
+
+        /// <summary>True when items past this page remain; NextPageOffset is then where the next page starts, else null.</summary>
+        public bool MoreAvailable { get { return NextPageOffset.HasValue; } }
+        public int? NextPageOffset { get; private set; }
         public IEnumerator<TItem> GetEnumerator() { return _items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }

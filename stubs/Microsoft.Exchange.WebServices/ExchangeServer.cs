@@ -55,6 +55,9 @@ namespace Microsoft.Exchange.WebServices.Data
 
         public NetworkCredential RequiredCredentials { get; set; }
 
+        /// <summary>Most items one FindItems request returns, whatever the view asks for (Exchange's EWSFindCountLimit, 1000 by default).</summary>
+        public int FindCountLimit { get; set; } = 1000;
+
         /// <summary>The well-known Contacts folder.</summary>
         public ContactsFolder Contacts { get; private set; }
 
