@@ -62,6 +62,25 @@ namespace PrineNex.Tests.WindowsOutlook
         }
 
         [Fact]
+        public void ListsEveryContactPastTheServersFindLimit()
+        {
+            ExchangeServer.Reset();
+            var mailbox = ExchangeServer.AddMailbox(new Uri("https://mail.example.test/EWS/Exchange.asmx"));
+            // The server returns at most two items a request.
+            mailbox.FindCountLimit = 2;
+            foreach (var name in new[] { "Ann Able", "Ben Baker", "Cid Cook", "Dan Dyer", "Eve Eng" })
+            {
+                mailbox.AddContact(mailbox.Contacts, NewContact(name, name.Split(' ')[0].ToLowerInvariant() + "@example.test"));
+            }
+
+            var ews = new ExchangeWebServices("https://mail.example.test");
+            Assert.Equal(new[] { "Ann Able", "Ben Baker", "Cid Cook", "Dan Dyer", "Eve Eng" }, ews.GetAllContacts(mailbox.Contacts.Id.UniqueId).Select(c => c.Name));
+            // A paged listing still returns just the page asked for.
+            var opts = new QueryOptions<string> { UsePaging = true, PageSize = 2, Offset = 2 };
+            Assert.Equal(new[] { "Cid Cook", "Dan Dyer" }, ews.GetAllContacts(mailbox.Contacts.Id.UniqueId, opts).Select(c => c.Name));
+        }
+
+        [Fact]
         public void MapiFreeBusyReadsEveryStretchOfTheRange()
         {
             var world = OutlookWorld.Create();
