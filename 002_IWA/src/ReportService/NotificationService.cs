@@ -57,6 +57,10 @@ namespace IWA.ReportService
                 EventLogger.WriteEntry(margs.Exception);
                 margs.SetObserved();
             };
+            if (_cancelToken.IsCancellationRequested)
+            {
+                _cancelToken = new CancellationTokenSource();
+            }
             StartServiceTask(_cancelToken);
         }
 
