@@ -121,6 +121,49 @@ namespace PrineNex.Tests.ReportService
         }
 
         [Fact]
+        public void ReportService_StoppedAndStartedAgainInItsProcess_RunsItsWorkerAgain()
+        {
+            // No connect.info beside the program's folder: each round of the worker logs its failure.
+            string root = Path.Combine(Path.GetTempPath(), "garrato_report_" + Guid.NewGuid().ToString("N").Substring(0, 12));
+            string eventLog = Path.Combine(root, "eventlog");
+            Directory.CreateDirectory(Path.Combine(root, "bin"));
+            string applicationPath = AppConfig.ApplicationPath;
+            string eventLogType = Environment.GetEnvironmentVariable("MONO_EVENTLOG_TYPE");
+            MethodInfo onStart = typeof(ServiceBase).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic);
+            MethodInfo onStop = typeof(ServiceBase).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic);
+            Func<int> failedRounds = () => Directory.Exists(eventLog) ? Directory.GetFiles(eventLog, "*.log", SearchOption.AllDirectories).Count(f => File.ReadAllText(f).Contains("connect.info")) : 0;
+            // The program's <dllmap> names advapi32's stand-in without a folder: it must lie beside
+            // the program's assembly, also where the test runner runs a shadow copy of it.
+            Assembly program = typeof(global::IWA.ReportService.ReportService).Assembly;
+            string nativeLibrary = Path.Combine(Path.GetDirectoryName(program.Location), "libprinenexnative.so");
+            if (!File.Exists(nativeLibrary))
+            {
+                File.Copy(Path.Combine(Path.GetDirectoryName(new Uri(program.CodeBase).LocalPath), "libprinenexnative.so"), nativeLibrary);
+            }
+            try
+            {
+                AppConfig.SetApplicationPath(Path.Combine(root, "bin"));
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventLog);
+                using (var service = new global::IWA.ReportService.ReportService())
+                {
+                    onStart.Invoke(service, new object[] { new string[0] });
+                    Assert.True(ServiceHost.WaitFor(() => failedRounds() == 1));
+                    onStop.Invoke(service, null);
+
+                    onStart.Invoke(service, new object[] { new string[0] });
+                    Assert.True(ServiceHost.WaitFor(() => failedRounds() == 2, 20));
+                    onStop.Invoke(service, null);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", eventLogType);
+                AppConfig.SetApplicationPath(applicationPath);
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
         public void ProjectInstaller_InstallsLocalSystemAutomaticService_ThroughTheInstallerClasses()
         {
             using (var installer = new ProjectInstaller())
