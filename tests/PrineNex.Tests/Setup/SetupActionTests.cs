@@ -254,6 +254,37 @@ namespace PrineNex.Tests.Setup
         }
 
         [Fact]
+        public void IisSiteIsMadeOnAServerWithoutSites_AndAnExistingSiteKeepsItsOtherBindings()
+        {
+            string configuration = Path.Combine(TempDirectory(), "applicationHost.config");
+            Environment.SetEnvironmentVariable(ServerManager.ConfigurationPathVariable, configuration);
+            InstallerHost.PrepareMachine();
+            var server = new ServerManager(configuration);
+            server.Sites.Clear();
+            server.CommitChanges();
+            ActionResult result;
+
+            Run("AddIisWebSite", out result, "CustomActionData=siteName=GarraTo PM;path=/srv/garrato;port=8443");
+            Assert.Equal(ActionResult.Success, result);
+            Run("UpdateBinding", out result, "CustomActionData=siteName=GarraTo PM;port=8443");
+            Assert.Equal(ActionResult.Success, result);
+            Binding binding = new ServerManager(configuration).Sites.Single(s => s.Name == "GarraTo PM").Bindings.Single();
+            Assert.Equal("*:8443:", binding.BindingInformation);
+            Assert.NotNull(binding.CertificateHash);
+
+            // A site that exists already with an http binding first gains the https binding beside it.
+            server = new ServerManager(configuration);
+            server.Sites.Add("Intranet", "http", "*:80:", "/srv/intranet");
+            server.CommitChanges();
+            Run("AddIisWebSite", out result, "CustomActionData=siteName=Intranet;path=/srv/garrato;port=8444");
+            Run("UpdateBinding", out result, "CustomActionData=siteName=Intranet;port=8444");
+            Assert.Equal(ActionResult.Success, result);
+            Binding[] bindings = new ServerManager(configuration).Sites.Single(s => s.Name == "Intranet").Bindings.ToArray();
+            Assert.Equal(new[] { "http *:80:", "https *:8444:" }, bindings.Select(b => b.Protocol + " " + b.BindingInformation));
+            Assert.NotNull(bindings[1].CertificateHash);
+        }
+
+        [Fact]
         public void NativeImagesAndServiceInstall_RunAsFarAsMonoAllows()
         {
             // The action adds '\' to the install folder, as Windows folders end; on Linux that
