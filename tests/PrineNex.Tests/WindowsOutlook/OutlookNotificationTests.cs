@@ -72,5 +72,25 @@ namespace PrineNex.Tests.WindowsOutlook
             });
             File.Delete(plan);
         }
+
+        [Fact]
+        public void HtmlMailWithAnEmptyImageAndAnUnknownRecipientReachesTheOthersWithEveryCategory()
+        {
+            var world = OutlookWorld.Create();
+            OutlookWorld.OnSta(() =>
+            {
+                var mail = new OutlookNotification { NotificationType = OutlookNotificationTypes.HTMLEmail, Subject = "Handover", HtmlBody = "<p><img src=\"\">Keys at the site office</p>" };
+                mail.Categories.Add("Site");
+                mail.Categories.Add("Urgent");
+                // A name that resolves nowhere, and no e-mail address to fall back on.
+                mail.Recipients.Add(new Person { Address = "Nobody Known" });
+                mail.Recipients.Add(new Person { Address = "Bob Builder", Email = "bob@example.test" });
+                mail.Notify();
+
+                var received = (RDOMail)world.BobsMailbox.GetDefaultFolder(rdoDefaultFolders.olFolderInbox).Items.Item(1);
+                Assert.Equal("Handover", received.Subject);
+                Assert.Equal("Site, Urgent", received.Categories);
+            });
+        }
     }
 }
