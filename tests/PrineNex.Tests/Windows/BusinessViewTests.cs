@@ -127,6 +127,26 @@ namespace PrineNex.Tests.Windows
             }
         }
 
+        // Saving straight away, without buffering first, keeps the user's edits.
+        [Fact]
+        public void DialogSaveAndCloseKeepsTheEdits()
+        {
+            RecordingDataModel model = new RecordingDataModel();
+            TestTask task = new TestTask { Name = "Draft" };
+            using (TaskDialog dialog = new TaskDialog(model, task))
+            {
+                dialog.Show();
+                Application.DoEvents();
+
+                dialog.TxtName.Text = "Final";
+                dialog.SaveAndClose();
+
+                Assert.Equal("Final", task.Name);
+                Assert.Contains(task, model.Added);
+                Assert.Equal(1, model.Saves);
+            }
+        }
+
         // Job 2: a required field left empty makes the view invalid, so nothing is saved.
         [Fact]
         public void EmptyRequiredFieldBlocksSaving()
