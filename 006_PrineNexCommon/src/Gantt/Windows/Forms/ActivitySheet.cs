@@ -1229,13 +1229,15 @@ namespace PrineNex.Common.Gantt.Windows.Forms {
             bool endInteraction = false;
 
             try {
-                // A click that never passed the drag threshold only restores the timeline and
-                // erases the ghost. It does not raise EndInteraction because no BeginInteraction
-                // was raised for it.
+                // A click that never passed the drag threshold only restores the timeline, erases
+                // the ghost and forgets the clicked activity. It does not raise EndInteraction
+                // because no BeginInteraction was raised for it.
                 if (GetFlag(FlagInteractionStart)) {
                     SetFlag(FlagInteractionStart, false);
                     TimeLine.Adjusting = _oldTimeLineAdjusting;
                     InvalidateActivityGhost();
+                    _interactionActivity = null;
+                    _interactionActivityBarStyleInfo.Reset();
                 }
                 
                 else if (GetFlag(FlagCreatingConstraint)) {
@@ -1391,8 +1393,6 @@ namespace PrineNex.Common.Gantt.Windows.Forms {
                             } else {
                                 SetFlag(FlagInteractionStart, true);
                                 StopInteraction(false);
-                                _interactionActivity = null;
-                                _interactionActivityBarStyleInfo.Reset();
                             }
                         }
                         else {
