@@ -566,7 +566,8 @@ namespace PrineNex.Common.Gantt.Windows.Forms
         bool ICollection<ActivityBarStyle>.Remove(ActivityBarStyle item)
         {
             Boolean res = this.Contains(item);
-            this.Remove(item);
+            if (res)
+                this.Remove(item);
             return res;
         }
         #endregion

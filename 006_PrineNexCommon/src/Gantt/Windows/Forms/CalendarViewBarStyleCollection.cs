@@ -418,7 +418,8 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 			// The result is read before removing so it reports whether the item was present;
 			// removing a missing item changes nothing.
 			bool res = this.Contains(item);
-			this.Remove(item);
+			if(res)
+				this.Remove(item);
 			return res;
 		}
 		

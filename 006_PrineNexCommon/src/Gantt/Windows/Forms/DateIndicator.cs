@@ -324,7 +324,8 @@ namespace PrineNex.Common.Gantt.Windows.Forms
             // Contains is checked first because the non-generic Remove returns nothing. The result
             // tells the ICollection caller whether anything was removed.
             bool contained = Contains(item);
-            Remove(item);
+            if (contained)
+                Remove(item);
             return contained;
         }
 
