@@ -100,18 +100,19 @@ namespace PrineNex.Common.Gantt.Windows.Forms
         #region Set
 
         /// <summary>
-        /// Clears InnerList directly, so OnClear and OnClearComplete do not run. Old members stay
-        /// subscribed to StyleChanged, and CollectionChanged is raised only by the AddRange that
-        /// follows.
+        /// OnClear unhooks the old members, then InnerList is cleared directly, so OnClearComplete
+        /// does not run and CollectionChanged is raised only by the AddRange that follows.
         /// </summary>
         public void Set(ActivityBarStyle[] collection)
         {
+            this.OnClear();
             this.InnerList.Clear();
             this.AddRange(collection);
         }
 
         public void Set(ActivityBarStyleCollection collection)
         {
+            this.OnClear();
             this.InnerList.Clear();
             this.AddRange(collection);
         }
