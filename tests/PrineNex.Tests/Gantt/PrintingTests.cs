@@ -46,6 +46,41 @@ namespace PrineNex.Tests.Gantt
             }
         }
 
+        // Rows that need more pages are printed beside the table on each of them: the second band
+        // of pages starts, like the first, with the table and its splitter line.
+        [Fact]
+        public void EveryBandOfPagesStartsWithTheTable()
+        {
+            ProjectSchedulingModel model = new ProjectSchedulingModel();
+            model.StartDate = GanttSample.Start;
+            model.BeginScheduleSession();
+            for (int i = 0; i < 80; i++)
+                model.Activities.Add(GanttSample.Task(model, "Task " + i, 8));
+            model.EndScheduleSession();
+            GanttChart chart = new GanttChart();
+            chart.GanttModel = model;
+            TypeDescriptor.GetProperties(chart)["TableColumns"].ResetValue(chart);
+            chart.FirstVisibleTime = GanttSample.Start.AddDays(-1);
+            using (TestForms.Show(chart, 900, 400))
+            {
+                GanttPrintDocument document = new GanttPrintDocument(chart);
+                Bitmap[] pages = TestForms.PrintToPdf(document.Print);
+
+                // Two pages a band, the first of each at the left of the time range.
+                Assert.True(pages.Length >= 4);
+                Assert.Equal(VerticalLines(pages[0]), VerticalLines(pages[2]));
+            }
+        }
+
+        // The columns that are dark all along the lower part of the page, below the last rows of
+        // a band: the frame's sides and the splitter line beside the table.
+        private static int[] VerticalLines(Bitmap page)
+        {
+            int top = page.Height * 6 / 10, bottom = page.Height * 9 / 10;
+            return Enumerable.Range(0, page.Width).Where(x =>
+                Enumerable.Range(top, bottom - top).All(y => page.GetPixel(x, y).GetBrightness() < 0.5f)).ToArray();
+        }
+
         // Job 4: the tree table prints its rows into the bounds a page gives it.
         [Fact]
         public void TreeTablePrintsItsGridOnThePage()

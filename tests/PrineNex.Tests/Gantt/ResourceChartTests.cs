@@ -71,6 +71,44 @@ namespace PrineNex.Tests.Gantt
             }
         }
 
+        // A plain click on a bar, then a drag from an empty part of the time area, selects rows
+        // and leaves the clicked task where it is.
+        [Fact]
+        public void DragAfterClickOnAReservationSelectsRowsAndMovesNoTask()
+        {
+            SimpleGanttModel model = new SimpleGanttModel();
+            IActivity a = model.NewActivity();
+            a.StartTime = GanttSample.Start;
+            a.EndTime = GanttSample.Start.AddHours(8);
+            model.Activities.Add(a);
+            IResource ann = model.NewResource(), bob = model.NewResource();
+            model.Resources.AddRange(new[] { ann, bob });
+            IReservation booking = model.NewReservation(a, ann);
+            model.Reservations.Add(booking);
+            ScheduleChart schedule = new ScheduleChart();
+            schedule.GanttModel = model;
+            schedule.FirstVisibleTime = GanttSample.Start.AddDays(-1);
+            using (TestForms.Show(schedule, 900, 300))
+            {
+                ScheduleSheet sheet = (ScheduleSheet)schedule.GanttSheet;
+                RectangleF aBar = sheet.GetActivityBounds(booking);
+                int x = (int)(aBar.Left + aBar.Width / 2), y = (int)(aBar.Top + aBar.Height / 2);
+                TestForms.Mouse(sheet, "OnMouseDown", x, y);
+                TestForms.Mouse(sheet, "OnMouseUp", x, y);
+
+                // Bob's row has no reservation.
+                y = sheet.GetRowPosition(1) + 5;
+                Assert.Equal(GanttSheet.HitTestType.None, sheet.HitTest(new Point(x, y)).Type);
+                TestForms.Mouse(sheet, "OnMouseDown", x, y);
+                TestForms.Mouse(sheet, "OnMouseMove", x + 40, y);
+                TestForms.Mouse(sheet, "OnMouseMove", x + 80, y);
+                TestForms.Mouse(sheet, "OnMouseUp", x + 80, y);
+
+                Assert.Equal(GanttSample.Start, a.StartTime);
+                Assert.Equal(ann, booking.Resource);
+            }
+        }
+
         // Job 3: the load chart of a resource reaches 200% where two of its tasks overlap, and
         // 100% once leveling has moved one of them.
         [Fact]

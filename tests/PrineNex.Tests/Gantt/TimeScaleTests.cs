@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PrineNex.Common.Gantt;
 using PrineNex.Common.Gantt.Data;
 using PrineNex.Common.Gantt.Windows.Forms;
@@ -61,6 +62,22 @@ namespace PrineNex.Tests.Gantt
                 bar.Value = bar.GetValue(target);
                 Assert.InRange(chart.FirstVisibleTime, target.AddHours(-2), target.AddHours(2));
                 Assert.InRange(bar.GetTime(bar.Value), target.AddHours(-2), target.AddHours(2));
+            }
+        }
+
+        // Setting a time scale's rows to the rows it already shows keeps them.
+        [Fact]
+        public void RowsSetToTheirOwnRowsStayInTheTimeScale()
+        {
+            GanttChart chart = new GanttChart { GanttModel = GanttSample.Project(), FirstVisibleTime = GanttSample.Start };
+            using (TestForms.Show(chart, 900, 300))
+            {
+                TimeScaleRowCollection rows = chart.TimeScale.Rows;
+                TimeScaleRow[] shown = new TimeScaleRow[rows.Count];
+                rows.CopyTo(shown, 0);
+                Assert.NotEmpty(shown);
+                rows.Set(shown);
+                Assert.Equal(shown, rows.Cast<TimeScaleRow>());
             }
         }
     }
