@@ -52,5 +52,41 @@ namespace PrineNex.Tests.Gantt
                 Assert.Equal(4, model.Constraints.Count);
             }
         }
+
+        // A plain click on a bar, then a drag from an empty part of another row, selects rows and
+        // leaves the clicked task where it is.
+        [Fact]
+        public void DragAfterClickOnABarSelectsRowsAndMovesNoTask()
+        {
+            SimpleGanttModel model = new SimpleGanttModel();
+            IActivity monday = model.NewActivity(), wednesday = model.NewActivity();
+            monday.StartTime = GanttSample.Start;
+            monday.EndTime = GanttSample.Start.AddHours(8);
+            wednesday.StartTime = GanttSample.Start.AddDays(2);
+            wednesday.EndTime = GanttSample.Start.AddDays(2).AddHours(8);
+            model.Activities.AddRange(new[] { monday, wednesday });
+            GanttChart chart = new GanttChart();
+            chart.GanttModel = model;
+            chart.FirstVisibleTime = GanttSample.Start.AddDays(-1);
+            using (TestForms.Show(chart, 900, 400))
+            {
+                ActivitySheet sheet = (ActivitySheet)chart.GanttSheet;
+                RectangleF bar = sheet.GetActivityBounds(monday);
+                int x = (int)(bar.Left + bar.Width / 2), y = (int)(bar.Top + bar.Height / 2);
+                TestForms.Mouse(sheet, "OnMouseDown", x, y);
+                TestForms.Mouse(sheet, "OnMouseUp", x, y);
+
+                // Wednesday's row is empty on Monday.
+                y = (int)(sheet.GetActivityBounds(wednesday).Top + bar.Height / 2);
+                Assert.Equal(GanttSheet.HitTestType.None, sheet.HitTest(new Point(x, y)).Type);
+                TestForms.Mouse(sheet, "OnMouseDown", x, y);
+                TestForms.Mouse(sheet, "OnMouseMove", x + 40, y);
+                TestForms.Mouse(sheet, "OnMouseMove", x + 80, y);
+                TestForms.Mouse(sheet, "OnMouseUp", x + 80, y);
+
+                Assert.Equal(GanttSample.Start, monday.StartTime);
+                Assert.Equal(0, model.Constraints.Count);
+            }
+        }
     }
 }
