@@ -264,7 +264,7 @@ namespace PrineNex.Common.Windows.Controls
             // EllipsisCharacter with NoWrap makes text that is too long end in "..." on one line.
             // MeasureTrailingSpaces keeps the width of trailing spaces, which the text segments
             // use to join words.
-            defaultStringFormat = StringFormat.GenericTypographic;
+            defaultStringFormat = (StringFormat)StringFormat.GenericTypographic.Clone();
             defaultStringFormat.Trimming = StringTrimming.EllipsisCharacter;
             defaultStringFormat.LineAlignment = StringAlignment.Center;
             // Sets Trimming a second time with the same value as above.
