@@ -401,9 +401,12 @@ namespace PrineNex.Common.Windows.Controls
             // boundaries.
             int minValue = (int)(info.Range.Minimum * BarCount);
             int maxValue = (int)(info.Range.Maximum * BarCount);
-            // A zero-width selection is widened to two days; near the top end this can push
-            // Maximum past 1.0.
-            if (maxValue == minValue) maxValue = minValue + 2;
+            // A zero-width selection is widened to two days, kept within the bars.
+            if (maxValue == minValue)
+            {
+                maxValue = Math.Min(minValue + 2, BarCount);
+                minValue = Math.Max(maxValue - 2, 0);
+            }
             info.Range.Minimum = (double)minValue / BarCount;
             info.Range.Maximum = (double)maxValue / BarCount;
         }
