@@ -81,7 +81,7 @@ namespace PrineNex.Common.Data.BusinessObjects.MetaData
 					}
 						
 					_createStatement = _createStatement.ToSQLQuery();
-					_createStatement = _createStatement.Replace("\r\n", string.Empty);
+					_createStatement = _createStatement.Replace("\r\n", " ");
 
 					// Collapses any run of spaces to one; a single Replace pass would turn four
 					// spaces into two.
