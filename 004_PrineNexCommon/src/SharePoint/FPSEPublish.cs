@@ -190,7 +190,7 @@ namespace PrineNex.Common.SharePoint
             UrlToWebUrl(uri, out webUrl, out fileUrl);
 
             string checkOut = string.Format("method=checkout+document:6.0.2.5523&service_name=/&document_name={0}&force=0&timeout=0",
-                fileUrl);
+                HttpUtility.UrlEncode(fileUrl));
             SendRequest(url.GetLeftPart(UriPartial.Authority) + webUrl + "/_vti_bin/_vti_aut/author.dll", checkOut);
         }
 
@@ -201,7 +201,7 @@ namespace PrineNex.Common.SharePoint
             string webUrl, fileUrl;
             UrlToWebUrl(uri, out webUrl, out fileUrl);
 
-            string setMetaInfo = string.Format("method=set+document+meta-info:6.0.2.5523&service_name=&document_name={0}&meta_info=[{1}]", fileUrl, metaInfo);
+            string setMetaInfo = string.Format("method=set+document+meta-info:6.0.2.5523&service_name=&document_name={0}&meta_info=[{1}]", HttpUtility.UrlEncode(fileUrl), metaInfo);
             SendRequest(url.GetLeftPart(UriPartial.Authority) + webUrl + "/_vti_bin/_vti_aut/author.dll", setMetaInfo);
         }
 
@@ -258,7 +258,7 @@ namespace PrineNex.Common.SharePoint
             UrlToWebUrl(uri, out webUrl, out fileUrl);
 
             string getDocument = string.Format("method=get+document:6.0.2.5523&service_name=/&document_name={0}&old_theme_html=false&force=true&get_option=none&doc_version=&timeout=0",
-                fileUrl);
+                HttpUtility.UrlEncode(fileUrl));
             SendRequest(url.GetLeftPart(UriPartial.Authority) + webUrl + "/_vti_bin/_vti_aut/author.dll", getDocument);
         }
 
