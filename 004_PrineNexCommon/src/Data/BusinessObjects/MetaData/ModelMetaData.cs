@@ -63,7 +63,7 @@ namespace PrineNex.Common.Data.BusinessObjects.MetaData
 			{
 				if (_storedProcedures == null)
 				{
-					_storedProcedures = new List<StoredProcedureMetaData>();
+					List<StoredProcedureMetaData> storedProcedures = new List<StoredProcedureMetaData>();
 					// Only public methods are searched, because GetMethods() is called without
 					// binding flags.
 					MethodInfo[] methodInfos = Type.GetMethods();
@@ -73,9 +73,10 @@ namespace PrineNex.Common.Data.BusinessObjects.MetaData
 						object attr = Attribute.GetCustomAttribute(mi, typeof(StoredProcedureInfoAttribute));
 						if (attr != null)
 						{
-							_storedProcedures.Add(new StoredProcedureMetaData(mi, ((StoredProcedureInfoAttribute)attr).CreateStatement));
+							storedProcedures.Add(new StoredProcedureMetaData(mi, ((StoredProcedureInfoAttribute)attr).CreateStatement));
 						}
 					}
+					_storedProcedures = storedProcedures;
 				}
 
 				return _storedProcedures;
