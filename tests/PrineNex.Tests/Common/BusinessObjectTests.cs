@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using PrineNex.Common.Collections.Generics;
+using PrineNex.Common.Data;
 using PrineNex.Common.Data.BusinessObjects;
 using PrineNex.Common.Data.BusinessObjects.MetaData;
 using Xunit;
@@ -96,6 +97,27 @@ namespace PrineNex.Tests.Common
 
             Assert.Equal(new int?[] { 5, 5 }, new[] { list[0].Effort, list[1].Effort });
             Assert.Equal(new[] { "same", "same" }, new[] { list[0].Name, list[1].Name });
+        }
+
+        [Fact]
+        public void ConditionOnANullablePropertyFilters()
+        {
+            ExpressionCollection<TestTask> conditions = new ExpressionCollection<TestTask>();
+            conditions.Add("Effort", 5, ExpressionOperation.Equal);
+
+            Func<TestTask, bool> where = conditions.GenerateWhereExpression().Compile();
+
+            Assert.True(where(new TestTask { Effort = 5 }));
+            Assert.False(where(new TestTask { Effort = 4 }));
+        }
+
+        [Fact]
+        public void IncludeOnAListFromMemoryLeavesItAsItIs()
+        {
+            BusinessObjectList<TestTask> list = new BusinessObjectList<TestTask>(new List<TestTask> { new TestTask { Name = "kept" } });
+
+            Assert.Same(list, list.Include<TestTask, Guid>(t => t.Name, t => t.TaskId, t => t.TaskId));
+            Assert.Equal("kept", list[0].Name);
         }
 
         [Fact]

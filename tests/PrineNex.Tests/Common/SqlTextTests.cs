@@ -61,6 +61,14 @@ namespace PrineNex.Tests.Common
             Assert.False(view.IsSupportedDbType(DBMSType.ORACLE_CLIENT));
         }
 
+        [Fact]
+        public void LineBreakBeforeAnUnindentedLineBecomesASpace()
+        {
+            AppConfig.SetDbType(DBMSType.MYSQL);
+
+            Assert.Equal("SELECT `Id` FROM `Task`", new ViewMetaData("SELECT $Id$\r\nFROM $Task$").CreateStatement);
+        }
+
         private const string Edmx =
             "<edmx:Edmx xmlns:edmx=\"http://schemas.microsoft.com/ado/2009/11/edmx\"><edmx:Runtime><edmx:StorageModels>" +
             "<Schema Namespace=\"M.Store\" Provider=\"System.Data.SqlClient\" ProviderManifestToken=\"2008\" xmlns:store=\"http://schemas.microsoft.com/ado/2007/12/edm/EntityStoreSchemaGenerator\" xmlns=\"http://schemas.microsoft.com/ado/2009/11/edm/ssdl\">" +

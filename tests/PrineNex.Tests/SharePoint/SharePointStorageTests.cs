@@ -68,6 +68,21 @@ namespace PrineNex.Tests.SharePoint
         }
 
         [Fact]
+        public void StoringTheSameFileAgainNumbersTheName()
+        {
+            string library = SharePointExplorer.CreateDocumentLibrary(_site, "Minutes");
+            string name = Path.GetFileNameWithoutExtension(_file);
+            CopyToStoreResult result = CopyToStoreResult.UploadFailed;
+
+            FileUtils.CopyVersionateFileToSPSStore(_file, _site, "Minutes", "P100", "2024", ref result);
+            FileUtils.CopyVersionateFileToSPSStore(_file, _site, "Minutes", "P100", "2024", ref result);
+            string third = FileUtils.CopyVersionateFileToSPSStore(_file, _site, "Minutes", "P100", "2024", ref result);
+
+            Assert.Equal(CopyToStoreResult.Ok, result);
+            Assert.Equal(library + "P100/2024/" + name + " (2).txt", third);
+        }
+
+        [Fact]
         public void RefusesAStoreWithoutTheLibrary()
         {
             CopyToStoreResult result = CopyToStoreResult.Ok;
