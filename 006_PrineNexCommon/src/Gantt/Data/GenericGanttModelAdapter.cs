@@ -736,6 +736,9 @@ namespace PrineNex.Common.Gantt.Data {
 			Dictionary<IConstraint,DataRow> htable = new Dictionary<IConstraint,DataRow>();
 			List<DataRow> toDelete = new List<DataRow>();
 			foreach (DataRow row in table.Rows) {
+				if (row.RowState == DataRowState.Deleted) {
+					continue;
+				}
 				IConstraint constraint = FindConstraint (row);
 				if (constraint != null) {
 					htable[constraint] = row;
@@ -770,6 +773,9 @@ namespace PrineNex.Common.Gantt.Data {
 			Dictionary<IReservation,DataRow> htable = new Dictionary<IReservation,DataRow>();
 			List<DataRow> toDelete = new List<DataRow>();
 			foreach (DataRow row in table.Rows) {
+				if (row.RowState == DataRowState.Deleted) {
+					continue;
+				}
 				IReservation reservation = FindReservation (row);
 				if (reservation != null) {
 					htable[reservation] = row;
@@ -888,6 +894,9 @@ namespace PrineNex.Common.Gantt.Data {
 			ArrayList rows = new ArrayList();
 			Dictionary<string,IResource> htable = new Dictionary<string,IResource>();
 			foreach (DataRow row in table.Rows) {
+				if (row.RowState == DataRowState.Deleted) {
+					continue;
+				}
 				IResource resource = _model.NewResource ();
 				UpdateResource (resource, row);
 				rows.Add (new DictionaryEntry(row, resource));
@@ -939,6 +948,9 @@ namespace PrineNex.Common.Gantt.Data {
 			_model.Reservations.Clear ();
 			List<IReservation> reservations = new List<IReservation>();
 			foreach(DataRow row in table.Rows) {
+				if (row.RowState == DataRowState.Deleted) {
+					continue;
+				}
 				IActivity activity = FindReservationActivity(row);
 				IResource resource = FindReservationResource(row);
 				// Rows that reference an unknown activity or resource are skipped silently.
