@@ -245,6 +245,11 @@ namespace PrineNex.Common.Util
 			// if no DateTime argument, let's return whatever we were passed:
 			if ((arg is DateTime) == false)
 			{
+				IFormattable formattable = arg as IFormattable;
+				if (formattable != null)
+				{
+					return formattable.ToString(format, this.CultureInfo);
+				}
 				return string.Format("{0}", arg);
 			}
 
