@@ -103,6 +103,64 @@ namespace PrineNex.Tests.Gantt
             Assert.False(undo.CanUndo);
         }
 
+        // After an activity leaves the model, Fill marks its rows Deleted; a second Fill and an
+        // Update from the same tables pass over those rows.
+        [Fact]
+        public void RefillAndUpdateSkipTheRowsDeletedByAnEarlierFill()
+        {
+            DataSet set = Plan();
+            SimpleGanttModel model = new SimpleGanttModel();
+            GenericGanttModelAdapter adapter = new GenericGanttModelAdapter();
+            adapter.GanttModel = model;
+            adapter.ActivitiesTableName = "Tasks";
+            adapter.ActivityIDColumnName = "ID";
+            adapter.ActivityParentIDColumnName = "Parent";
+            adapter.ActivityProperties.Add(new GenericGanttModelAdapter.ColumnMapping("Name", "Name"));
+            adapter.ConstraintsTableName = "Links";
+            adapter.ConstraintFromActivityIDColumnName = "From";
+            adapter.ConstraintToActivityIDColumnName = "To";
+            adapter.Update(set);
+            IActivity release = model.FindActivity("T1");
+            release.ChildActivities.Remove(model.FindActivity("T3"));
+
+            adapter.Fill(set);
+            Assert.Equal(DataRowState.Deleted, set.Tables["Links"].Rows[0].RowState);
+            adapter.Fill(set);
+            adapter.Update(set);
+
+            Assert.Single(model.Activities);
+            Assert.Equal("Code", Assert.Single(model.FindActivity("T1").ChildActivities).Name);
+            Assert.Empty(model.Constraints);
+        }
+
+        // A model-wide change clears the undo history, but a macro open at that time, a caller's
+        // or a drag's, still ends; later edits are undone as usual.
+        [Fact]
+        public void MacroOpenWhenTheModelResetsStillEnds()
+        {
+            SimpleGanttModel model = new SimpleGanttModel();
+            IActivity code = model.NewActivity();
+            code.Name = "Code";
+            model.Activities.Add(code);
+            GanttModelUndoManager undo = new GanttModelUndoManager(model);
+
+            undo.BeginMacro();
+            code.Name = "Code and test";
+            model.BeginUpdate();
+            model.EndUpdate();
+            undo.EndMacro();
+            code.Adjusting = true;
+            model.BeginUpdate();
+            model.EndUpdate();
+            code.Adjusting = false;
+
+            Assert.False(undo.IsInMacro);
+            Assert.False(undo.CanUndo);
+            code.Name = "Build";
+            undo.Undo();
+            Assert.Equal("Code and test", code.Name);
+        }
+
         // The model's Changing events may cancel a change or replace its value, for property
         // changes and for additions alike; an item made by another model is refused.
         [Fact]

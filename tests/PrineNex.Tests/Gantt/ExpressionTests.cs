@@ -29,5 +29,21 @@ namespace PrineNex.Tests.Gantt
             Assert.StartsWith("Error: unknown token '~'", error.Message);
             Assert.Equal("Normal && Duration >= #0.16:00:00# && Name != \"Build\"", longTasks.StyleFor);
         }
+
+        // A conditional ends at its closing parenthesis, so what follows applies to its result;
+        // SQRT takes one number.
+        [Fact]
+        public void ConditionalInParenthesesAndSquareRoot()
+        {
+            ProjectSchedulingModel model = GanttSample.Project();
+            ActivityBarText label = new ActivityBarStyle().RightText;
+
+            label.Value = "10 * (Duration > #0.08:00:00# ? 2 : 1) + 1";
+            Assert.Equal("21", label.GetText(GanttSample.Find(model, "Design")));
+            Assert.Equal("11", label.GetText(GanttSample.Find(model, "Docs")));
+
+            label.Value = "SQRT(16) + 1";
+            Assert.Equal("5", label.GetText(GanttSample.Find(model, "Docs")));
+        }
     }
 }
