@@ -64,6 +64,29 @@ namespace PrineNex.Tests.Gantt
         }
 
         [Fact]
+        public void FreeSlackOfALeveledTaskCountsFromItsLeveledStart()
+        {
+            ProjectSchedulingModel model = new ProjectSchedulingModel();
+            model.StartDate = GanttSample.Start;
+            model.BeginScheduleSession();
+            SchedulingActivity a = GanttSample.Task(model, "A", 8), b = GanttSample.Task(model, "B", 8),
+                c = GanttSample.Task(model, "C", 8), d = GanttSample.Task(model, "D", 40);
+            model.Activities.AddRange(new IActivity[] { a, b, c, d });
+            GanttSample.Link(model, a, d);
+            model.Constraints.Add(model.NewConstraint(b, c, ConstraintType.StartToStart));
+            IResource ann = model.NewResource();
+            ann.Name = "Ann";
+            model.Resources.Add(ann);
+            model.Reservations.AddRange(new[] { model.NewReservation(a, ann), model.NewReservation(b, ann) });
+            model.EndScheduleSession();
+
+            // Ann works on A first, so B is leveled to Tuesday; C starts with B, which has no free
+            // slack.
+            Assert.Equal(new DateTime(2024, 1, 9, 8, 0, 0), c.StartTime);
+            Assert.Equal(TimeSpan.Zero, b.FreeSlack);
+        }
+
+        [Fact]
         public void NonWorkingDayOfTheCalendarIsSkipped()
         {
             ProjectSchedulingModel model = GanttSample.Project();
