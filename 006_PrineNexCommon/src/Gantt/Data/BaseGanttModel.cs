@@ -961,6 +961,11 @@ namespace PrineNex.Common.Gantt.Data {
 
 		//   Called when some resources will be added to the model.
 		private void OnAddingResources(ICollection<IResource> resources) {
+			OnAddingResources(resources, new Hashtable());
+		}
+
+		//   Called when some resources will be added to the model, tracking the IDs of the current batch.
+		private void OnAddingResources(ICollection<IResource> resources, Hashtable batchIDs) {
 			// Compute full resource message from list size.
 			string fullMessage = resources.Count > 1 ? "Cannot add resources : " : "Cannot add resource : ";
 			foreach (IResource resource in resources) {
@@ -970,16 +975,21 @@ namespace PrineNex.Common.Gantt.Data {
 				}
 				// Auto-generate ID if none was set.
 				if (resource.ID == null || resource.ID.Length == 0) {
-					resource.ID = GetNextAvailableResourceID();
+					string newId;
+					do {
+						newId = GetNextAvailableResourceID();
+					} while (batchIDs.ContainsKey(newId));
+					resource.ID = newId;
 				}
 				else {
 					// Check that no resource already exists with this ID
-					if (_resourceIDs.ContainsKey(resource.ID)) {
+					if (_resourceIDs.ContainsKey(resource.ID) || batchIDs.ContainsKey(resource.ID)) {
 						throw new InvalidOperationException(fullMessage + "A resource with the same ID has already been added to the model (ID = " + resource.ID + " )");
 					}
 				}
+				batchIDs[resource.ID] = resource;
 				if (resource.ChildResources.Count != 0) {
-					OnAddingResources(resource.ChildResources);
+					OnAddingResources(resource.ChildResources, batchIDs);
 				}
 			}
 		}
