@@ -18,20 +18,20 @@ namespace PrineNex.Common.Internal.Expressions
 
         public object Eval(IEvaluationContext context, out IEvaluationNode resultNode)
         {
-            object obj2 = this.condition.Eval(context, out resultNode);
-            bool flag;
+            object conditionValue = this.condition.Eval(context, out resultNode);
+            bool isTrue;
             try
             {
                 // A null condition, or one Convert.ToBoolean reads as false, selects the false
                 // branch. Non-boolean text throws FormatException, which also falls to the false
                 // branch.
-                flag = (obj2 != null) && Convert.ToBoolean(obj2);
+                isTrue = (conditionValue != null) && Convert.ToBoolean(conditionValue);
             }
             catch (FormatException)
             {
-                flag = false;
+                isTrue = false;
             }
-            if (flag)
+            if (isTrue)
             {
                 return this.ifTrue.Eval(context, out resultNode);
             }

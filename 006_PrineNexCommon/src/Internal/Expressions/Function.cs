@@ -32,7 +32,7 @@ namespace PrineNex.Common.Internal.Expressions
         /// <summary>
         /// DATE takes no argument, or three to seven, and builds a DateTime.
         /// </summary>
-        private static Function date = new Function4("DATE");
+        private static Function date = new Date("DATE");
         private static Function atan2 = new Atan2("ATAN2");
         private static Function sqrt = new Sqrt("SQRT");
         private static Function random = new Random("RANDOM");
@@ -187,18 +187,18 @@ namespace PrineNex.Common.Internal.Expressions
                 {
                     return "";
                 }
-                object obj2 = args[0];
-                if (obj2 == null)
+                object result = args[0];
+                if (result == null)
                 {
-                    obj2 = "";
+                    result = "";
                 }
-                obj2 = obj2.ToString();
+                result = result.ToString();
                 for (int i = 1; i < args.Length; i++)
                 {
                     string str = (args[i] == null) ? "" : args[i].ToString();
-                    obj2 = ((string) obj2) + str;
+                    result = ((string) result) + str;
                 }
-                return obj2;
+                return result;
             }
         }
 
@@ -350,9 +350,9 @@ namespace PrineNex.Common.Internal.Expressions
             }
         }
 
-        private class Function4 : Function
+        private class Date : Function
         {
-            public Function4(string n) : base(n)
+            public Date(string n) : base(n)
             {
             }
 
@@ -493,24 +493,24 @@ namespace PrineNex.Common.Internal.Expressions
                 {
                     return null;
                 }
-                object obj2 = args[0];
-                if (obj2 == null)
+                object largest = args[0];
+                if (largest == null)
                 {
-                    obj2 = 0.0;
+                    largest = 0.0;
                 }
                 for (int i = 1; i < args.Length; i++)
                 {
-                    object obj3 = args[i];
-                    if (obj3 == null)
+                    object arg = args[i];
+                    if (arg == null)
                     {
-                        obj3 = 0.0;
+                        arg = 0.0;
                     }
-                    if (((IComparable) obj2).CompareTo((IComparable) obj3) < 0)
+                    if (((IComparable) largest).CompareTo(arg) < 0)
                     {
-                        obj2 = obj3;
+                        largest = arg;
                     }
                 }
-                return obj2;
+                return largest;
             }
         }
 
@@ -533,22 +533,22 @@ namespace PrineNex.Common.Internal.Expressions
                 {
                     str = "";
                 }
-                double length = Convert.ToDouble((args[1] == null) ? ((object) 0.0) : args[1], CultureInfo.InvariantCulture);
-                double num2 = Convert.ToDouble((args[2] == null) ? ((object) 0.0) : args[2], CultureInfo.InvariantCulture);
+                double start = Convert.ToDouble((args[1] == null) ? ((object) 0.0) : args[1], CultureInfo.InvariantCulture);
+                double count = Convert.ToDouble((args[2] == null) ? ((object) 0.0) : args[2], CultureInfo.InvariantCulture);
                 // Arguments are a start index and a count. A negative value, or a start at or past
                 // the end, gives the int -1 rather than text.
-                if ((length < 0.0) || (num2 < 0.0))
+                if ((start < 0.0) || (count < 0.0))
                 {
                     return -1;
                 }
-                if (length >= str.Length)
+                if (start >= str.Length)
                 {
                     return -1;
                 }
                 // The count is clipped to what remains. For example, "abcdef" with start 2 and
                 // count 10 gives "cdef".
-                num2 = Math.Min(num2, (double) (str.Length - length));
-                return str.Substring((int) length, (int) num2);
+                count = Math.Min(count, str.Length - start);
+                return str.Substring((int) start, (int) count);
             }
 
             public override Type GetNodeType()
@@ -569,24 +569,24 @@ namespace PrineNex.Common.Internal.Expressions
                 {
                     return null;
                 }
-                object obj2 = args[0];
-                if (obj2 == null)
+                object smallest = args[0];
+                if (smallest == null)
                 {
-                    obj2 = 0.0;
+                    smallest = 0.0;
                 }
                 for (int i = 1; i < args.Length; i++)
                 {
-                    object obj3 = args[i];
-                    if (obj3 == null)
+                    object arg = args[i];
+                    if (arg == null)
                     {
-                        obj3 = 0.0;
+                        arg = 0.0;
                     }
-                    if (((IComparable) obj2).CompareTo((IComparable) obj3) > 0)
+                    if (((IComparable) smallest).CompareTo(arg) > 0)
                     {
-                        obj2 = obj3;
+                        smallest = arg;
                     }
                 }
-                return obj2;
+                return smallest;
             }
         }
 

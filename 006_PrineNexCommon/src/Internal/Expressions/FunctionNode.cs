@@ -32,23 +32,23 @@ namespace PrineNex.Common.Internal.Expressions
             // Arguments are evaluated in collection order, before the function is resolved, so an
             // unbound name still evaluates all of its arguments first.
             object[] args = new object[this._args.Count];
-            int num = 0;
-            foreach (IEvaluationNode node2 in this._args)
+            int index = 0;
+            foreach (IEvaluationNode argNode in this._args)
             {
-                args[num++] = node2.Eval(context, out node);
+                args[index++] = argNode.Eval(context, out node);
             }
             if (this._function != null)
             {
                 return this._function.Eval(args);
             }
-            object obj2 = null;
+            object result = null;
             // A name the context does not handle, or a missing context, gives a FormatException
             // rather than a null result.
-            if (((this._name == null) || (this._name.Length == 0)) || ((context == null) || !context.GetFunctionValue(this._name, args, out obj2)))
+            if (((this._name == null) || (this._name.Length == 0)) || ((context == null) || !context.GetFunctionValue(this._name, args, out result)))
             {
                 throw new FormatException("The function '" + this._name + "' cannot be bound !");
             }
-            return obj2;
+            return result;
         }
 
         public override string ToString()
