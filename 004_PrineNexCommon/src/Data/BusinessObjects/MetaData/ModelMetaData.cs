@@ -106,29 +106,26 @@ namespace PrineNex.Common.Data.BusinessObjects.MetaData
 					List<Type> types = new List<Type>(Type.Assembly.GetTypes().OrderBy(t => t.Name));
 					List<BusinessObjectMetaData> tableAndViews = new List<BusinessObjectMetaData>();
 
-					lock (tableAndViews)
+					foreach (Type datalayerType in types)
 					{
-						foreach (Type datalayerType in types)
+						// Guards against adding the same type twice; the attribute lookups
+						// below ignore inherited attributes.
+						if (!tableAndViews.Any(t => t.Type == datalayerType))
 						{
-							// Guards against adding the same type twice; the attribute lookups
-							// below ignore inherited attributes.
-							if (!tableAndViews.Any(t => t.Type == datalayerType))
+							object attr = Attribute.GetCustomAttribute(datalayerType, typeof(ExcludeTableNameAttribute), false);
+
+							// An ExcludeTableName attribute skips the type only when its
+							// Exclude flag is true.
+							if (attr != null && ((ExcludeTableNameAttribute)attr).Exclude)
 							{
-								object attr = Attribute.GetCustomAttribute(datalayerType, typeof(ExcludeTableNameAttribute), false);
+								continue;
+							}
 
-								// An ExcludeTableName attribute skips the type only when its
-								// Exclude flag is true.
-								if (attr != null && ((ExcludeTableNameAttribute)attr).Exclude)
-								{
-									continue;
-								}
-
-								attr = Attribute.GetCustomAttribute(datalayerType, typeof(TableInfoAttribute), false);
-								if (attr != null)
-								{
-									BusinessObjectMetaData bomd = new BusinessObjectMetaData((TableInfoAttribute)attr);
-									tableAndViews.Add(bomd);
-								}
+							attr = Attribute.GetCustomAttribute(datalayerType, typeof(TableInfoAttribute), false);
+							if (attr != null)
+							{
+								BusinessObjectMetaData bomd = new BusinessObjectMetaData((TableInfoAttribute)attr);
+								tableAndViews.Add(bomd);
 							}
 						}
 					}
@@ -149,11 +146,8 @@ namespace PrineNex.Common.Data.BusinessObjects.MetaData
 			{
 				if (!_cache.TryGetValue(type, out modelMetaData))
 				{
-					if (!_cache.TryGetValue(type, out modelMetaData))
-					{
-						modelMetaData = new ModelMetaData(type);
-						_cache.Add(type, modelMetaData);
-					}
+					modelMetaData = new ModelMetaData(type);
+					_cache.Add(type, modelMetaData);
 				}
 			}
 
