@@ -200,11 +200,11 @@ namespace PrineNex.Common.Windows.Controls
                                         prop = CurrentComment.GetType().GetProperty(NotePropertyName);
                                         if (prop != null)
                                         {
-                                            var val2 = prop.GetValue(CurrentComment, null);
-                                            if (val2 is string)
+                                            var noteValue = prop.GetValue(CurrentComment, null);
+                                            if (noteValue is string)
                                             {
                                                 ReMain.ResetText();
-                                                ReMain.Text = val2.ToString();
+                                                ReMain.Text = noteValue.ToString();
                                             }
                                         }
                                     }
