@@ -118,13 +118,9 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 		/// <param name="collection">An array of <see cref="CalendarViewBarStyle"/> objects.</param>
 		public void Set(CalendarViewBarStyle[] collection)
 		{
-			// Clearing the inner list skips OnClear, so styles hooked earlier are unhooked here
-			// first.
-			if(this.ListenToStylesModifications)
-			{
-				foreach(CalendarViewBarStyle s in base.InnerList)
-					this.UnRegisterEvent(s);
-			}
+			// Clearing the inner list skips OnClear, so it is called first to unhook the styles
+			// hooked earlier.
+			this.OnClear();
 			base.InnerList.Clear();
 			this.AddRange(collection);
 		}
@@ -135,11 +131,7 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 		/// <param name="collection">An <see cref="CalendarViewBarStyleCollection"/> object.</param>
 		public void Set(CalendarViewBarStyleCollection collection)
 		{
-			if(this.ListenToStylesModifications)
-			{
-				foreach(CalendarViewBarStyle s in base.InnerList)
-					this.UnRegisterEvent(s);
-			}
+			this.OnClear();
 			base.InnerList.Clear();
 			this.AddRange(collection);
 		}
