@@ -9,8 +9,10 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using MySql.Data.MySqlClient;
+using PrineNex.Common.Data.BusinessObjects;
 using PrineNex.Common.WebSqlClient;
 using PrineNex.Common.WebSqlClient.Sql;
+using PrineNex.Tests.Common;
 using WebSqlServer;
 using Xunit;
 
@@ -83,8 +85,53 @@ namespace PrineNex.Tests.WebSqlClient
         public DbSet<EfItem> Items { get; set; }
     }
 
+    /// <summary>
+    /// A data model of business objects: a context that hands its sets to the product's loaders.
+    /// </summary>
+    public class TaskDataModel : DbContext, IDataModel
+    {
+        static TaskDataModel()
+        {
+            Database.SetInitializer<TaskDataModel>(null);
+        }
+
+        public TaskDataModel(DbConnection connection, DbCompiledModel model)
+            : base(connection, model, false)
+        {
+        }
+
+        public bool IsFaultState { get { return false; } }
+        public DbSet<T> GetQueryable<T>() where T : class { return Set<T>(); }
+        public DbSet GetQueryable(Type type) { return Set(type); }
+        public BusinessObjectDataLoader<T> GetLoader<T>() where T : BusinessObject { return new BusinessObjectDataLoader<T>(this); }
+        public BusinessObjectDataTypeLoader GetTypeLoader() { throw new NotSupportedException(); }
+        public void Add(BusinessObject businessObject) { throw new NotSupportedException(); }
+        public void Delete(BusinessObject businessObject) { throw new NotSupportedException(); }
+    }
+
     public class EfRunner : MarshalByRefObject
     {
+        public string[] SecondPageOfTasks(string connectionString)
+        {
+            WebSqlProviderServicesConfiguration configuration = new FactoryWebSqlConfiguration();
+            DbConfiguration.SetConfiguration(configuration);
+
+            using (IQDbConnection connection = new IQDbConnection { ConnectionString = connectionString })
+            {
+                connection.Open();
+                DbModelBuilder builder = new DbModelBuilder();
+                builder.Ignore(new[] { typeof(BusinessObject), typeof(System.Reflection.PropertyInfo), typeof(BusinessObjectTests.MergeableTask) });
+                builder.Entity<TestTask>().ToTable("bo_tasks", WebSqlServerFixture.Database).HasKey(t => t.TaskId)
+                    .Ignore(t => t.SaveLocked).Ignore(t => t.IsSearchResult).Ignore(t => t.IsRefreshing).Ignore(t => t.PreviousObjectState).Ignore(t => t.ObjectState).Ignore(t => t.LockedBySid);
+                DbCompiledModel model = builder.Build(new DbProviderInfo(configuration.InvariantName, "2008")).Compile();
+
+                using (TaskDataModel dataModel = new TaskDataModel(connection, model))
+                {
+                    return dataModel.GetLoader<TestTask>().SkipAndTake(1, 0, null).Select(t => t.Name).ToArray();
+                }
+            }
+        }
+
         public int[] SaveTwoAndFindEight(string connectionString)
         {
             WebSqlProviderServicesConfiguration configuration = new FactoryWebSqlConfiguration();
@@ -345,6 +392,30 @@ namespace PrineNex.Tests.WebSqlClient
                 int[] savedAndFound = runner.SaveTwoAndFindEight(this._fixture.Server.ConnectionString("prinenex", "prinenex"));
                 Assert.Equal(new[] { 2, 8 }, savedAndFound);
                 Assert.Contains("Commit", this._fixture.Server.Actions);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        // A page after the first, with no order given, comes in the order of the primary key.
+        [Fact]
+        public void LoaderSkipsWithoutAnOrderOfItsOwn()
+        {
+            using (IQDbConnection connection = this._fixture.Open())
+            {
+                Command(connection, "DROP TABLE IF EXISTS bo_tasks").ExecuteNonQuery();
+                Command(connection, "CREATE TABLE bo_tasks (TaskId CHAR(36) PRIMARY KEY, Name VARCHAR(100), Effort INT)").ExecuteNonQuery();
+                Command(connection, "INSERT INTO bo_tasks VALUES ('00000000-0000-0000-0000-000000000003', 'third', 3), "
+                    + "('00000000-0000-0000-0000-000000000001', 'first', 1), ('00000000-0000-0000-0000-000000000002', 'second', 2)").ExecuteNonQuery();
+            }
+
+            AppDomain domain = AppDomain.CreateDomain("ef", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                EfRunner runner = (EfRunner)domain.CreateInstanceAndUnwrap(typeof(EfRunner).Assembly.FullName, typeof(EfRunner).FullName);
+                Assert.Equal(new[] { "second", "third" }, runner.SecondPageOfTasks(this._fixture.Server.ConnectionString("prinenex", "prinenex")));
             }
             finally
             {

@@ -5,6 +5,7 @@ using System.Data.Entity;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using PrineNex.Common.Data.BusinessObjects.MetaData;
 using PrineNex.Common.Data.Extensions;
 using static PrineNex.Common.Data.SQL.SQLTransientFaultHandling;
 
@@ -499,13 +500,17 @@ namespace PrineNex.Common.Data.BusinessObjects
                 query = query.Where(cond);
             }
 
-            // Without orderBy, Skip runs on an unordered query, and Entity Framework requires an
-            // order before Skip.
+            // Entity Framework requires an order before Skip, so without orderBy a skip orders by
+            // the primary key.
             if (orderBy != null)
             {
                 // Sorting is always descending by the DateTime, so skip 0, take 10 gives the ten
                 // newest rows.
                 query = query.OrderByDescending(orderBy);
+            }
+            else if (skip > 0)
+            {
+                query = query.OrderBy<T, Guid>(new BusinessObjectMetaData(typeof(T)).PrimaryKeyPropertyInfo.Name);
             }
 
             // A skip or take of zero or less is ignored rather than passed on. For example, take 0
