@@ -78,7 +78,7 @@ namespace PrineNex.Tests.Common
             "<EntitySet Name=\"UserView\" EntityType=\"M.Store.UserView\" store:Type=\"Views\" store:Schema=\"dbo\"><DefiningQuery>SELECT 2</DefiningQuery></EntitySet>" +
             "<AssociationSet Name=\"FK_Task_TaskView\" Association=\"M.Store.FK_Task_TaskView\" />" +
             "</EntityContainer>" +
-            "<EntityType Name=\"Task\"><Property Name=\"Id\" Type=\"uniqueidentifier\" /><Property Name=\"Text\" Type=\"nvarchar(max)\" /><Property Name=\"Done\" Type=\"bit\" /></EntityType>" +
+            "<EntityType Name=\"Task\"><Property Name=\"Id\" Type=\"uniqueidentifier\" /><Property Name=\"Text\" Type=\"nvarchar(max)\" /><Property Name=\"Note\" Type=\"ntext\" /><Property Name=\"Code\" Type=\"varchar(max)\" /><Property Name=\"Log\" Type=\"text\" /><Property Name=\"Done\" Type=\"bit\" /></EntityType>" +
             "<Function Name=\"GetTasks\"><Parameter Name=\"flag\" Type=\"bit\" /></Function>" +
             "</Schema></edmx:StorageModels></edmx:Runtime></edmx:Edmx>";
 
@@ -92,7 +92,7 @@ namespace PrineNex.Tests.Common
             SSDLConversion.ConvertSSDL(schema, "`", "MySql.Data.MySqlClient", "5.5", SSDLConversion.ReplaceMSSQLTypeWithMYSQLType);
 
             Assert.Equal("MySql.Data.MySqlClient", (string)schema.Attribute("Provider"));
-            Assert.Equal(new[] { "guid", "longtext", "boolean", "boolean" },
+            Assert.Equal(new[] { "guid", "longtext", "longtext", "longtext", "longtext", "boolean", "boolean" },
                 schema.Descendants().Where(e => e.Name == ns + "Property" || e.Name == ns + "Parameter").Select(e => (string)e.Attribute("Type")));
             Assert.Empty(schema.Descendants(ns + "DefiningQuery"));
             Assert.Equal(new[] { "task", "taskview", "userview" }, schema.Descendants(ns + "EntitySet").Select(e => (string)e.Attribute("Table")));

@@ -175,10 +175,12 @@ namespace PrineNex.Common.Data.TemplateGenerator
                     value = "guid";
                     break;
                 case "nvarchar":
-                case "ntext":
                     value = "varchar";
                     break;
+                case "text":
+                case "ntext":
                 case "nvarchar(max)":
+                case "varchar(max)":
                     value = "longtext";
                     break;
                 case "bit":
