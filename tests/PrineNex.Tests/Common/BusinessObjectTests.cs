@@ -28,11 +28,13 @@ namespace PrineNex.Tests.Common
             TestTask kept = new TestTask { Name = "kept" };
             TestTask deleted = new TestTask { Name = "deleted" };
             BusinessObjectList<TestTask> list = new BusinessObjectList<TestTask> { kept, deleted };
+            BusinessObjectList<TestTask> found = list.FindAll(t => t.Name != null);
 
             deleted.ObjectState = BusinessObjectState.Deleted;
 
             Assert.Equal(new[] { kept }, list);
             Assert.False(list.Contains(deleted.PrimaryKeyValue));
+            Assert.Equal(new[] { kept }, found);
         }
 
         [Fact]

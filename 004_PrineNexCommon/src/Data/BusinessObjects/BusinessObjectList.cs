@@ -47,6 +47,11 @@ namespace PrineNex.Common.Data.BusinessObjects
         public BusinessObjectList(IEnumerable<T> collection) : base(collection)
         {
             Inserted += BusinessObjectList_Inserted;
+            // The copied items are not inserted one by one, so they are subscribed here.
+            foreach (T item in this)
+            {
+                if (item != null) item.StateChanged += new EventHandler<BusinessObjectStateChangedEventArgs>(BusinessObject_StateChanged);
+            }
             // A BusinessObjectList source passes on its underlying query rather than itself, so
             // Include can still join against the original queryable after FindAll or other copies.
             if(collection is BusinessObjectList<T>)
