@@ -164,6 +164,14 @@ namespace PrineNex.Common.Gantt
 		/// <param name="interval"></param>
 		public void Union(DateTimeInterval interval)
 		{
+			// Empty holds no time, so it adds nothing and is replaced by the other interval.
+			if (interval.IsEmpty())
+				return;
+			if (IsEmpty())
+			{
+				this = interval;
+				return;
+			}
 			DateTime end = End;
 			if (interval._start < _start)
 			{
@@ -174,7 +182,7 @@ namespace PrineNex.Common.Gantt
 				end = interval.End;
 			}
 			// Start can only move earlier and end only later, so the new duration is never
-			// negative. Union with Empty pulls the start back to DateTime.MinValue.
+			// negative.
 			_duration = end - _start;
 		}
 

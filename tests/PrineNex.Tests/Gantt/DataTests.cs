@@ -103,6 +103,22 @@ namespace PrineNex.Tests.Gantt
             Assert.False(undo.CanUndo);
         }
 
+        // Empty holds no time: a span gathered from it, or joined with it, keeps the activities'
+        // own bounds.
+        [Fact]
+        public void UnionWithTheEmptyIntervalKeepsTheRealBounds()
+        {
+            ProjectSchedulingModel model = GanttSample.Project();
+            IActivity design = GanttSample.Find(model, "Design"), test = GanttSample.Find(model, "Test");
+            PrineNex.Common.Gantt.DateTimeInterval span = PrineNex.Common.Gantt.DateTimeInterval.Empty;
+            span.Union(design.TimeInterval);
+            span.Union(test.TimeInterval);
+            Assert.Equal(new PrineNex.Common.Gantt.DateTimeInterval(design.StartTime, test.EndTime), span);
+
+            span.Union(PrineNex.Common.Gantt.DateTimeInterval.Empty);
+            Assert.Equal(design.StartTime, span.Start);
+        }
+
         // After an activity leaves the model, Fill marks its rows Deleted; a second Fill and an
         // Update from the same tables pass over those rows.
         [Fact]
