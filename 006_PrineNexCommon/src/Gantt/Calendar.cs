@@ -405,8 +405,33 @@ namespace PrineNex.Common.Gantt
             return day;
         }
 
+        /// <summary>
+        /// Returns d if already in a gap, else the start of its shift; a shift from midnight gives
+        /// that midnight and nonworking false. As in PreviousWorkingTimeFromWT, midnight counts as
+        /// the end of the previous day.
+        /// </summary>
         internal DateTime PreviousNonWorkingTimeFromWT(DateTime d, out bool nonworking)
         {
+            DateTime day = d.Date;
+            long t = d.TimeOfDay.Ticks;
+            if (t == 0)
+            {
+                t = WorkCalendar.OneDay;
+                day = day.AddDays(-1);
+            }
+            for (int i = _workingTimes.Count - 1; i >= 0; i--)
+            {
+                WorkingTime wt = _workingTimes[i];
+                if (t > wt._startTime)
+                {
+                    if (t <= wt._endTime)
+                    {
+                        nonworking = wt._startTime != 0;
+                        return day.AddTicks(wt._startTime);
+                    }
+                    break;
+                }
+            }
             nonworking = true;
             return d;
         }

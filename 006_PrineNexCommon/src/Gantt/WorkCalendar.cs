@@ -1245,8 +1245,8 @@ namespace PrineNex.Common.Gantt
         }
 
         /// <summary>
-        /// This walk uses the previous-working-time lookups of the periods and weekdays, the same
-        /// as PreviousWorkingTime.
+        /// Mirror of NextNonWorkingTime: returns time when it is not worked, else the start of the
+        /// working stretch it lies in, walking back over shifts that run on from midnight.
         /// </summary>
         public DateTime PreviousNonWorkingTime(DateTime time)
         {
@@ -1264,7 +1264,7 @@ namespace PrineNex.Common.Gantt
                     {
                         if (p.IsWorking)
                         {
-                            time = p.PreviousWorkingTimeFromWT(time, out res);
+                            time = p.PreviousNonWorkingTimeFromWT(time, out res);
                             if (res)
                             {
                                 return time;
@@ -1272,7 +1272,7 @@ namespace PrineNex.Common.Gantt
                         }
                         else
                         {
-                            time = p.StartDate;
+                            return time;
                         }
                     }
                     else
@@ -1280,7 +1280,7 @@ namespace PrineNex.Common.Gantt
                         WorkingDay wd = GetWorkingDayBackward(time);
                         if (wd.IsWorking)
                         {
-                            time = wd.PreviousWorkingTimeFromWT(time, out res);
+                            time = wd.PreviousNonWorkingTimeFromWT(time, out res);
                             if (res)
                             {
                                 return time;
@@ -1288,7 +1288,7 @@ namespace PrineNex.Common.Gantt
                         }
                         else
                         {
-                            time = time == time.Date ? time.AddDays(-1) : time.Date;
+                            return time;
                         }
                     }
                 }

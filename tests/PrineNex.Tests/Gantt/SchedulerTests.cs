@@ -96,6 +96,17 @@ namespace PrineNex.Tests.Gantt
             Assert.Equal(new DateTime(2024, 1, 11, 8, 0, 0), GanttSample.Find(model, "Build").StartTime);
         }
 
+        // Inside working hours the previous non-working time is where that work began, back over
+        // a shift that runs on from the day before; a time off work is returned as it is.
+        [Fact]
+        public void PreviousNonWorkingTimeIsWhereTheCurrentWorkBegan()
+        {
+            WorkCalendar calendar = GanttSample.Project().Calendar;
+            Assert.Equal(new DateTime(2024, 1, 9, 8, 0, 0), calendar.PreviousNonWorkingTime(new DateTime(2024, 1, 9, 10, 0, 0)));
+            Assert.Equal(new DateTime(2024, 1, 9, 12, 30, 0), calendar.PreviousNonWorkingTime(new DateTime(2024, 1, 9, 12, 30, 0)));
+            Assert.Equal(new DateTime(2024, 1, 9, 23, 0, 0), WorkCalendar.NightShift.PreviousNonWorkingTime(new DateTime(2024, 1, 10, 2, 0, 0)));
+        }
+
         [Fact]
         public void CyclicLinkIsRefused()
         {
