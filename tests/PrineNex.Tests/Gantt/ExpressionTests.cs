@@ -1,6 +1,7 @@
 using System;
 using PrineNex.Common.Gantt.Data;
 using PrineNex.Common.Gantt.Windows.Forms;
+using PrineNex.Common.Internal.Expressions;
 using Xunit;
 
 namespace PrineNex.Tests.Gantt
@@ -44,6 +45,17 @@ namespace PrineNex.Tests.Gantt
 
             label.Value = "SQRT(16) + 1";
             Assert.Equal("5", label.GetText(GanttSample.Find(model, "Docs")));
+        }
+
+        // A variable added to the context is read back by its name with a leading dollar sign.
+        [Fact]
+        public void AddedGlobalVariableIsFoundByItsDollarName()
+        {
+            ProjectSchedulingModel model = GanttSample.Project();
+            ActivityEvaluationContext context = new ActivityEvaluationContext(GanttSample.Find(model, "Design"));
+            context.AddGlobalVariable("Team", "Ann");
+
+            Assert.Equal("Design by Ann", new Expression("Name + \" by \" + $Team").EvalString(context));
         }
     }
 }

@@ -14,8 +14,8 @@ namespace PrineNex.Common.Internal.Expressions
     {
         private IFormatProvider _formatInfo;
         /// <summary>
-        /// Variables added here are kept in this table, but GetGlobalVariableValue reads only the
-        /// string resources, not this table.
+        /// Variables added here are kept in this table; GetGlobalVariableValue reads it before the
+        /// string resources.
         /// </summary>
         private Hashtable _variables = new Hashtable();
 
@@ -69,11 +69,16 @@ namespace PrineNex.Common.Internal.Expressions
         }
 
         /// <summary>
-        /// Looks the name up in the string resources, without the leading '$'. Returns false, with
-        /// a null value, when the resource key is absent.
+        /// Looks the name up, without the leading '$', in the added variables, then in the string
+        /// resources. Returns false, with a null value, when neither has it.
         /// </summary>
         public virtual bool GetGlobalVariableValue( string variable , out object value )
         {
+            if (_variables.ContainsKey(variable))
+            {
+                value = _variables[variable];
+                return true;
+            }
             if (!PrineNex.Common.Resources.IQResourceManager.StringResources.Contains(variable))
             {
                 value = null;
