@@ -88,5 +88,19 @@ namespace PrineNex.Tests.Gantt
                 Assert.Equal(0, model.Constraints.Count);
             }
         }
+
+        // A style collection of its own (not listening to its styles) tells its listeners of
+        // every style added or inserted, as of one removed.
+        [Fact]
+        public void BarStyleCollectionReportsEachInsert()
+        {
+            ActivityBarStyleCollection styles = new ActivityBarStyleCollection();
+            int changes = 0;
+            styles.CollectionChanged += (s, e) => changes++;
+            styles.Add(new ActivityBarStyle());
+            styles.Insert(0, new ActivityBarStyle());
+            styles.RemoveAt(0);
+            Assert.Equal(3, changes);
+        }
     }
 }

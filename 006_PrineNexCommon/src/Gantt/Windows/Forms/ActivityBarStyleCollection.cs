@@ -235,18 +235,14 @@ namespace PrineNex.Common.Gantt.Windows.Forms
             this.OnCollectionChanged(EventArgs.Empty);
         }
 
-        /// <summary>
-        /// Unlike the other hooks, this one raises CollectionChanged only when listening is
-        /// enabled.
-        /// </summary>
         protected override void OnInsertComplete(Int32 index, object value)
         {
             base.OnInsertComplete(index, value);
             if (ListenToStylesModifications)
             {
                 ((ActivityBarStyle)value).StyleChanged += new EventHandler(StyleHasChanged);
-                this.OnCollectionChanged(EventArgs.Empty);
             }
+            this.OnCollectionChanged(EventArgs.Empty);
         }
 
         protected override void OnRemoveComplete(Int32 index, object value)
