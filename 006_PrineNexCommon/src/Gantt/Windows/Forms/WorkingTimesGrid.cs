@@ -216,13 +216,13 @@ namespace PrineNex.Common.Gantt.Windows.Forms {
         /// </para>
 		/// </remarks>
 		protected virtual WorkCalendar GetCalendar() {
-			// Without a time control that provides a Gantt model there is no context to resolve a
-			// calendar from, so nothing is painted, even when Calendar is set explicitly.
-			if (!(TimeControl is IGanttModelProvider)) {
-				return null;
-			}
 			if (Calendar != null) {
 				return Calendar;
+			}
+			// Without a time control that provides a Gantt model there is no context to resolve a
+			// calendar from, so nothing is painted.
+			if (!(TimeControl is IGanttModelProvider)) {
+				return null;
 			}
 			IGanttModel model = ((IGanttModelProvider) TimeControl).GanttModel;
 			if (model == null) {
