@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using PrineNex.Common.Gantt;
 using PrineNex.Common.Gantt.Data;
 using PrineNex.Common.Gantt.Windows.Forms;
 using Xunit;
@@ -86,6 +87,32 @@ namespace PrineNex.Tests.Gantt
 
                 Assert.Equal(GanttSample.Start, monday.StartTime);
                 Assert.Equal(0, model.Constraints.Count);
+            }
+        }
+
+        // With ghost editing, dragging a bar's start edge moves the start and keeps the end, in
+        // the outline and the edit event as in what the release writes. (The default progress
+        // bar holds the start edge of a task, so the chart shows the task bar alone.)
+        [Fact]
+        public void GhostDragOfTheStartEdgeKeepsTheEnd()
+        {
+            SimpleGanttModel model = new SimpleGanttModel();
+            IActivity a = model.NewActivity();
+            a.StartTime = GanttSample.Start;
+            a.EndTime = GanttSample.Start.AddDays(2);
+            model.Activities.Add(a);
+            GanttChart chart = new GanttChart();
+            chart.GanttModel = model;
+            chart.ActivityBarStyles.Set(new[] { new ActivityBarStyle() });
+            chart.FirstVisibleTime = GanttSample.Start.AddDays(-1);
+            using (TestForms.Show(chart, 900, 400))
+            {
+                ActivitySheet sheet = (ActivitySheet)chart.GanttSheet;
+                DateTimeInterval edited = GanttSample.DragStartEdge(sheet, sheet.GetActivityBounds(a));
+
+                Assert.True(a.StartTime > GanttSample.Start);
+                Assert.Equal(GanttSample.Start.AddDays(2), a.EndTime);
+                Assert.Equal(new DateTimeInterval(a.StartTime, a.EndTime), edited);
             }
         }
 

@@ -1,5 +1,8 @@
 using System;
+using System.Drawing;
+using PrineNex.Common.Gantt;
 using PrineNex.Common.Gantt.Data;
+using PrineNex.Common.Gantt.Windows.Forms;
 using Xunit;
 
 namespace PrineNex.Tests.Gantt
@@ -55,5 +58,21 @@ namespace PrineNex.Tests.Gantt
             return null;
         }
 
+        /// <summary>
+        /// With ghost editing, drags the start edge of a bar 30 pixels to the right; returns the
+        /// interval that BeforeEditActivity reported.
+        /// </summary>
+        public static DateTimeInterval DragStartEdge(GanttSheet sheet, RectangleF bar)
+        {
+            sheet.InstantEditing = false;
+            DateTimeInterval edited = DateTimeInterval.Empty;
+            sheet.BeforeEditActivity += (s, e) => edited = e.NewTimeInterval;
+            int x = (int)bar.Left + 1, y = (int)(bar.Top + bar.Height / 2);
+            TestForms.Mouse(sheet, "OnMouseDown", x, y);
+            TestForms.Mouse(sheet, "OnMouseMove", x + 10, y);
+            TestForms.Mouse(sheet, "OnMouseMove", x + 30, y);
+            TestForms.Mouse(sheet, "OnMouseUp", x + 30, y);
+            return edited;
+        }
     }
 }

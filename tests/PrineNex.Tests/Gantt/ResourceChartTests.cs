@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using PrineNex.Common.Gantt;
 using PrineNex.Common.Gantt.Data;
 using PrineNex.Common.Gantt.Windows.Forms;
 using Xunit;
@@ -106,6 +107,38 @@ namespace PrineNex.Tests.Gantt
 
                 Assert.Equal(GanttSample.Start, a.StartTime);
                 Assert.Equal(ann, booking.Resource);
+            }
+        }
+
+        // With ghost editing, dragging a reservation's start edge moves the start and keeps the
+        // end, in the outline and the edit event as in what the release writes.
+        [Fact]
+        public void GhostDragOfTheStartEdgeKeepsTheEnd()
+        {
+            foreach (bool schedule in new[] { false, true })
+            {
+                SimpleGanttModel model = new SimpleGanttModel();
+                IActivity a = model.NewActivity();
+                a.StartTime = GanttSample.Start;
+                a.EndTime = GanttSample.Start.AddDays(2);
+                model.Activities.Add(a);
+                IResource ann = model.NewResource();
+                model.Resources.Add(ann);
+                IReservation booking = model.NewReservation(a, ann);
+                model.Reservations.Add(booking);
+                HierarchyChart chart = schedule ? (HierarchyChart)new ScheduleChart() : new ReservationChart();
+                chart.GanttModel = model;
+                chart.FirstVisibleTime = GanttSample.Start.AddDays(-1);
+                using (TestForms.Show(chart, 900, 300))
+                {
+                    RectangleF bar = schedule ? ((ScheduleSheet)chart.GanttSheet).GetActivityBounds(booking)
+                        : ((ReservationSheet)chart.GanttSheet).GetActivityBounds(booking);
+                    DateTimeInterval edited = GanttSample.DragStartEdge(chart.GanttSheet, bar);
+
+                    Assert.True(a.StartTime > GanttSample.Start);
+                    Assert.Equal(GanttSample.Start.AddDays(2), a.EndTime);
+                    Assert.Equal(new DateTimeInterval(a.StartTime, a.EndTime), edited);
+                }
             }
         }
 

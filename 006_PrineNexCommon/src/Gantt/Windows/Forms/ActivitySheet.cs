@@ -1493,9 +1493,11 @@ namespace PrineNex.Common.Gantt.Windows.Forms {
                         case ActivityBarStyle.EditAction.FromProperty:
                             double oldStartLoc = GetLocation(_initialTimeInterval.Start);
                             newStart = SnapTime(GetTime((int)(oldStartLoc + deltaX)), _interactionActivity, _interactionActivityBarStyleInfo.Style, _activityInteractionMode);
-                            // A move or a start edit keeps the previous duration and shifts the
-                            // end with the start. Only a ToProperty edit changes the length.
-                            newEnd = newStart.Add(old.Duration);
+                            // A move keeps the previous duration and shifts the end with the
+                            // start. A start edit keeps the end, and a ghost's start is clamped to it.
+                            newEnd = _activityInteractionMode == ActivityBarStyle.EditAction.FromProperty ? old.End : newStart.Add(old.Duration);
+                            if (!this.InstantEditing && newStart > newEnd)
+                                newStart = newEnd;
                             break;
                         case ActivityBarStyle.EditAction.ToProperty:
                             double oldEndLoc = GetLocation(_initialTimeInterval.End);

@@ -887,10 +887,11 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 						{
 							double l = GetLocation( this._initialTimeInterval.Start );
 							start = SnapTime(GetTime((int)(l + m)), _movedReservation, this._movedReservationBarStyleInfo.Style, this._activityInteractionMode);
-							// Moving and start-resizing both keep the duration of oldInterval, so
-							// a start drag shifts the end with it. When editing is instant,
+							// Moving keeps the duration of oldInterval; a start drag keeps its end,
+							// and with a ghost the start is clamped to it. When editing is instant,
 							// oldInterval is the reservation's current interval, not the ghost.
-							end = start.Add( oldInterval.Duration );
+							end = this._activityInteractionMode == ActivityBarStyle.EditAction.FromProperty ? oldInterval.End : start.Add( oldInterval.Duration );
+							if( ! InstantEditing && start > end ) start = end;
 							break;
 						}
 						case ActivityBarStyle.EditAction.ToProperty:
