@@ -1494,8 +1494,10 @@ namespace PrineNex.Common.Gantt.Windows.Forms {
                             double oldStartLoc = GetLocation(_initialTimeInterval.Start);
                             newStart = SnapTime(GetTime((int)(oldStartLoc + deltaX)), _interactionActivity, _interactionActivityBarStyleInfo.Style, _activityInteractionMode);
                             // A move keeps the previous duration and shifts the end with the
-                            // start. A start edit keeps the end, and a ghost's start is clamped to it.
-                            newEnd = _activityInteractionMode == ActivityBarStyle.EditAction.FromProperty ? old.End : newStart.Add(old.Duration);
+                            // start, as does a start edit of a scheduling activity, whose model
+                            // keeps its duration. Any other start edit keeps the end, and a ghost's
+                            // start is clamped to it.
+                            newEnd = _activityInteractionMode == ActivityBarStyle.EditAction.FromProperty && !(_interactionActivity is SchedulingActivity) ? old.End : newStart.Add(old.Duration);
                             if (!this.InstantEditing && newStart > newEnd)
                                 newStart = newEnd;
                             break;

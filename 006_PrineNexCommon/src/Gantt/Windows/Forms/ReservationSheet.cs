@@ -887,10 +887,12 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 						{
 							double l = GetLocation( this._initialTimeInterval.Start );
 							start = SnapTime(GetTime((int)(l + m)), _movedReservation, this._movedReservationBarStyleInfo.Style, this._activityInteractionMode);
-							// Moving keeps the duration of oldInterval; a start drag keeps its end,
-							// and with a ghost the start is clamped to it. When editing is instant,
-							// oldInterval is the reservation's current interval, not the ghost.
-							end = this._activityInteractionMode == ActivityBarStyle.EditAction.FromProperty ? oldInterval.End : start.Add( oldInterval.Duration );
+							// Moving keeps the duration of oldInterval, as does a start drag of a
+							// scheduling reservation, whose model keeps its task's duration; any
+							// other start drag keeps its end, and with a ghost the start is clamped
+							// to it. When editing is instant, oldInterval is the reservation's
+							// current interval, not the ghost.
+							end = this._activityInteractionMode == ActivityBarStyle.EditAction.FromProperty && !( _movedReservation is SchedulingReservation ) ? oldInterval.End : start.Add( oldInterval.Duration );
 							if( ! InstantEditing && start > end ) start = end;
 							break;
 						}

@@ -2325,8 +2325,9 @@ namespace PrineNex.Common.Gantt.Windows.Forms
 								double startFrom = GetLocation(_initialTimeInterval.Start);
 								start = SnapTime(GetTime((int) (startFrom + dif)), _movedReservation,
 									_movedReservationBarStyleInfo.Style, _activityInteractionMode);
-								// A start drag keeps the end; a ghost's start is clamped to it.
-								end = _activityInteractionMode == ActivityBarStyle.EditAction.FromProperty ? ghostInterval.End : start.Add(ghostInterval.Duration);
+								// A start drag keeps the end, except for a scheduling reservation,
+								// whose model keeps its task's duration; a ghost's start is clamped to it.
+								end = _activityInteractionMode == ActivityBarStyle.EditAction.FromProperty && !(_movedReservation is SchedulingReservation) ? ghostInterval.End : start.Add(ghostInterval.Duration);
 								if (!InstantEditing && start > end) start = end;
 							}
 							break;
