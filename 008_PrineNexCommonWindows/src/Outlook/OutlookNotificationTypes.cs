@@ -18,8 +18,8 @@ namespace PrineNex.Common.Windows.Outlook
         Appointment = 8,
         AppointmentRequest = 16, // Appointment AppointmentUpdate AppointmentAccept AppointmentDecline
         /// <summary>
-        /// Defined as Email combined with bit 2.
+        /// An e-mail with its image sources rewritten; a flag of its own.
         /// </summary>
-        HTMLEmail = Email | 2
+        HTMLEmail = 32
     }
 }

@@ -82,6 +82,8 @@ namespace PrineNex.Tests.WindowsOutlook
                 var mail = new OutlookNotification { NotificationType = OutlookNotificationTypes.HTMLEmail, Subject = "Handover", HtmlBody = "<p><img src=\"\">Keys at the site office</p>" };
                 mail.Categories.Add("Site");
                 mail.Categories.Add("Urgent");
+                // E-mail combined with a task is a combination of flags, refused like the others, not an HTML mail.
+                Assert.Throws<ArgumentOutOfRangeException>(() => mail.NotificationType = OutlookNotificationTypes.Email | OutlookNotificationTypes.Task);
                 // A name that resolves nowhere, and no e-mail address to fall back on.
                 mail.Recipients.Add(new Person { Address = "Nobody Known" });
                 mail.Recipients.Add(new Person { Address = "Bob Builder", Email = "bob@example.test" });
