@@ -77,7 +77,7 @@ namespace PrineNex.Tests.WindowsGrid
             });
         }
 
-        // The designer's layout carries the SQL Server source's credentials; a viewer loading it
+        // The designer's layout carries the SQL Server source's credentials, the password encrypted; a viewer loading it
         // completes the named connection with them (it is not opened), asks for the object source's
         // data, and reads the items' filters as operators on the task's properties.
         [Fact]
@@ -92,7 +92,8 @@ namespace PrineNex.Tests.WindowsGrid
                     designer.Dashboard.DataSources.Add(new DashboardSqlDataSource("Controlling", new MsSqlConnectionParameters("db-host", "Controlling", "report", "secret")));
                     layout = designer.GetLayout();
                 }
-                Assert.Contains("<DatabaseInformation><Connection Server=\"db-host\" Database=\"Controlling\" UserName=\"report\" Password=\"secret\" />", Encoding.UTF8.GetString(layout));
+                Assert.Contains("<DatabaseInformation><Connection Server=\"db-host\" Database=\"Controlling\" UserName=\"report\" Password=\"", Encoding.UTF8.GetString(layout));
+                Assert.DoesNotContain("secret", Encoding.UTF8.GetString(layout));
 
                 var tasks = GridWorld.Tasks("a", "b");
                 using (var viewer = new IQDashboardViewer())

@@ -517,6 +517,26 @@ namespace PrineNex.Common.Windows.Controls.Dashboard
         public const string INFORMATION_NAME = "DatabaseInformation";
 
         public IQDashboardDatabaseConnectionInformation(string serverName, string databaseName, string userName, string password) : base(serverName, databaseName, userName, password) { }
+
+        /// <summary>
+        /// The password as a layout keeps it: encrypted by IQSecurity. A layout saved before that keeps
+        /// it as plain text, which is returned as it is.
+        /// </summary>
+        public static string DecryptPassword(string password)
+        {
+            try
+            {
+                return PrineNex.Common.Security.IQSecurity.Instance.Decrypt(password);
+            }
+            catch (FormatException)
+            {
+                return password;
+            }
+            catch (System.Security.Cryptography.CryptographicException)
+            {
+                return password;
+            }
+        }
     }
 
     public static class IQDashboardDataSourceExtension

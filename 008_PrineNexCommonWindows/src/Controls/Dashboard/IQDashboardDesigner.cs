@@ -186,7 +186,7 @@ namespace PrineNex.Common.Windows.Controls.Dashboard
                     var server = dbConnection.Attributes["Server"].Value;
                     var database = dbConnection.Attributes["Database"].Value;
                     var username = dbConnection.Attributes["UserName"].Value;
-                    var password = dbConnection.Attributes["Password"].Value;
+                    var password = IQDashboardDatabaseConnectionInformation.DecryptPassword(dbConnection.Attributes["Password"].Value);
 
                     if (!String.IsNullOrEmpty(server) && !String.IsNullOrEmpty(database) && !String.IsNullOrEmpty(username) && !String.IsNullOrEmpty(password))
                     {
@@ -270,7 +270,7 @@ namespace PrineNex.Common.Windows.Controls.Dashboard
                 connectionNode.Attributes.Append(userAttribute);
 
                 var passwordAttribute = document.CreateAttribute("Password");
-                passwordAttribute.Value = connection.Password;
+                passwordAttribute.Value = PrineNex.Common.Security.IQSecurity.Instance.Encrypt(connection.Password);
                 connectionNode.Attributes.Append(passwordAttribute);
 
                 databaseInformation.AppendChild(connectionNode);

@@ -156,7 +156,7 @@ namespace PrineNex.Common.Windows.Controls.Dashboard {
                     var server = databaseNode.Attributes["Server"].Value;
                     var dbName = databaseNode.Attributes["Database"].Value;
                     var userName = databaseNode.Attributes["UserName"].Value;
-                    var password = databaseNode.Attributes["Password"].Value;
+                    var password = IQDashboardDatabaseConnectionInformation.DecryptPassword(databaseNode.Attributes["Password"].Value);
 
                     if (!string.IsNullOrEmpty(server) && !string.IsNullOrEmpty(dbName) && !string.IsNullOrEmpty(userName) && !string.IsNullOrEmpty(password)) {
                         var key = server + ";" + dbName;
