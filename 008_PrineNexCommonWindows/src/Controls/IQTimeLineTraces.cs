@@ -445,14 +445,14 @@ namespace PrineNex.Common.Windows.Controls
             //init the graph wwrapper
             if (e as PaintEventArgs != null)
             {
-                // Screen painting shifts by the scroll offset. Printing instead shifts up by one
-                // page height for each page already printed, so each page shows the next slice of
-                // the same layout.
+                // Screen painting shifts by the scroll offset. Printing instead shifts up by the
+                // height a page shows above its footer for each page already printed, so each page
+                // shows the next slice of the same layout.
                 gw.g.TranslateTransform(this.AutoScrollPosition.X, this.AutoScrollPosition.Y);
             }
             else if (pea != null)
             {
-                gw.g.TranslateTransform(0, -pea.PageBounds.Height * CurrentPrintPage);
+                gw.g.TranslateTransform(0, -PrintPageHeight(pea) * CurrentPrintPage);
             }
 
             //Timeline info message
@@ -516,9 +516,9 @@ namespace PrineNex.Common.Windows.Controls
             if (IsPrint && pea != null)
             {
                 // cY is in unshifted layout coordinates, so it is compared with the total height
-                // of the pages printed so far. Example: with a margin height of 1000 on page index
+                // of the pages printed so far. Example: with a page height of 1000 on page index
                 // 1, more pages follow only if cY exceeds 2000.
-                if (cY > (CurrentPrintPage + 1) * pea.MarginBounds.Height)
+                if (cY > (CurrentPrintPage + 1) * PrintPageHeight(pea))
                 {
                     pea.HasMorePages = true;
                 }
@@ -577,10 +577,11 @@ namespace PrineNex.Common.Windows.Controls
             int footerHeight = 3 * gw.Font.Height + footerPadding.Top + footerPadding.Bottom;
 
             // Places the footer at the bottom of the current page in shifted layout coordinates,
-            // because Render has moved the graphics up by whole pages. Example: printable height
-            // 1100, page index 1 and a font height of 9 give a footer height of 3*9+10+20 = 57, so
-            // the top is 2200 - 57 + 10 = 2153.
-            float footerTopY = (pageArea.Height) * (CurrentPrintPage + 1) - footerHeight + 10;
+            // because Render has moved the graphics up by the height of a page above its footer
+            // for each page before. Example: printable height 1100 and a font height of 9 give a
+            // footer height of 3*9+10+20 = 57 and a page height of 1100 - 57 + 10 = 1053, so on
+            // page index 1 the top is 2106, where the next page goes on.
+            float footerTopY = PrintPageHeight(pea) * (CurrentPrintPage + 1);
             float footerLeftX = pageArea.X + footerPadding.Left;
             float footerWidth = pageArea.Width;
 
@@ -1886,6 +1887,14 @@ namespace PrineNex.Common.Windows.Controls
         {
             RectangleF area = e.PageSettings.PrintableArea;
             return area.IsEmpty ? e.PageBounds : area;
+        }
+
+        // The height of the layout one printed page shows: its printable height above the footer
+        // that DrawPrintFooter draws (three lines of the entry font, padded 10 above and 20 below,
+        // reaching 10 past the page).
+        float PrintPageHeight(PrintPageEventArgs e)
+        {
+            return PrintableArea(e).Height - (3 * FontEntry.Height + 10 + 20) + 10;
         }
         #endregion
 
