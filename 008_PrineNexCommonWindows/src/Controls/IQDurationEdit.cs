@@ -53,12 +53,12 @@ namespace PrineNex.Common.Windows.Controls
                 {
                     case DurationUnit.WorkingDays:
                         ddbDurationUnit.Text = ResourceManager.GetString("DurationEdit.WorkingDays");
-                        // Reformats the text before the mask changes, so the text is always
-                        // written for the newly selected unit.
-                        SwitchDurationUnit();
                         // Working days allow up to six decimals, matching the six-digit rounding
-                        // in CalculateFloatingDuration.
+                        // in CalculateFloatingDuration. The mask changes before the text is
+                        // reformatted, so a fraction is not written under the whole-number mask
+                        // of minutes.
                         txtDuration.Properties.Mask.EditMask = "####0.0#####";
+                        SwitchDurationUnit();
                         ddbDurationUnit.Margin = new System.Windows.Forms.Padding(3, 0, 3, 0);
                         // The info icon explains how many hours make up a working day, so it is
                         // shown only for the working day unit.
@@ -66,8 +66,8 @@ namespace PrineNex.Common.Windows.Controls
                         return;
                     case DurationUnit.Hours:
                         ddbDurationUnit.Text = ResourceManager.GetString("DurationEdit.Hours");
-                        SwitchDurationUnit();
                         txtDuration.Properties.Mask.EditMask = "#####0.0##";
+                        SwitchDurationUnit();
                         ddbDurationUnit.Margin = new System.Windows.Forms.Padding(3, 0, 0, 0);
                         pbInfoWorkDay.Visible = false;
                         return;
