@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
 using System.Linq;
+using System.Security.AccessControl;
+using System.Security.Principal;
 using PrineNex.Common.Utils;
 using PrineNex.Common.Data.BusinessObjects;
 
@@ -29,7 +31,7 @@ namespace PrineNex.Common.NamedPipes
             get
             {
                 if (_pipeServer == null)
-                    _pipeServer = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+                    _pipeServer = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, 0, 0, CurrentUserOnly());
                 return _pipeServer;
             }
         }
@@ -125,6 +127,20 @@ namespace PrineNex.Common.NamedPipes
         {
             if (UnhandledException != null)
                 UnhandledException(this, new UnhandledExceptionEventArgs(ex, false));
+        }
+
+        /// <summary>
+        /// What a client writes is deserialized and run here, so only the user running this process
+        /// may open the pipe. Mono takes no pipe ACL (null leaves the default): there the pipe is a
+        /// socket file whose mode comes from the umask, writable by its owner alone under 022.
+        /// </summary>
+        private static PipeSecurity CurrentUserOnly()
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                return null;
+            PipeSecurity security = new PipeSecurity();
+            security.AddAccessRule(new PipeAccessRule(WindowsIdentity.GetCurrent().User, PipeAccessRights.FullControl, AccessControlType.Allow));
+            return security;
         }
 
         public void Dispose()
