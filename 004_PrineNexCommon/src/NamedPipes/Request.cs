@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using PrineNex.Common.Utils;
 
@@ -89,7 +90,9 @@ namespace PrineNex.Common.NamedPipes
 
         private Reflection CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
         {
-            if (ExternalAssemblies.ContainsKey(args.Name))
+            // The path comes with the message: only an assembly in this library's own folder is loaded.
+            if (ExternalAssemblies.ContainsKey(args.Name)
+                && Path.GetDirectoryName(Path.GetFullPath(ExternalAssemblies[args.Name])) == Path.GetDirectoryName(Reflection.GetExecutingAssembly().Location))
             {
                 return Reflection.LoadFrom(ExternalAssemblies[args.Name]);
             }
