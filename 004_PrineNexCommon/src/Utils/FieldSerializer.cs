@@ -29,7 +29,7 @@ namespace PrineNex.Common.Utils
                     if (t != null && IsArray(t))
                         r.ReadInt32();
                     var len = r.ReadInt32();
-                    r.BaseStream.Position += len;
+                    r.BaseStream.Position += Math.Max(len, 0);
                     count++;
                 }
             }
@@ -45,14 +45,14 @@ namespace PrineNex.Common.Utils
             {
                 if (objDict == null)
                     objDict = new Dictionary<int, object>();
+                // Numbered in the order the writer met them, so a later reference finds this one.
+                objDict.Add(objDict.Count + 1, obj);
                 if (IsArray(type))
                 {
                     var arr = obj as Array;
                     for (var i = 0; i < size; i++)
                     {
                         var info = ReadFromStream(ms, type, objDict);
-                        if (info.Item2 != null && !objDict.ContainsKey(info.Item2.GetHashCode()))
-                            objDict.Add(info.Item2.GetHashCode(), info.Item2);
                         try
                         {
                             arr.SetValue(info.Item2, i);
@@ -72,8 +72,6 @@ namespace PrineNex.Common.Utils
                     if (field == null)
                         throw new Exception("cant find field with name " + info.Item1);
                     assigned.Add(field);
-                    if (info.Item2 != null && !objDict.ContainsKey(info.Item2.GetHashCode()))
-                        objDict.Add(info.Item2.GetHashCode(), info.Item2);
                     try
                     {
                         field.SetValue(obj, info.Item2);
@@ -109,6 +107,9 @@ namespace PrineNex.Common.Utils
 
             object val = null;
             var len = sw.ReadInt32();
+            // A negative length is a reference to an object written before.
+            if (len < 0)
+                return new Tuple<string, object>(name, objDict[-len]);
             var data = new byte[len];
             sw.Read(data, 0, len);
             if (fieldType != null)
@@ -151,7 +152,7 @@ namespace PrineNex.Common.Utils
         }
 
         private static byte[] Serialize(object obj, Func<FieldInfo, bool> func, MemoryStream stream,
-            Dictionary<int, object> so)
+            ObjectIDGenerator so)
         {
             var type = obj.GetType();
             var fields = GetAllFields(type);
@@ -164,9 +165,10 @@ namespace PrineNex.Common.Utils
             var sw = new BinaryWriter(stream);
             if (so == null)
             {
-                so = new Dictionary<int, object>();
+                so = new ObjectIDGenerator();
             }
-            so.Add(obj.GetHashCode(), obj);
+            bool first;
+            so.GetId(obj, out first);
             if (IsArray(type))
             {
                 foreach (var val in (Array) obj)
@@ -192,9 +194,11 @@ namespace PrineNex.Common.Utils
         }
 
         private static void WriteToStream(object val, string fName, Func<FieldInfo, bool> func, BinaryWriter sw,
-            Dictionary<int, object> so = null)
+            ObjectIDGenerator so = null)
         {
             var serVal = new byte[0];
+            long id = 0;
+            bool first;
             Type valType = null;
             if (val != null)
             {
@@ -206,7 +210,7 @@ namespace PrineNex.Common.Utils
                 {
                     serVal = SerializePrimitive(val);
                 }
-                else if (!so.ContainsKey(val.GetHashCode()))
+                else if ((id = so.HasId(val, out first)) == 0)
                 {
                     serVal = Serialize(val, func, null, so);
                 }
@@ -222,7 +226,8 @@ namespace PrineNex.Common.Utils
             {
                 sw.Write("null");
             }
-            sw.Write(serVal.Length);
+            // An object written before goes as its number, negated, in place of the length.
+            sw.Write(id == 0 ? serVal.Length : (int) -id);
             sw.Write(serVal);
         }
 

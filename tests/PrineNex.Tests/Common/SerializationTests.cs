@@ -83,6 +83,20 @@ namespace PrineNex.Tests.Common
             Assert.Equal("first", copy.Text);
             Assert.Equal(0, copy.Count);
             Assert.Equal("second", copy.Next.Text);
+            Assert.Same(copy, copy.Next.Next);
+        }
+
+        [Fact]
+        public void FieldSerializerKeepsSharedAndEqualObjects()
+        {
+            Note shared = new Note { Text = "shared" };
+            object[] items = { shared, shared, Tuple.Create("x", 1), Tuple.Create("x", 1) };
+
+            object[] copy = FieldSerializer.Deserialize<object[]>(FieldSerializer.Serialize(items, field => true));
+
+            Assert.Same(copy[0], copy[1]);
+            Assert.Equal("shared", ((Note)copy[1]).Text);
+            Assert.Equal(Tuple.Create("x", 1), copy[3]);
         }
 
         [Fact]
