@@ -37,8 +37,8 @@ namespace PrineNex.Common.SharePoint
             string requestBody = string.Format("method=url+to+web+url&url={0}&flags=0", url.AbsolutePath);
             string response = SendRequest(url.GetLeftPart(UriPartial.Authority) + "/_vti_bin/shtml.dll/_vti_rpc", requestBody);
 
-            // Both values may come back null when a key is missing; a null response means
-            // SendRequest swallowed an error and is reported here.
+            // Both values may come back null when a key is missing; a failed request has thrown
+            // in SendRequest already.
             if (response == null)
             {
                 throw new Exception("No reply from server for " + uri);
@@ -135,9 +135,9 @@ namespace PrineNex.Common.SharePoint
             }
             catch (Exception)
             {
-                // Any failure while building or sending the request is reported as an empty name
-                // rather than an exception.
-                return "";
+                // Any failure while building or sending the request goes to the caller with its
+                // cause.
+                throw;
             }
 
             if (response == null)
@@ -245,8 +245,8 @@ namespace PrineNex.Common.SharePoint
                 return false;
             }
 
-            // A null response means the request failed inside SendRequest; only the success text
-            // counts as deleted.
+            // A failed request has thrown and counts as not deleted; only the success text counts
+            // as deleted.
             return response != null && response.Contains("successfully removed documents");
         }
 
@@ -284,8 +284,8 @@ namespace PrineNex.Common.SharePoint
 
             // The move is posted to the root author.dll, not under either web URL.
             string result = SendRequest(new Uri(oldUrl).GetLeftPart(UriPartial.Authority) + "/_vti_bin/_vti_aut/author.dll", move);
-            // A non-success HTTP status yields a null reply; a reply carrying an error message
-            // also counts as failure.
+            // A non-success HTTP status throws in SendRequest; a reply carrying an error message
+            // counts as failure.
             return result != null && !result.Contains("msg=");
         }
 
@@ -294,8 +294,8 @@ namespace PrineNex.Common.SharePoint
         #region Private Methods
 
         /// <summary>
-        /// Returns null on any failure, including non-success HTTP status, since all exceptions are
-        /// swallowed; callers must handle null.
+        /// Any failure, including a non-success HTTP status, throws with the failure as its inner
+        /// exception and the request's address in its message.
         /// </summary>
         private string SendRequest(string uri, byte[] postBody)
         {
@@ -332,8 +332,9 @@ namespace PrineNex.Common.SharePoint
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new Exception(ex.Message + "\r\n" + uri, ex);
             }
 
             return txt;

@@ -83,6 +83,19 @@ namespace PrineNex.Tests.SharePoint
         }
 
         [Fact]
+        public void MovingOnAServerThatDoesNotAnswerTellsWhy()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string library = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/sites/proj/Minutes/";
+            probe.Stop();
+
+            Exception error = Assert.ThrowsAny<Exception>(() => SharePointExplorer.MoveDocumentOrFolder(library + "a.txt", library + "b.txt"));
+
+            Assert.IsType<WebException>(error.InnerException);
+        }
+
+        [Fact]
         public void RefusesAStoreWithoutTheLibrary()
         {
             CopyToStoreResult result = CopyToStoreResult.Ok;
