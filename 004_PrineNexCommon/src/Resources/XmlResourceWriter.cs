@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using System.Resources;
 
@@ -84,8 +85,14 @@ namespace PrineNex.Common.Resources
 			{
 				// create new translation entry
 				var t = new TranslationEntry(keyValuePair.Key, new[] { new TranslationValue(keyValuePair.Value, "en") });
-				// New entries go after those loaded from the existing file, and every value is
-				// written under language "en".
+				// An entry of the file with the same key is replaced; its other languages are kept.
+				foreach (var old in root.ChildNodes.Cast<XmlNode>().Where(n => n.Attributes[XmlResources.ATTRIBUTEKEY_NAME].Value == keyValuePair.Key).ToList())
+				{
+					t.Translations.AddRange(new TranslationEntry(old).Translations.Where(v => v.Language != "en"));
+					root.RemoveChild(old);
+				}
+				// New and replaced entries go after those loaded from the existing file, and the
+				// written value is under language "en".
 				t.AddToXmlDocument(doc, root);
 			}
 

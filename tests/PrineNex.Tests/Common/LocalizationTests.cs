@@ -32,6 +32,24 @@ namespace PrineNex.Tests.Common
         }
 
         [Fact]
+        public void WritingAnExistingKeyReplacesItsText()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "pnx-strings-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path,
+                "<translations><entry key=\"a\"><value language=\"de\">Ah</value><value language=\"en\">A</value></entry></translations>");
+
+            XmlResourceWriter writer = new XmlResourceWriter(new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite));
+            writer.AddResource("a", "Aa");
+            writer.Close();
+            XmlResourceManager manager = new XmlResourceManager(path);
+
+            Assert.Equal(1, File.ReadAllText(path).Split(new[] { "key=\"a\"" }, StringSplitOptions.None).Length - 1);
+            Assert.Equal("Aa", manager.GetString("a", new CultureInfo("en-US")));
+            Assert.Equal("Ah", manager.GetString("a", new CultureInfo("de-DE")));
+            File.Delete(path);
+        }
+
+        [Fact]
         public void SortedRewriteKeepsEveryLanguage()
         {
             string path = Path.Combine(Path.GetTempPath(), "pnx-strings-" + Guid.NewGuid().ToString("N") + ".xml");
