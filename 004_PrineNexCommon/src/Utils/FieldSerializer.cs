@@ -259,6 +259,12 @@ namespace PrineNex.Common.Utils
                     return typeof(DateTime);
                 case "Byte":
                     return typeof(byte);
+                case "SByte":
+                    return typeof(sbyte);
+                case "UInt16":
+                    return typeof(ushort);
+                case "Char":
+                    return typeof(char);
             }
             return Type.GetType(typeName);
         }
@@ -326,6 +332,12 @@ namespace PrineNex.Common.Utils
                 return Convert.ToUInt64(val);
             if (type == typeof(byte))
                 return Convert.ToByte(val);
+            if (type == typeof(sbyte))
+                return Convert.ToSByte(val);
+            if (type == typeof(ushort))
+                return Convert.ToUInt16(val);
+            if (type == typeof(char))
+                return Convert.ToChar(val);
             if (type == typeof(Guid))
                 return Guid.Parse(val);
             return null;

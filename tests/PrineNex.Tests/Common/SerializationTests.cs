@@ -20,6 +20,8 @@ namespace PrineNex.Tests.Common
             [DataMember]
             public int Count;
 
+            public char Mark;
+
             public Note Next;
         }
 
@@ -97,6 +99,14 @@ namespace PrineNex.Tests.Common
             Assert.Same(copy[0], copy[1]);
             Assert.Equal("shared", ((Note)copy[1]).Text);
             Assert.Equal(Tuple.Create("x", 1), copy[3]);
+        }
+
+        [Fact]
+        public void FieldSerializerKeepsCharFields()
+        {
+            Note copy = FieldSerializer.Deserialize<Note>(FieldSerializer.Serialize(new Note { Mark = 'n' }, field => true));
+
+            Assert.Equal('n', copy.Mark);
         }
 
         [Fact]
