@@ -119,7 +119,9 @@ namespace PrineNex.Common.NamedPipes
             }
             finally
             {
-                BeginListen();
+                // Not after Dispose, which leaves no pipe behind.
+                if (_pipeServer == pipeServer)
+                    BeginListen();
             }
         }
 

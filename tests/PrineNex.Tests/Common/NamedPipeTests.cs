@@ -105,5 +105,17 @@ public static class PipeServerHost
                 }
             }
         }
+
+        [Fact]
+        public void DisposedServerStopsListening()
+        {
+            string pipeName = "pnx-test-" + Guid.NewGuid().ToString("N");
+            Server server = new Server(pipeName);
+            server.BeginListen();
+
+            server.Dispose();
+
+            Assert.Throws<TimeoutException>(() => new Client(pipeName).BeginSend(() => { }, 1000));
+        }
     }
 }
